@@ -1,0 +1,9 @@
+namespace sylevo.update.client.command
+{
+	public class StopService
+	{
+		public StopService()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace homegrown.list {
+	/// <summary>
+	/// Creates a new item for a list.
+	/// </summary>
+	public delegate object CreateObjectDelegate();
+}
