@@ -22,5 +22,17 @@ namespace sylevo.update
 
 		UnexpectedError						= 0x07,
 
+		GotUpdate							= 0x08,
+
+		AppNotFound							= 0x09,
+
+		BadKey								= 0x0A,
+
+		DongleNotFound						= 0x0B,
+
+		EvaluationPeriodEnded				= 0x0C,
+
+		TrialLicenseExpired					= 0x0D,
+
 	}
 }

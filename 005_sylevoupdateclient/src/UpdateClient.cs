@@ -6,7 +6,7 @@ using homegrown.data;
 using homegrown.exceptionframework;
 using homegrown.io;
 using homegrown.net;
-using homegrown.reflection.Factory;
+using static homegrown.reflection.Factory;
 using homegrown.text;
 using homegrown.util;
 using homegrown.xml;
@@ -254,11 +254,11 @@ namespace sylevo.update.client
 			{
 				this.tempFolder = string.Format("{0}sylevo.update", Path.GetTempPath());
 			}
-			Logger.DefaultLogger.Log("update: removing temp-folder " + this.tempFolder, LoggerLevel.Warn);
+			Logger.DefaultLogger.Log("update: removing temp-folder " + this.tempFolder, LoggerLevel.Warning);
 			FileUtil.EmptyDirectory(this.tempFolder);
 			getUpdate.SaveAs = string.Format("{0}\\{1}", this.tempFolder, url.Substring(url.LastIndexOf("/")+1));
 			getUpdate.Url = url;
-			Logger.DefaultLogger.Log(String.Format("update: starting download from {0} to {1}", url, getUpdate.SaveAs), LoggerLevel.Warn);
+			Logger.DefaultLogger.Log(String.Format("update: starting download from {0} to {1}", url, getUpdate.SaveAs), LoggerLevel.Warning);
 			this.getUpdate.Execute();
 		}
 		
@@ -304,7 +304,7 @@ namespace sylevo.update.client
 		private void getUpdate_Finished(object sender, homegrown.command.CommandEventArgs e)
 		{			
 			this.OnProgressed(100, 100, "Download finished");
-			Logger.DefaultLogger.Log("update: download finished", LoggerLevel.Warn);
+			Logger.DefaultLogger.Log("update: download finished", LoggerLevel.Warning);
 			
 			try
 			{
@@ -316,7 +316,7 @@ namespace sylevo.update.client
 		private void verifyUpdate(string fileName)
 		{
 			this.OnProgressed(0, 100, "Verifying update...");
-			Logger.DefaultLogger.Log("update: verifying update", LoggerLevel.Warn);
+			Logger.DefaultLogger.Log("update: verifying update", LoggerLevel.Warning);
 			Stream aStream = null;
 			
 			try
@@ -336,11 +336,11 @@ namespace sylevo.update.client
 				
 				foreach (ZipEntry zipEntry in aFile)
 				{
-					Logger.DefaultLogger.Log("update: found " + zipEntry.Name, LoggerLevel.Warn);
+					Logger.DefaultLogger.Log("update: found " + zipEntry.Name, LoggerLevel.Warning);
 					aStream = aFile.GetInputStream(zipEntry);
 					if (zipEntry.Name.ToLower().Equals("update.xml"))
 					{
-						Logger.DefaultLogger.Log("update: creating update-script", LoggerLevel.Warn);
+						Logger.DefaultLogger.Log("update: creating update-script", LoggerLevel.Warning);
 						updateScript = new command.UpdateScript();
 						updateScript.LoadFromXmlElement(Document.LoadStream(aStream).Root.SelectElement("updatescript"));
 						updateScript.UpdateFolder = this.tempFolder;
@@ -409,7 +409,7 @@ namespace sylevo.update.client
 		public void Install(string targetFolder)
 		{
 			this.SetState(UpdateClientState.Installing);
-			Logger.DefaultLogger.Log("update: stopping oddtv-instances", LoggerLevel.Warn);
+			Logger.DefaultLogger.Log("update: stopping oddtv-instances", LoggerLevel.Warning);
 			command.StopProcess stopProcess = new command.StopProcess("sylevo.bookmaker5.OddsTV2");
 			stopProcess.Execute();
 			stopProcess = new command.StopProcess("OddTV");
@@ -418,7 +418,7 @@ namespace sylevo.update.client
 			updateScript.TargetFolder = targetFolder;
 			updateScript.UpdateFolder = this.tempFolder;
 
-			Logger.DefaultLogger.Log(string.Format("update starting update-script (source={0}, target={1})", tempFolder, targetFolder), LoggerLevel.Warn);
+			Logger.DefaultLogger.Log(string.Format("update starting update-script (source={0}, target={1})", tempFolder, targetFolder), LoggerLevel.Warning);
 			updateScript.Execute();			
 		}
 

@@ -188,7 +188,7 @@ namespace sylevo.bookmaker5.client
 		protected string CheckWebResource(string url,string serviceName,int timeout,bool throwException)
 		{
 			string errorMessage=string.Empty;
-			if(!HttpUtil.CheckWebResource(string.Format("{0}/{1}.asmx",url,serviceName),timeout,false,ref errorMessage))
+			if(!HttpUtil.CheckWebResource(string.Format("{0}/{1}.asmx",url,serviceName),timeout,false,out errorMessage))
 			{
 				if(throwException)
 				{

@@ -143,10 +143,62 @@ public delegate void ClientRequestCompletedEventHandler(object sender, ClientReq
 public delegate void MemoRequestCompletedEventHandler(object sender, MemoRequestCompletedEventArgs e);
 [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
 public delegate void ServerRequestCompletedEventHandler(object sender, ServerRequestCompletedEventArgs e);
+[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
+public partial class ClientRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    internal ClientRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+}
+[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
+public partial class MemoRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    internal MemoRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+}
+[System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "4.0.30319.1")]
+public partial class ServerRequestCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
+    
+    private object[] results;
+    
+    internal ServerRequestCompletedEventArgs(object[] results, System.Exception exception, bool cancelled, object userState) : 
+            base(exception, cancelled, userState) {
+        this.results = results;
+    }
+    
+    public string Result {
+        get {
+            this.RaiseExceptionIfNecessary();
+            return ((string)(this.results[0]));
+        }
+    }
+}
 namespace sylevo.bookmaker5.command
 {
     public class ClearProperty : homegrown.server.Command
     {
+        public override void Execute() { }
         private string propertyName;
 
         public string PropertyName
@@ -164,6 +216,7 @@ namespace sylevo.bookmaker5.command
 
     public class DeleteObject : homegrown.server.Command
     {
+        public override void Execute() { }
     }
 
     public class NullCommand : homegrown.server.Command
@@ -173,6 +226,7 @@ namespace sylevo.bookmaker5.command
 
     public class SaveObject : homegrown.server.Command
     {
+        public override void Execute() { }
         bool saveChildren = false;
 
         public bool SaveChildren
@@ -190,10 +244,12 @@ namespace sylevo.bookmaker5.command
 
     public class SelectObject : homegrown.server.Command
     {
+        public override void Execute() { }
     }
 
     public class SelectProperty : homegrown.server.Command
     {
+        public override void Execute() { }
         private string objectName;
         private string propertyName;
         private int id = -1;
@@ -237,6 +293,7 @@ namespace sylevo.bookmaker5.command
 
     public class SetUserLanguage : homegrown.server.Command
     {
+        public override void Execute() { }
         private string targetLanguage = "en";
         private bool persist = false;
 

@@ -95,7 +95,7 @@ namespace homegrown.data
 			// only is flagged missing.
 			if(sourceColumn.IsPrimaryKey!= targetColumn.IsPrimaryKey)
 				AddFlag(sourceColumn.IsPrimaryKey? 
-					DiffColumnFlags.ObsoletePrimayKey: 
+					DiffColumnFlags.ObsoletePrimaryKey: 
 					DiffColumnFlags.MissingPrimaryKey);
 			else
 				IsPrimaryKey = sourceColumn.IsPrimaryKey;

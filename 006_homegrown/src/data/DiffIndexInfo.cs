@@ -87,7 +87,7 @@ namespace homegrown.data
 				AddFlag(DiffIndexFlags.DifferingFillFactor);
 			if(sourceIndex.IsClustered!= targetIndex.IsClustered)
 				AddFlag(sourceIndex.IsClustered? 
-					DiffIndexFlags.ObsoleteClustering: DiffIndexFlags.MissingClustering);
+					DiffIndexFlags.ObsoleteCluster: DiffIndexFlags.MissingCluster);
 		}
 		#endregion
 		

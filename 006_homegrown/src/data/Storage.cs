@@ -3646,7 +3646,7 @@ namespace homegrown.data
 				}
 				//look in ObjectTable...
 				else if(p.IsObject) {
-					ColumnInfo ci = ti.FindSingletonColumnOf(this.Info.Clean ? "t" + ((Type)p.ValueClass).Name : this.Info.ObjectNames["t" + ((Type) p.ValueClass).Name.ToLower()].ToString());
+					ColumnInfo ci = ti.FindSingletonColumnOf(this.Info.Clean ? "t" + p.ValueClass.Type.Name : this.Info.ObjectNames["t" + p.ValueClass.Type.Name.ToLower()].ToString());
 					if(ci != null) {
 						this.ExecuteCommand("UPDATE " + ti.Name + " SET " + ci.Name + " = null WHERE ID = " + o.ID.ToString());
 					}

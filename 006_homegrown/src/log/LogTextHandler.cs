@@ -98,13 +98,13 @@ namespace homegrown.log
 						
 				// Time, class path and ToString columns follow only this handler's options, never
 				// the logged object's.
-				if( (options & LogOptions.LogTime) > 0)
+				if( (options & LogOptions.LogTimeStamp) > 0)
 				{
 					sb.Append(e.CreationDate.ToString(dateTimeFormat));
 					sb.Append(";");	
 				}
 
-				if( (options & LogOptions.LogClassPath) > 0)
+				if( (options & LogOptions.LogClassName) > 0)
 				{
 					sb.Append("[");
 					sb.Append(e.LoggedObject.GetType().FullName);

@@ -26,6 +26,38 @@ namespace homegrown.net {
 	public delegate void DownloadProgressHandler( int bytesRead, int totalBytes );
 	public delegate void DownloadCompleteHandler( byte[] dataDownloaded );
 
+	public enum PingState {
+		Unknown,
+		OK,
+		HostNotFound,
+		HostNotResolved,
+		HostNotResponding,
+		PacketCreationFailed,
+		PacketSendFailed,
+		Timeout
+	}
+
+	/// <summary>
+	/// The adapter types WMI reports as AdapterTypeID.
+	/// </summary>
+	public enum NetworkAdapterType {
+		Unknown = -1,
+		Ethernet8023,
+		TokenRing8025,
+		Fddi,
+		Wan,
+		LocalTalk,
+		EthernetDix,
+		Arcnet,
+		Arcnet8782,
+		Atm,
+		Wireless,
+		InfraredWireless,
+		Bpc,
+		CoWan,
+		Ieee1394
+	}
+
 	public enum NetExceptionState {
 		Unknown,
 		Timeout,

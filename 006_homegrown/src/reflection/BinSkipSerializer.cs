@@ -634,7 +634,7 @@ namespace homegrown.reflection
 		{
 			return this.Serialize(o, null, false);
 		}
-		public byte[] Serialize(object o, string[] excludeProperties)
+		public byte[] Serialize(object o, params string[] excludeProperties)
 		{
 			return this.Serialize(o, excludeProperties, true);
 		}

@@ -723,7 +723,7 @@ namespace homegrown.reflection
 		/// Builds a temporary instance from the XML and merges it into o. The existing object is
 		/// updated in place, not replaced.
 		/// </summary>
-		public void FillObject(XmlElement e, object o, string[] excludeProperties)
+		public void FillObject(XmlElement e, object o, params string[] excludeProperties)
 		{
 			object oTemp = NewObject(e);
 			if(oTemp != null)

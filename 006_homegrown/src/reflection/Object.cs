@@ -32,7 +32,7 @@ namespace homegrown.reflection
 		/// </summary>
 		public object GetPropertyValue(string name)
 		{
-			PropertyInfo pi = reflectedObject.GetType().GetProperty(name);
+			System.Reflection.PropertyInfo pi = reflectedObject.GetType().GetProperty(name);
 			if (pi != null && pi.CanRead)
 			{
 				return pi.GetValue(reflectedObject, null);
@@ -46,7 +46,7 @@ namespace homegrown.reflection
 		/// </summary>
 		public void SetPropertyValue(string name, object value)
 		{
-			PropertyInfo pi = reflectedObject.GetType().GetProperty(name);
+			System.Reflection.PropertyInfo pi = reflectedObject.GetType().GetProperty(name);
 			if (pi != null && pi.CanWrite)
 			{
 				pi.SetValue(reflectedObject, value, null);

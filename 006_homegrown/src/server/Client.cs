@@ -99,7 +99,7 @@ namespace homegrown.server {
 			}
 		}
 
-		public virtual void ExecuteCommand(homegrown.command.Command c) {
+		public virtual void ExecuteCommand(Command c) {
 			if (this.working) {
 				c.State = homegrown.command.CommandState.Error;
 				c.Message = "Es wird bereits eine Anfrage bearbeitet";

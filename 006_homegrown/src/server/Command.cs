@@ -275,7 +275,7 @@ namespace homegrown.server {
 		/// excludeProperties may be null, which is what ToString() passes. The document is kept in
 		/// a field, so each call replaces the last one.
 		/// </summary>
-		public string ToString(string[] excludeProperties) {
+		public string ToString(params string[] excludeProperties) {
 			this.doc = new Document();
 			this.doc.Encoding = "UTF-8";
 			doc.AppendChild(this.Class.Serialize(this, this.doc, excludeProperties, null, SerializeFlags.None));
@@ -297,20 +297,20 @@ namespace homegrown.server {
 			this.Class.FillObject(this.doc.DocumentElement, this);
 		}
 		
-		public virtual byte[] ToServerByteArray(string[] excludeProperties) {
+		public virtual byte[] ToServerByteArray(params string[] excludeProperties) {
 			return this.ToByteArray(excludeProperties);
 		}
 		
-		public virtual byte[] ToClientByteArray(string[] excludeProperties) {
+		public virtual byte[] ToClientByteArray(params string[] excludeProperties) {
 			return this.ToByteArray(excludeProperties);
 		}
 		
 		/// <summary>
 		/// Returns null when the command has no Class, so callers must handle null.
 		/// </summary>
-		public virtual byte[] ToByteArray(string[] excludeProperties) {
+		public virtual byte[] ToByteArray(params string[] excludeProperties) {
 			if (this.Class != null) {
-				BinarySerializer bs = new BinarySerializer();
+				BinSkipSerializer bs = new BinSkipSerializer();
 				bs.Reflector = this.Class.Library.Factory;
 			    return bs.Serialize(this, excludeProperties);
 			}

@@ -82,9 +82,9 @@ namespace homegrown.server {
 			// With no resolver set, nothing is filled and properties keep their values.
 			if(DependencyResolver == null) return;
 			
-			PropertyInfo[] properties = obj.GetType().GetProperties();
+			System.Reflection.PropertyInfo[] properties = obj.GetType().GetProperties();
 			
-			foreach(PropertyInfo pi in properties)
+			foreach(System.Reflection.PropertyInfo pi in properties)
 			{
 				if(Attribute.IsDefined(pi, typeof(DependencyAttribute)))
 					pi.SetValue(obj, DependencyResolver.GetDependency(pi.PropertyType), null);

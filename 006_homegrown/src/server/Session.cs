@@ -301,7 +301,7 @@ namespace homegrown.server {
 			this.LastRequestDate = DateTime.Now;
 
 			// generate Command
-			homegrown.reflection.BinarySerializer binSerializer = new homegrown.reflection.BinarySerializer();
+			homegrown.reflection.BinSkipSerializer binSerializer = new homegrown.reflection.BinSkipSerializer();
 			binSerializer.Reflector = this.Factory;
 			Command c = (Command)binSerializer.DeSerialize(decryptedBytes);
 			if (c != null) {

@@ -395,7 +395,7 @@ namespace homegrown.text
 						try{
 							using(FileStream source = fi.OpenRead()){
 								using(FileStream target = new FileInfo(fi.FullName+".bz2").OpenWrite()){
-									BZip2.Compress(source, target, 512*1024);
+									BZip2.Compress(source, target, true, 512*1024);
 								}
 							}
 							fi.Delete();

@@ -258,7 +258,7 @@ namespace homegrown.text{
 		/// <param name="unique">falls true, kann jeder String in der StringList nur einmal<br/>
 		/// vorkommen</param>
 		/// <param name="s">Initialisierung mit diesem Stringarray; null wenn die StringList leer sein soll</param>
-		public StringList(bool unique, string[] s)
+		public StringList(bool unique, params string[] s)
 			:this(unique, s, true)
 		{
 		}

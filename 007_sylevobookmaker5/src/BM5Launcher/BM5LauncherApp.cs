@@ -26,8 +26,6 @@ using homegrown.xml;
 
 namespace sylevo.bookmaker5.BM5Launcher
 {
-    public delegate void BM5AppEventHandler(object sender, BM5AppEventArgs e);
-
     public class BM5LauncherApp : BM5Client
     {
         public string AppsFolder
@@ -251,7 +249,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                         //execute update
                         OnSaveConfig();
                         client = new UpdateClient();
-                        client.Progressed += new ProgressEventHandler(updateClient_Progressed);
+                        client.Progressed += new sylevo.update.client.ProgressEventHandler(updateClient_Progressed);
                         client.Download(string.Format("http://{0}/update/{1}.update", Server, uApp.ApplicationKey), TempFolder);
                         client.Install(string.Format(@"{0}\{1}", TempFolder, uApp.ApplicationKey));
                         return;
@@ -327,7 +325,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 return;
             }
             UpdateClient client = new UpdateClient();
-            client.Progressed += new ProgressEventHandler(updateClient_Progressed);
+            client.Progressed += new sylevo.update.client.ProgressEventHandler(updateClient_Progressed);
             client.Download(string.Format("http://{0}/update/{1}.update", Server, app.ApplicationKey), TempFolder);
             if (client.State == UpdateClientState.Error)
             {
@@ -351,7 +349,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 GetUpdateApplications records = new GetUpdateApplications();
                 records.DongleSerial = DongleSerial;
                 ExecuteCommand(records, Host);
-                if (records.State == CommandState.Succeeded)
+                if (records.State == CommandState.Finished)
                 {
                     updateAppList(records.Result);
                 }
@@ -390,7 +388,7 @@ namespace sylevo.bookmaker5.BM5Launcher
 
             ExecuteCommand(logon);
 
-            if (logon.State == CommandState.Succeeded)
+            if (logon.State == CommandState.Finished)
             {
                 lastUser = user;
                 lastPass = protectedData.Encrypt(pass);
@@ -459,7 +457,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 a = new ClientAuthentication(DongleSerial, ws, 101, Logger.DefaultLogger);
                 sessionId = string.Empty;
                 bool dongleCorrect = false;
-                if (a.GetAuthenticationInfo(ref sessionId, out sessionKey, out dongleCorrect) == false)
+                if (a.GetAuthenticationInfo(out sessionId, out sessionKey, out dongleCorrect) == false)
                 {
                     Logger.DefaultLogger.Log("license: not authenticated (dongle: " + (dongleCorrect ? "ok" : "invalid"), LoggerLevel.Debug);
                     return string.Empty;
@@ -467,7 +465,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 string keyStr = Convert.ToBase64String(sessionKey);
                 ifc = new TerminalInterface();
                 ifc.Url = string.Format("http://{0}/LicenseServer/TerminalInterface.asmx", licenseServerUrls[(int)LicIndex]);
-                StandardCrypto sc = new StandardCrypto();
+                JavaCrypto sc = new JavaCrypto();
                 string result = ifc.ProcessRequest(sessionId, type, sc.Encrypt(data, keyStr));
                 if (StringUtil.IsEmpty(result) == false)
                 {
@@ -526,7 +524,7 @@ namespace sylevo.bookmaker5.BM5Launcher
             return false;
         }
 
-        private void updateClient_Progressed(object sender, ProgressEventArgs e)
+        private void updateClient_Progressed(object sender, sylevo.update.client.ProgressEventArgs e)
         {
             ReportProgress(Host, e.Progress, e.ProgressMax, e.Message);
         }

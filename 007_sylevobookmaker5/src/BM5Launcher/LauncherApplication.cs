@@ -6,6 +6,7 @@ using homegrown.component;
 using homegrown.util;
 using homegrown.threading;
 using homegrown.win32;
+using homegrown.app.meta;
 using sylevo.update;
 using sylevo.update.client;
 using homegrown.data;

@@ -576,7 +576,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 BM5ClientException bce = (BM5ClientException)e.Result;
                 switch (bce.Type)
                 {
-                    case BM5ClientExceptionType.WrongPassword:
+                    case BM5ClientExceptionType.Logon:
                         HandleException("log on", bce);
                         passwordTextBox.Text = "";
                         userNameTextBox.SelectAll();
@@ -584,12 +584,12 @@ namespace sylevo.bookmaker5.BM5Launcher
                         userNameTextBox.Focus();
 
                         break;
-                    case BM5ClientExceptionType.SessionError:
+                    case BM5ClientExceptionType.SessionExpired:
                         HandleException(bce);
                         setMode(LauncherMode.LogonStart);
                         userNameTextBox.Focus();
                         break;
-                    case BM5ClientExceptionType.NoResponse:
+                    case BM5ClientExceptionType.Network:
                         HandleException(bce, false);
                         if (mode == LauncherMode.AppSelection)
                         {
@@ -597,11 +597,11 @@ namespace sylevo.bookmaker5.BM5Launcher
                             return;
                         }
                         break;
-                    case BM5ClientExceptionType.ServerDenied:
+                    case BM5ClientExceptionType.CommandNotAllowed:
                         HandleException(bce);
                         setMode(LauncherMode.Settings);
                         return;
-                    case BM5ClientExceptionType.SessionTimeout:
+                    case BM5ClientExceptionType.AuthenticationFailed:
                         HandleException(bce);
                         this.Close();
                         return;

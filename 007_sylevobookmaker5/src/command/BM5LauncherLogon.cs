@@ -34,5 +34,7 @@ namespace sylevo.bookmaker5.command
         {
             get { return CommandAvailabilityFlags.Server; }
         }
+
+        public override void Execute() { }
     }
 }

@@ -429,7 +429,7 @@ namespace homegrown.data.oledb
         void ReadTables()
             {
             {
-            DataTable dataTable = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new Object[] { null, null, null, "TABLE" });
+            DataTable dataTable = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
 
             foreach (DataRow fullName in dataTable.Rows)
                 {
@@ -449,7 +449,7 @@ namespace homegrown.data.oledb
                 StringList fullDataFieldsBuilder = new StringList();
 
                 {
-                DataTable columns = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new Object[] { null, null, t.Name });
+                DataTable columns = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, t.Name });
 
                 foreach (DataRow row in columns.Rows)
                     {
@@ -908,7 +908,7 @@ namespace homegrown.data.oledb
 
         void ReadViews()
             {
-            DataTable views = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new Object[] { null, null, null, "VIEW" });
+            DataTable views = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "VIEW" });
 
             foreach (DataRow view in views.Rows)
                 {
@@ -923,7 +923,7 @@ namespace homegrown.data.oledb
                 StringList dataFieldsBuilder = new StringList();
                 StringList fullDataFieldsBuilder = new StringList();
 
-                DataTable columns = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new Object[] { null, null, t.Name });
+                DataTable columns = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, t.Name });
 
                 foreach (DataRow row in columns.Rows)
                     {

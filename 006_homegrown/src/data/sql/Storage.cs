@@ -151,6 +151,17 @@ namespace homegrown.data.sql
       {
       }
 
+      public override IDbCommand CreateDbCommand(string sql, int timeout)
+      {
+         // A timeout of -1 keeps the command's default timeout, as in the OleDb storage.
+         SqlCommand sqlCmd = new SqlCommand(sql, connection);
+         if (timeout != -1)
+         {
+            sqlCmd.CommandTimeout = timeout;
+         }
+         return sqlCmd;
+      }
+
       public override int ExecuteCommand(string cmd)
       {
          SqlCommand sqlCmd = new SqlCommand(cmd, connection);

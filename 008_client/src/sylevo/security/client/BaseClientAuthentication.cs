@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Security.Cryptography;
 
-using Org.Mentalis.Security.Cryptography;
+using Mono.Security.Cryptography;
 
 using homegrown.text;
 using homegrown.xml;
