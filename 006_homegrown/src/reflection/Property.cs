@@ -1140,9 +1140,10 @@ namespace homegrown.reflection
 				string[] enumNames = System.Enum.GetNames(p.PropertyType);
 				for(int i=0;i<enumNames.GetLength(0);i++)
 				{
-					// The cast to int requires an Int32-based enum; other underlying types throw
-					// here.
-					int j = (int)System.Enum.Parse(p.PropertyType,enumNames[i],true);
+					// Any underlying type converts to int; where two names share a value, the
+					// first name keeps it.
+					int j = Convert.ToInt32(System.Enum.Parse(p.PropertyType,enumNames[i],true));
+					if(enumValues.ContainsKey(j)) continue;
 					enumValues.Add(j,enumNames[i]);
 					enumDisplayNames.Add(j,enumNames[i]);
 				}
