@@ -154,7 +154,7 @@ namespace sylevo.update.client
 		public ObjectList GetApps(string dongleSerial, string customerId)
 		{
 			global::UpdateService appListService = new global::UpdateService();
-			appListService.Url = "http://localhost//SylevoUpdate/UpdateService.asmx";
+			appListService.Url = this.UpdateServerUrl;
 			ObjectList apps = new ObjectList();
 			Document doc = Document.LoadText(appListService.GetAppList(dongleSerial, customerId, 0));
 			homegrown.xml.ElementList list = doc.Root.SelectElements("//updateapplication");
@@ -310,7 +310,10 @@ namespace sylevo.update.client
 			{
 				this.verifyUpdate(string.Format("{0}\\{1}", this.tempFolder, getUpdate.Url.Substring(getUpdate.Url.LastIndexOf("/")+1)));
 			}
-			catch(Exception){}
+			catch(Exception)
+			{
+				this.SetState(UpdateClientState.Error);
+			}
 		}
 		
 		private void verifyUpdate(string fileName)
@@ -402,7 +405,7 @@ namespace sylevo.update.client
 
 		private static bool isInsideFolder(string folder, string path)
 		{
-			string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + "\\";
+			string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 			return Path.GetFullPath(path).StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
 		}
 

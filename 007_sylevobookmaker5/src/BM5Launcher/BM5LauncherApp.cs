@@ -330,6 +330,7 @@ namespace sylevo.bookmaker5.BM5Launcher
             if (client.State == UpdateClientState.Error)
             {
                 ReportError("Could not download update");
+                return;
             }
             client.Install(string.Format(@"{0}\{1}", AppsFolder, app.ApplicationKey));
         }
