@@ -74,14 +74,14 @@ namespace homegrown.data
 				}
 			}
 			
-			// The second pass catches columns that exist only in the target. Columns that differ
-			// on both sides are added twice, once from each direction.
+			// The second pass catches columns that exist only in the target; the others were
+			// paired in the first pass.
 			foreach(ColumnInfo tColumn in targetTable.Columns)
 			{
 				DiffColumnInfo info= new DiffColumnInfo(
 					sourceTable.Columns[tColumn.Name.ToLower()] as ColumnInfo,
 					tColumn);
-				if(info.DiffType!=DiffType.Matching) 
+				if(info.DiffType==DiffType.Missing) 
 				{
 					Columns.Add(info);
 					diffType = DiffType.Differing;
@@ -92,9 +92,7 @@ namespace homegrown.data
 			{
 				DiffIndexInfo info = new DiffIndexInfo(sIndex,
 					FindIndex(sIndex,targetTable));
-				// Unlike columns, only Differing indexes are kept; indexes that are missing or
-				// obsolete on one side are dropped without a record.
-				if (info.DiffType==DiffType.Differing)
+				if (info.DiffType!=DiffType.Matching)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);
@@ -106,7 +104,7 @@ namespace homegrown.data
 				DiffIndexInfo info = new DiffIndexInfo(
 					FindIndex(tIndex,sourceTable),
 					tIndex);
-				if (info.DiffType==DiffType.Differing)
+				if (info.DiffType==DiffType.Missing)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);

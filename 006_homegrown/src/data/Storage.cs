@@ -817,7 +817,7 @@ namespace homegrown.data
 					l.Add(string.Format("{0}={1}", propx, FormatValue(p.GetValue(o))));
 				}
 			}
-			return string.Format("(ID={0} AND ({1}))", o.ID.ToString(), l.ToString(" OR "));
+			return string.Format("(ID={0} AND ({1}))", o.ID.ToString(), l.ToString(" AND "));
 		}
 
 		/// <summary>
@@ -1968,7 +1968,7 @@ namespace homegrown.data
 								ColumnInfo col2 = col.Table.FindSingletonColumnOf(ti.Name);
 								//if the mn-table belongs to a class --> ignore
 								if (Factory.GetClass(col.Table.Name.Substring(1)) != null) {
-									return;
+									continue;
 								}
 
 								//save old version as history
@@ -2258,7 +2258,7 @@ namespace homegrown.data
 					sb.Append(insert ? SaveStringDelimiter : QueryStringDelimiter);
 					if (col != null && col.Length > 0 && s.Length > col.Length) {
 						int length = (int)(col.Length & 268435455); //extract low 28 bits
-						sb.Append(s.Replace("'", "''").Substring(0, length));
+						sb.Append(s.Substring(0, length).Replace("'", "''"));
 					}
 					else {
 						sb.Append(s.Replace("'", "''"));
@@ -3419,7 +3419,7 @@ namespace homegrown.data
 			try {
 				reportStorage.Open();
 				lastCheck = (int)reportStorage.ReadScalar("SELECT " +
-					"DATEPART(dy, GetDate() - LastCheck) * 86400 + " +
+					"(DATEPART(dy, GetDate() - LastCheck) - 1) * 86400 + " +
 					"DATEPART(hh, GetDate() - LastCheck) * 3600 + " +
 					"DATEPART(mi, GetDate() - LastCheck) * 60 + " +
 					"DATEPART(s, GetDate() - LastCheck) FROM tReportStorageState", int.MaxValue);

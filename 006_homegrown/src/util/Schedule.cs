@@ -163,6 +163,8 @@ namespace homegrown.util
 				// any customised interval.
 				if (this.type != value)
 				{
+					// Stored before the defaults, so WeekDayInterval accepts the Weekly default.
+					this.type = value;
 					switch (value)
 					{
 						case ScheduleType.Unknown:
@@ -186,9 +188,6 @@ namespace homegrown.util
 							break;
 					}
 				}
-				// The new type is stored after the switch, so the branches above run while
-				// this.type still holds the previous value.
-				this.type = value;
 			}
 		}
 		/// <summary>

@@ -212,6 +212,7 @@ namespace homegrown.data.sql
          foreach (DataRow row in tables.Tables["sysobjects"].Rows)
          {
             TableInfo table = new TableInfo();
+            table.Info = Info;
             table.Name = (string) row["name"];
             StringList columns = new StringList();
             StringList fullColumns = new StringList();
@@ -226,7 +227,7 @@ namespace homegrown.data.sql
             DataTable cols = colSet.Tables["cols"];
             foreach (DataRow crow in cols.Rows)
             {
-               ColumnInfo column = new ColumnInfo();
+               ColumnInfo column = new ColumnInfo(table);
                column.Name = (string) crow["COLUMN_NAME"];
                column.IsNullable = crow["NULLABLE"].ToString().Equals("1");
                // Codes without a case, or with an empty case, leave column.Type unset.

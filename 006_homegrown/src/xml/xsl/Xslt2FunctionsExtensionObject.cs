@@ -271,17 +271,19 @@ namespace homegrown.xml.xsl {
 		}
 
 		/// <summary>
-		/// UrlPathEncode encodes spaces as %20 and leaves most reserved characters as they are.
+		/// UrlEncode encodes spaces as "+" and escapes reserved characters, so the value fits in
+		/// one part of a URI.
 		/// </summary>
 		public string encodeURIComponent( string val ) {
-			return System.Web.HttpUtility.UrlPathEncode(val);
+			return System.Web.HttpUtility.UrlEncode(val);
 		}
 
 		/// <summary>
-		/// UrlEncode encodes spaces as "+" and escapes reserved characters.
+		/// UrlPathEncode encodes spaces as %20 and leaves reserved characters as they are, so a
+		/// whole URI keeps its structure.
 		/// </summary>
 		public string encodeURI( string val ) {
-			return System.Web.HttpUtility.UrlEncode(val);
+			return System.Web.HttpUtility.UrlPathEncode(val);
 		}
 
 		private static bool TryParse( string v, out int res ) {

@@ -93,7 +93,7 @@ namespace homegrown.workflow.repository.xml
 			// defined later in the file.
 			foreach(TransitionDefinition transition in context.Transitions) {
 				// GetAttribute returns an empty string for a missing "to", so this check only
-				// catches a To set to null elsewhere; an empty or unknown target links to no
+				// catches a To set to null elsewhere; an unknown target links to no
 				// state.
 				if (transition.To  == null) {
 					throw new System.InvalidOperationException("Transition without target");
@@ -185,6 +185,7 @@ namespace homegrown.workflow.repository.xml
 
 		private void DeserializeStateCommons(DeserializationContext context, StateDefinition state, XmlElement el)
 		{
+			state.Name = el.GetAttribute("name");
 			foreach (XmlElement actionEl in el.SelectNodes("p:action", nsmgr)) {
 				ActionDefinition action = this.DeserializeAction(context, actionEl);
 				state.Actions.Add(action);
@@ -212,6 +213,7 @@ namespace homegrown.workflow.repository.xml
 		{
 			ActionDefinition action = new ActionDefinition(context.ProcessDefinition);
 			DeserializeAttributes(context, action, actionEl);
+			action.Handler = DeserializeHandler(context, (XmlElement) actionEl.SelectSingleNode("p:handler", nsmgr));
 			return action;
 		}
 	}
