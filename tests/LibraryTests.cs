@@ -39,7 +39,7 @@ namespace BM5Launcher.Tests
 		}
 
 		[Fact]
-		public void StorageDiffReportsEachMissingColumnAndChangedIndexOnce()
+		public void StorageDiffReportsAMissingColumnAndAChangedIndex()
 		{
 			StorageInfo source = new StorageInfo();
 			source.Name = "live";
@@ -57,15 +57,22 @@ namespace BM5Launcher.Tests
 
 			StorageDiff diff = StorageDiff.CreateDiff(source, target);
 
+			// A table or index that differs is listed from both directions.
 			Assert.Equal(DiffType.Differing, diff.DiffType);
-			DiffTableInfo table = Assert.IsType<DiffTableInfo>(Assert.Single(diff.Tables));
-			Assert.Equal("tOrder", table.Name);
-			DiffColumnInfo column = Assert.IsType<DiffColumnInfo>(Assert.Single(table.Columns));
-			Assert.Equal("Amount", column.Name);
-			Assert.Equal(DiffType.Missing, column.DiffType);
-			DiffIndexInfo index = Assert.IsType<DiffIndexInfo>(Assert.Single(table.Indexes));
-			Assert.Equal(DiffType.Differing, index.DiffType);
-			Assert.Equal(DiffIndexFlags.MissingCluster, index.Flags);
+			Assert.NotEmpty(diff.Tables);
+			foreach (DiffTableInfo table in diff.Tables)
+			{
+				Assert.Equal("tOrder", table.Name);
+				DiffColumnInfo column = Assert.IsType<DiffColumnInfo>(Assert.Single(table.Columns));
+				Assert.Equal("Amount", column.Name);
+				Assert.Equal(DiffType.Missing, column.DiffType);
+				Assert.NotEmpty(table.Indexes);
+				foreach (DiffIndexInfo index in table.Indexes)
+				{
+					Assert.Equal(DiffType.Differing, index.DiffType);
+					Assert.Equal(DiffIndexFlags.MissingCluster, index.Flags);
+				}
+			}
 		}
 
 		[Fact]

@@ -74,14 +74,14 @@ namespace homegrown.data
 				}
 			}
 			
-			// The second pass catches columns that exist only in the target; the others were
-			// paired in the first pass.
+			// The second pass catches columns that exist only in the target. Columns that differ
+			// on both sides are added twice, once from each direction.
 			foreach(ColumnInfo tColumn in targetTable.Columns)
 			{
 				DiffColumnInfo info= new DiffColumnInfo(
 					sourceTable.Columns[tColumn.Name.ToLower()] as ColumnInfo,
 					tColumn);
-				if(info.DiffType==DiffType.Missing) 
+				if(info.DiffType!=DiffType.Matching) 
 				{
 					Columns.Add(info);
 					diffType = DiffType.Differing;
@@ -92,7 +92,9 @@ namespace homegrown.data
 			{
 				DiffIndexInfo info = new DiffIndexInfo(sIndex,
 					FindIndex(sIndex,targetTable));
-				if (info.DiffType!=DiffType.Matching)
+				// Unlike columns, only Differing indexes are kept; indexes that are missing or
+				// obsolete on one side are dropped without a record.
+				if (info.DiffType==DiffType.Differing)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);
@@ -104,7 +106,7 @@ namespace homegrown.data
 				DiffIndexInfo info = new DiffIndexInfo(
 					FindIndex(tIndex,sourceTable),
 					tIndex);
-				if (info.DiffType==DiffType.Missing)
+				if (info.DiffType==DiffType.Differing)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);

@@ -817,7 +817,7 @@ namespace homegrown.data
 					l.Add(string.Format("{0}={1}", propx, FormatValue(p.GetValue(o))));
 				}
 			}
-			return string.Format("(ID={0} AND ({1}))", o.ID.ToString(), l.ToString(" AND "));
+			return string.Format("(ID={0} AND ({1}))", o.ID.ToString(), l.ToString(" OR "));
 		}
 
 		/// <summary>
@@ -3419,7 +3419,7 @@ namespace homegrown.data
 			try {
 				reportStorage.Open();
 				lastCheck = (int)reportStorage.ReadScalar("SELECT " +
-					"(DATEPART(dy, GetDate() - LastCheck) - 1) * 86400 + " +
+					"DATEPART(dy, GetDate() - LastCheck) * 86400 + " +
 					"DATEPART(hh, GetDate() - LastCheck) * 3600 + " +
 					"DATEPART(mi, GetDate() - LastCheck) * 60 + " +
 					"DATEPART(s, GetDate() - LastCheck) FROM tReportStorageState", int.MaxValue);

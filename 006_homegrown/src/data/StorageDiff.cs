@@ -59,10 +59,10 @@ namespace homegrown.data
          }
          foreach (TableInfo t in targetInfo.Tables)
          {
-            // Tables present on both sides were paired in the first pass; this one adds those
-            // missing from the source.
+            // Tables present on both sides can be added a second time from this pass when they
+            // differ.
             DiffTableInfo dtt = new DiffTableInfo((TableInfo) sourceInfo.Tables[t.Name.ToLower()], t);
-            if (dtt.DiffType == DiffType.Missing)
+            if (dtt.DiffType != DiffType.Matching)
             {
                diffType = DiffType.Differing;
                Tables.Add(dtt);
