@@ -132,16 +132,24 @@ namespace homegrown.wmi
 		
 		/// <summary>
 		/// The OS object is cached for the life of the process. It stays null, and is re-queried,
-		/// only if the query returned no rows.
+		/// only if the query returned no rows; where WMI is missing it is not queried again.
 		/// </summary>
 		private static ManagementObject getOS()
 		{
-			if (os == null)
+			if (os == null && !noWMI)
 			{
-				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
-				if (moe.MoveNext())
+				try
 				{
-					os = (ManagementObject) moe.Current;
+					ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
+					if (moe.MoveNext())
+					{
+						os = (ManagementObject) moe.Current;
+					}
+				}
+				catch (NotImplementedException)
+				{
+					// No WMI here (Mono): the OS answers come from Environment.OSVersion.
+					noWMI = true;
 				}
 			}
 			return os;
@@ -155,6 +163,10 @@ namespace homegrown.wmi
 				{
 					osVersion = (string) WMIUtil.GetWMIProperty(getOS(), "Caption", "Unknown");
 				}
+				else if (osVersion == null && noWMI)
+				{
+					osVersion = Environment.OSVersion.VersionString;
+				}
 				
 				return osVersion;
 				
@@ -167,6 +179,10 @@ namespace homegrown.wmi
 				if (osServicePack == null && getOS() != null)
 				{
 					osServicePack = (string) WMIUtil.GetWMIProperty(getOS(), "CSDVersion", "");
+				}
+				else if (osServicePack == null && noWMI)
+				{
+					osServicePack = Environment.OSVersion.ServicePack;
 				}
 				
 				return osServicePack;
@@ -240,6 +256,7 @@ namespace homegrown.wmi
 		private static string osRoot = null;
 		private static string osServicePack = null;
 		private static ManagementObject os = null;
+		private static bool noWMI = false;
 		private static ulong ram = 0;
 		private static StringList frameWorks = null;
 		private static int cpuSpeed = 0;

@@ -1,0 +1,269 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Security.Claims;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using FubarDev.FtpServer;
+using FubarDev.FtpServer.AccountManagement;
+using FubarDev.FtpServer.FileSystem.DotNet;
+using homegrown.command;
+using homegrown.net;
+using homegrown.net.util;
+using homegrown.wmi;
+using Microsoft.Extensions.DependencyInjection;
+using sylevo.bookmaker5.client;
+using Xunit;
+
+namespace BM5Launcher.Tests
+{
+    public class NetTests
+    {
+        private static readonly byte[] Payload = Encoding.UTF8.GetBytes("update package 5.2.1");
+
+        private static byte[] readBody(HttpListenerRequest request)
+        {
+            MemoryStream body = new MemoryStream();
+            request.InputStream.CopyTo(body);
+            return body.ToArray();
+        }
+
+        private static void answer(HttpListenerContext context, byte[] body)
+        {
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HttpGetLoadsTheUrlIntoSaveAsOrResponse(bool toFile)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            using (LocalHttpServer server = new LocalHttpServer(c => answer(c, Payload)))
+            {
+                HttpGet get = new HttpGet { Url = "http://" + server.Host + "/updates/app.zip", SaveAs = toFile ? file : null };
+
+                get.Execute();
+
+                Assert.Equal(CommandState.Finished, get.State);
+                Assert.Equal(Payload.Length, get.Progress);
+                Assert.Equal(Payload, toFile ? File.ReadAllBytes(file) : get.Response);
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void HttpGetReportsA404AsAnError()
+        {
+            using (LocalHttpServer server = new LocalHttpServer(c => c.Response.StatusCode = 404))
+            {
+                HttpGet get = new HttpGet { Url = "http://" + server.Host + "/updates/missing.zip" };
+
+                get.Execute();
+
+                Assert.Equal(CommandState.Error, get.State);
+                Assert.IsType<NetException>(get.Exception);
+                Assert.Contains("404", get.Message);
+            }
+        }
+
+        [Fact]
+        public void HttpPostSendsFieldsAndFileAsMultipartAndKeepsTheReply()
+        {
+            string posted = null;
+            string contentType = null;
+            using (LocalHttpServer server = new LocalHttpServer(c =>
+            {
+                contentType = c.Request.ContentType;
+                posted = Encoding.UTF8.GetString(readBody(c.Request));
+                answer(c, Encoding.UTF8.GetBytes("stored"));
+            }))
+            {
+                HttpPost post = new HttpPost { UploadUrl = "http://" + server.Host + "/upload", Content = Payload, FieldName = "file", FileName = "log.txt" };
+                post.AdditionalFields.Add("user", "tester");
+
+                post.Execute();
+
+                Assert.Equal(CommandState.Finished, post.State);
+                Assert.Equal("stored", post.Response);
+                Assert.Equal(HttpStatusCode.OK, post.GetResponseStatusCode());
+                string boundary = contentType.Substring(contentType.IndexOf("boundary=") + 9);
+                Assert.StartsWith("multipart/form-data", contentType);
+                Assert.Contains("Content-Disposition: form-data; name=\"user\"\r\n\r\ntester\r\n", posted);
+                Assert.Contains("name=\"file\"; filename=\"log.txt\"\r\nContent-Type: application/octet-stream\r\n\r\nupdate package 5.2.1\r\n--" + boundary + "--", posted);
+            }
+        }
+
+        [Fact]
+        public void WebUploadPutsTheContent()
+        {
+            string method = null;
+            byte[] body = null;
+            using (LocalHttpServer server = new LocalHttpServer(c => { method = c.Request.HttpMethod; body = readBody(c.Request); }))
+            {
+                WebUpload upload = new WebUpload { UploadUrl = "http://" + server.Host + "/files/app.zip", Content = Payload };
+
+                upload.Execute();
+
+                Assert.Equal(CommandState.Finished, upload.State);
+                Assert.Equal("PUT", method);
+                Assert.Equal(Payload, body);
+            }
+        }
+
+        [Theory]
+        [InlineData(200)]
+        [InlineData(302)]
+        [InlineData(404)]
+        public void CheckWebResourceIsTrueOnlyFor200(int status)
+        {
+            using (LocalHttpServer server = new LocalHttpServer(c =>
+            {
+                c.Response.StatusCode = status;
+                c.Response.RedirectLocation = "/elsewhere";
+            }))
+            {
+                string result;
+                string url = server.Host + "/BM5Server.asmx";
+
+                Assert.Equal(status == 200, HttpUtil.CheckWebResource(url, 3000, false, out result));
+                if (status == 404)
+                {
+                    Assert.Contains("(404)", result);
+                }
+                else
+                {
+                    Assert.Equal(status == 200 ? "http://" + url : ((HttpStatusCode)status).ToString(), result);
+                }
+            }
+        }
+
+        [Fact]
+        public void CheckWebResourceGivesTheErrorWhereNoServerAnswers()
+        {
+            string result;
+
+            Assert.False(HttpUtil.CheckWebResource("127.0.0.1:" + LocalHttpServer.FreePort() + "/BM5Server.asmx", 3000, false, out result));
+            Assert.False(string.IsNullOrEmpty(result));
+        }
+
+        [Theory]
+        [InlineData("127.0.0.1", PingState.OK)]
+        [InlineData("no-such-host.invalid", PingState.HostNotFound)]
+        [InlineData("", PingState.HostNotFound)]
+        public void PingReportsTheHostsState(string host, PingState expected)
+        {
+            Ping ping = new Ping();
+
+            ping.PingHost(host);
+
+            Assert.Equal(expected, ping.State);
+        }
+
+        [Theory]
+        [InlineData("198.51.100.77", "198.51.100.0/24", true)]
+        [InlineData("198.51.101.77", "198.51.100.0/24", false)]
+        [InlineData("203.0.113.200", "203.0.113.128/25", true)]
+        [InlineData("203.0.113.20", "203.0.113.128/25", false)]
+        [InlineData("192.0.2.9", "192.0.0.0/255.255.0.0", true)]
+        [InlineData("192.0.2.9", "192.0.2.9", true)]
+        [InlineData("192.0.2.10", "192.0.2.9/32", false)]
+        [InlineData("192.0.2.10", "0.0.0.0/0", true)]
+        [InlineData("not-an-address", "192.0.2.0/24", false)]
+        [InlineData("192.0.2.9", "not-a-subnet", false)]
+        public void SubnetUtilMatchesAddressesInTheSubnet(string ip, string subnet, bool expected)
+        {
+            Assert.Equal(expected, SubnetUtil.Match(ip, subnet));
+        }
+
+        [Theory]
+        [InlineData(false, "198.51.100.7, 203.0.113.2", "203.0.113.1", "198.51.100.7")]
+        [InlineData(false, "198.51.100.7, 192.0.2.50, 203.0.113.2", "203.0.113.1", "192.0.2.50")]
+        [InlineData(false, "198.51.100.7", "192.0.2.99", "192.0.2.99")]
+        [InlineData(false, "", "203.0.113.1", "203.0.113.1")]
+        [InlineData(true, "198.51.100.7, 192.0.2.50", "192.0.2.99", "198.51.100.7")]
+        public void XForwardedForFindsTheClientBehindTrustedProxies(bool trustAll, string header, string peer, string expected)
+        {
+            XForwardedFor xff = new XForwardedFor(trustAll);
+            xff.AddTrustedServer(IPAddress.Parse("203.0.113.1"));
+            xff.AddTrustedServer(IPAddress.Parse("203.0.113.2"));
+
+            Assert.Equal(expected, xff.DetermineActualAddress(header, peer));
+        }
+
+        [Theory]
+        [InlineData("198.51.100.7, proxy.example.org", "203.0.113.1")]
+        [InlineData("198.51.100.7", "peer")]
+        public void XForwardedForRejectsWhatIsNoAddress(string header, string peer)
+        {
+            Assert.Throws<ArgumentException>(() => new XForwardedFor(false).DetermineActualAddress(header, peer));
+        }
+
+        [Fact]
+        public void UserAgentNamesTheOSWhereWMIIsMissing()
+        {
+            string agent = new BM5Client().UserAgent;
+
+            Assert.Contains("(" + Environment.OSVersion.VersionString + "; ", agent);
+            Assert.Equal(Environment.OSVersion.VersionString, Machine.OSVersion);
+        }
+
+        private class TestMembership : IMembershipProvider
+        {
+            public Task<MemberValidationResult> ValidateUserAsync(string username, string password)
+            {
+                if (username != "uploader" || password != "s3cret")
+                {
+                    return Task.FromResult(new MemberValidationResult(MemberValidationStatus.InvalidLogin));
+                }
+                ClaimsPrincipal user = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, username) }, "test"));
+                return Task.FromResult(new MemberValidationResult(MemberValidationStatus.AuthenticatedUser, user));
+            }
+        }
+
+        [Theory]
+        [InlineData("s3cret", CommandState.Finished)]
+        [InlineData("wrong", CommandState.Error)]
+        public void FtpUploadPutsTheFileOnTheServer(string password, CommandState expected)
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(root, "logs"));
+            int port = LocalHttpServer.FreePort();
+            ServiceCollection services = new ServiceCollection();
+            services.Configure<DotNetFileSystemOptions>(o => o.RootPath = root);
+            services.Configure<FtpServerOptions>(o => { o.ServerAddress = "127.0.0.1"; o.Port = port; });
+            services.AddFtpServer(b => b.UseDotNetFileSystem());
+            services.AddSingleton<IMembershipProvider, TestMembership>();
+            using (ServiceProvider provider = services.BuildServiceProvider())
+            {
+                IFtpServerHost host = provider.GetRequiredService<IFtpServerHost>();
+                host.StartAsync(CancellationToken.None).Wait();
+                try
+                {
+                    FtpUpload upload = new FtpUpload { Host = "127.0.0.1:" + port, Path = "logs", User = "uploader", Pass = password, FileName = "launcher.log", Content = Payload };
+
+                    upload.Execute();
+
+                    Assert.Equal(expected, upload.State);
+                    string stored = Path.Combine(root, "logs", "launcher.log");
+                    if (expected == CommandState.Finished)
+                    {
+                        Assert.Equal(Payload, File.ReadAllBytes(stored));
+                        Assert.Equal("File launcher.log (20 bytes) uploaded to 127.0.0.1:" + port, upload.Message);
+                    }
+                    else
+                    {
+                        Assert.False(File.Exists(stored));
+                    }
+                }
+                finally
+                {
+                    host.StopAsync(CancellationToken.None).Wait();
+                    Directory.Delete(root, true);
+                }
+            }
+        }
+    }
+}
