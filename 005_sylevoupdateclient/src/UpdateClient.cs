@@ -402,7 +402,7 @@ namespace sylevo.update.client
 
 		private static bool isInsideFolder(string folder, string path)
 		{
-			string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + "\\";
+			string baseFull = Path.GetFullPath(folder).TrimEnd('\\', '/') + Path.DirectorySeparatorChar;
 			return Path.GetFullPath(path).StartsWith(baseFull, StringComparison.OrdinalIgnoreCase);
 		}
 

@@ -119,8 +119,8 @@ namespace sylevo.bookmaker5.client
 		private string getSysInfoString()
 		{
 			StringList sl=new StringList();
-			sl.Add(Machine.OSVersion);
-			sl.Add(Machine.OSServicePack);
+			sl.Add(Machine.OSVersion??"Unknown");
+			sl.Add(Machine.OSServicePack??"");
 			sl.Add(".net-"+Machine.GetCurrentFrameworkVersion());
 			return sl.ToString("; ");
 		}

@@ -138,10 +138,17 @@ namespace homegrown.wmi
 		{
 			if (os == null)
 			{
-				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
-				if (moe.MoveNext())
+				try
 				{
-					os = (ManagementObject) moe.Current;
+					ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
+					if (moe.MoveNext())
+					{
+						os = (ManagementObject) moe.Current;
+					}
+				}
+				catch (NotImplementedException)
+				{
+					// Mono has no WMI: no OS is found
 				}
 			}
 			return os;

@@ -75,6 +75,14 @@ namespace sylevo.bookmaker5.BM5Launcher
             private set;
         }
 
+        /// <summary>Licence hosts asked for the server list; until set (config), the code's list.</summary>
+        [Config]
+        public StringList LicenseServerUrls
+        {
+            get { return licenseServerUrls; }
+            set { licenseServerUrls = value; }
+        }
+
         private StringList licenseServerUrls;
 
         private CurrentUserCrypto protectedData = new CurrentUserCrypto();
@@ -130,7 +138,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         {
             get
             {
-                RegistryKey runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false);
+                RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
                 object o = runKey.GetValue("bm5Launcher");
                 if (o != null && ((string)o).Equals(GetType().Assembly.Location))
                 {
@@ -140,7 +148,7 @@ namespace sylevo.bookmaker5.BM5Launcher
             }
             set
             {
-                RegistryKey runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
                 if (value)
                 {
                     runKey.SetValue("bm5Launcher", GetType().Assembly.Location);
@@ -183,7 +191,6 @@ namespace sylevo.bookmaker5.BM5Launcher
             UsedServers = new StringList(true);
             AppTitle = "sylevo.bookmaker6";
             Apps = new UpdateApplicationList<LauncherApplication>();
-            licenseServerUrls = new StringList(true, "license.example", "203.0.113.10", "10.1.3.207", "203.0.113.11");
             LicIndex = -1;
             FileVersionInfo exeVersion = FileVersionInfo.GetVersionInfo(this.GetType().Assembly.Location);
             appKey = exeVersion.Comments;
@@ -509,6 +516,10 @@ namespace sylevo.bookmaker5.BM5Launcher
         private bool searchLicenseServer()
         {
             string output;
+            if (licenseServerUrls == null)
+            {
+                licenseServerUrls = new StringList(true, "license.example", "203.0.113.10", "10.1.3.207", "203.0.113.11");
+            }
             if (LicIndex > -1 && LicIndex < licenseServerUrls.Count && HttpUtil.CheckWebResource(string.Format("{0}/LicenseServer/AuthenticationService.asmx", licenseServerUrls[(int)LicIndex]), 5000, false, out output))
             {
                 return true;
