@@ -181,8 +181,8 @@ namespace sylevo.bookmaker5.standin
 
         private static void writeSoap(HttpListenerResponse response, string method, string ns, string result)
         {
-            StringBuilder sb = new StringBuilder();
-            using (XmlWriter w = XmlWriter.Create(sb))
+            MemoryStream body = new MemoryStream();
+            using (XmlWriter w = XmlWriter.Create(body, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
             {
                 w.WriteStartElement("soap", "Envelope", "http://schemas.xmlsoap.org/soap/envelope/");
                 w.WriteStartElement("soap", "Body", "http://schemas.xmlsoap.org/soap/envelope/");
@@ -190,7 +190,7 @@ namespace sylevo.bookmaker5.standin
                 w.WriteElementString(method + "Result", ns, result);
                 w.WriteEndDocument();
             }
-            write(response, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(sb.ToString().Replace("encoding=\"utf-16\"", "encoding=\"utf-8\"")));
+            write(response, "text/xml; charset=utf-8", body.ToArray());
         }
 
         private string invoke(string service, string method, Func<string, string> arg)
