@@ -45,7 +45,7 @@ namespace homegrown
         protected abstract string GetName(string indexName, T item);
         protected override object GetKey(string indexName, T item)
         {
-            if (nameIndexes.Contains(indexName))
+            if (nameIndexes.Contains(indexName) && !indexName.EndsWith(HASHCODE_INDEX_SUFFIX))
             {
                 return formatName(GetName(indexName, item));
             }

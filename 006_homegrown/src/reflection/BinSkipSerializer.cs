@@ -489,7 +489,7 @@ namespace homegrown.reflection
 			homegrown.text.StringList names = null;
 			if (propertyNames != null)
 				if (propertyNames.Length > 0)
-					names = new homegrown.text.StringList(true, propertyNames);
+					names = new homegrown.text.StringList(true, propertyNames, false);
 			foreach (Property p in c.Properties)
 			{
 				if (p.DoSerialize)
