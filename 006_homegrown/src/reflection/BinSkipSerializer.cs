@@ -342,7 +342,7 @@ namespace homegrown.reflection
 					{
 						if (p.IsEnum)
 						{
-							int i = (int)val;
+							int i = Convert.ToInt32(val);
 							
 							w.Write(b);
 							w.Write(i);

@@ -396,7 +396,7 @@ namespace homegrown.reflection
 					{
 						// Enums are written as their integer value, for example 3 rather than
 						// "Read, Write".
-						return XmlConvert.ToString((int)v);
+						return XmlConvert.ToString(Convert.ToInt32(v));
 					}
 					else
 					{
@@ -595,7 +595,7 @@ namespace homegrown.reflection
 						// Finds the shortest prefix length that keeps every display name distinct.
 						// For example, "Read" and "Run" need length 2, giving "Re" and "Ru".
 						StringList list = new StringList(true);
-						int val = (int)x;
+						int val = Convert.ToInt32(x);
 						int length = 1;
 						bool unique = false;
 						while(!unique)
@@ -622,7 +622,7 @@ namespace homegrown.reflection
 						for(int k=0;k<enumValues.Count;k++)
 						{
 							string name = enumDisplayNames.GetByIndex(k).ToString();
-							int key = (int)Enum.Parse(type,enumValues.GetByIndex(k).ToString());
+							int key = Convert.ToInt32(Enum.Parse(type,enumValues.GetByIndex(k).ToString()));
 							// Zero-valued members are skipped, so a value of 0 gives "".
 							if(key>0 && (val&key)==key)
 							{
@@ -640,7 +640,7 @@ namespace homegrown.reflection
 					}
 					else
 					{
-						int val = (int)x;
+						int val = Convert.ToInt32(x);
 						// Looked up by the integer key; an undefined value throws.
 						return enumDisplayNames[val].ToString();
 					}
