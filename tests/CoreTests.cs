@@ -1,0 +1,266 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using homegrown.app;
+using homegrown.app.meta;
+using homegrown.cache;
+using homegrown.command;
+using homegrown.globalization;
+using homegrown.reflection;
+using homegrown.text;
+using homegrown.timer;
+using homegrown.util;
+using homegrown.xml;
+using sylevo.bookmaker5.BM5Launcher;
+using sylevo.bookmaker5.client;
+using sylevo.update;
+using Xunit;
+using Command = homegrown.command.Command;
+
+namespace BM5Launcher.Tests
+{
+    public class CoreTests
+    {
+        private static readonly Factory F = Factory.GlobalFactory;
+
+        private static GetUpdateApplications CommandWithOneApp()
+        {
+            GetUpdateApplications cmd = (GetUpdateApplications)F.GetClass(typeof(GetUpdateApplications)).NewObject();
+            cmd.DongleSerial = "1234";
+            cmd.Message = "not for the server";
+            UpdateApplication app = (UpdateApplication)F.GetClass(typeof(UpdateApplication)).NewObject();
+            app.ApplicationKey = "k1";
+            app.Name = "App One";
+            app.Type = UpdateApplicationType.Application;
+            cmd.Result.Add(app);
+            return cmd;
+        }
+
+        [Fact]
+        public void TheWholeProgramAssemblyLoadsIntoTheFactory()
+        {
+            Library lib = F.LoadAssembly(typeof(BM5LauncherApp).Assembly);
+
+            Assert.Same(typeof(BM5LauncherApp).Assembly, lib.Assembly);
+            Assert.Equal(typeof(GetUpdateApplications), F.GetClass("sylevo.update.GetUpdateApplications").Type);
+            Assert.Equal(typeof(Schedule), F.GetClass(StringUtil.Get11Hashcode("homegrown.util.Schedule")).Type);
+        }
+
+        [Fact]
+        public void ConfigPropertiesAreSavedAndLoadedAsBaseAppDoes()
+        {
+            string file = Path.GetTempFileName();
+            BM5Client saved = new BM5Client { Server = "127.0.0.1:8080", CommandTimeout = 5 };
+            Class c = F.GetClass(saved.GetType().FullName);
+            using (XmlTextWriter writer = new XmlTextWriter(file, Encoding.UTF8))
+                c.Serialize(saved, writer, typeof(ConfigAttribute));
+
+            Document doc = Document.LoadFile(file);
+            Assert.Null(doc.Root.SelectElement("commandtimeout"));
+            doc.Root.CreateChild("settingofanolderversion").Text = "1";
+            BM5Client loaded = new BM5Client();
+            c.FillObject(doc.Root, loaded);
+
+            Assert.Equal("127.0.0.1:8080", loaded.Server);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void CommandWithAListGoesToXmlAndBack()
+        {
+            string xml = CommandWithOneApp().ToString("Storage", "Message");
+
+            GetUpdateApplications back = (GetUpdateApplications)F.GetClass(typeof(GetUpdateApplications)).NewObject();
+            back.Parse(xml);
+
+            Assert.Equal("1234", back.DongleSerial);
+            Assert.Null(back.Message);
+            UpdateApplication app = Assert.IsType<UpdateApplication>(Assert.Single(back.Result));
+            Assert.Equal("App One", app.Name);
+            Assert.Equal(UpdateApplicationType.Application, app.Type);
+            Assert.NotNull(app.Version);
+        }
+
+        [Fact]
+        public void BinSkipSerializerRoundTripsACommandWithAList()
+        {
+            BinSkipSerializer ser = new BinSkipSerializer { Reflector = F };
+            byte[] bytes = ser.Serialize(CommandWithOneApp(), "Progress", "Message", "State", "Storage");
+
+            GetUpdateApplications back = (GetUpdateApplications)F.GetClass(typeof(GetUpdateApplications)).NewObject();
+            new BinSkipSerializer { Reflector = F }.DeSerialize(bytes, back);
+
+            Assert.Equal("1234", back.DongleSerial);
+            Assert.Null(back.Message);
+            UpdateApplication app = Assert.IsType<UpdateApplication>(Assert.Single(back.Result));
+            Assert.Equal("k1", app.ApplicationKey);
+            Assert.Equal(UpdateApplicationType.Application, app.Type);
+
+            GetUpdateApplications created = (GetUpdateApplications)new BinSkipSerializer { Reflector = F }.DeSerialize(CommandWithOneApp().ToClientByteArray());
+            Assert.Equal("not for the server", created.Message);
+            Assert.Single(created.Result);
+        }
+
+        [Fact]
+        public void EnumsOfAnyUnderlyingTypeRoundTrip()
+        {
+            Class c = F.GetClass(typeof(Schedule));
+            Schedule s = new Schedule { Type = ScheduleType.Weekly, WeekDayInterval = ScheduleWeekDayIntervalFlags.Monday };
+
+            Schedule fromXml = (Schedule)c.NewObject(c.SerializeToString(s));
+            Schedule fromBytes = (Schedule)new BinSkipSerializer { Reflector = F }.DeSerialize(new BinSkipSerializer { Reflector = F }.Serialize(s));
+
+            Assert.Equal(ScheduleType.Weekly, fromXml.Type);
+            Assert.Equal(ScheduleWeekDayIntervalFlags.Monday, fromXml.WeekDayInterval);
+            Assert.Equal(ScheduleType.Weekly, fromBytes.Type);
+            Assert.Equal("Weekly", c.Properties["Type"].GetStringValue(s));
+        }
+
+        [Fact]
+        public void LoggerWritesWhatItsLevelLetsThrough()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "app.log");
+            Logger log = new Logger(file, LoggerLevel.Warning);
+
+            log.Log("kept", LoggerLevel.Error);
+            log.Log("dropped", LoggerLevel.Message);
+            log.Log("last", LoggerLevel.Warning);
+
+            string text = "";
+            for (int i = 0; i < 100 && !text.Contains("last"); i++)
+            {
+                Thread.Sleep(50);
+                if (File.Exists(file))
+                    using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                        text = r.ReadToEnd();
+            }
+            Assert.Contains("log created", text);
+            Assert.Contains(";Error;anonymous;kept", text);
+            Assert.Contains(";Warning;anonymous;last", text);
+            Assert.DoesNotContain("dropped", text);
+        }
+
+        [Fact]
+        public void TranslatorFindsATypesTextByKeyAndFallsBackToTheDefaultLanguage()
+        {
+            Translator.RegisterType(typeof(CoreTests));
+
+            Assert.Equal("Hello", Translator.GetValue(typeof(CoreTests), "en", "Greeting"));
+            Assert.Equal("Hello", Translator.GetValue(typeof(CoreTests), "xx", "Greeting"));
+            Assert.Equal("M0007: Seven", Translator.GetValue(typeof(CoreTests), "en", 7, true));
+            Assert.Equal("", Translator.GetValue(typeof(CoreTests), "en", "NoSuchKey"));
+        }
+
+        private class Step : Command
+        {
+            public List<string> Ran;
+            public string Name;
+            public bool Fails;
+
+            public override void Execute()
+            {
+                Ran.Add(Name);
+                if (Fails) RaiseErrorEvent(Name + " failed");
+                else RaiseFinishedEvent();
+            }
+        }
+
+        [Theory]
+        [InlineData(false, "a,b,c")]
+        [InlineData(true, "a,c")]
+        public void ScriptFollowsSuccessAndErrorItems(bool firstFails, string expected)
+        {
+            List<string> ran = new List<string>();
+            Script script = new Script();
+            ScriptCommand a = new ScriptCommand(new Step { Ran = ran, Name = "a", Fails = firstFails });
+            ScriptCommand b = new ScriptCommand(new Step { Ran = ran, Name = "b" });
+            ScriptCommand c = new ScriptCommand(new Step { Ran = ran, Name = "c" });
+            script.Items.Add(a);
+            script.Items.Add(b);
+            script.Items.Add(c);
+            a.ErrorId = c.Id;
+            string error = null;
+            script.Error += (s, e) => error = e.Command.Message;
+
+            script.Execute();
+
+            Assert.Equal(expected, string.Join(",", ran));
+            Assert.Equal(firstFails ? "a failed" : null, error);
+        }
+
+        [Fact]
+        public void ScriptWithoutItemsReportsAnError()
+        {
+            Script script = new Script();
+            script.Execute();
+            Assert.Equal(CommandState.Error, script.State);
+        }
+
+        private class Clock : ICacheDateTimeService
+        {
+            public DateTime Now = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            public DateTime UtcNow { get { return Now; } }
+        }
+
+        private class ManualTimer : ITimerService
+        {
+            public event EventHandler Elapsed;
+            public TimeSpan Interval { get; set; }
+            public bool Enabled { get; set; }
+            public void Fire() { Elapsed(this, EventArgs.Empty); }
+        }
+
+        [Fact]
+        public void CacheDropsItemsOnceTheyExpire()
+        {
+            Clock clock = new Clock();
+            ManualTimer timer = new ManualTimer();
+            HashTableCache cache = new HashTableCache(clock, timer);
+            cache.Put("short", "S", 60);
+            cache.Put("short", "group", "G", 60);
+            cache.Put("long", "L", 600);
+            Assert.Equal("S", cache["short"]);
+
+            clock.Now = clock.Now.AddSeconds(61);
+            timer.Fire();
+
+            Assert.Null(cache["short"]);
+            Assert.False(cache.Contains("short", "group"));
+            Assert.Equal("L", cache["long"]);
+        }
+
+        [Fact]
+        public void IndexedListFindsItemsByKeyAndNameAfterInsertsAndRemoves()
+        {
+            UpdateApplicationList<UpdateApplication> list = new UpdateApplicationList<UpdateApplication>();
+            for (int i = 0; i < 4; i++)
+                list.Add(new UpdateApplication { ApplicationKey = "k" + i, Name = "n" + i });
+            list.RemoveAt(1);
+            list.Insert(0, new UpdateApplication { ApplicationKey = "kx", Name = "nx" });
+
+            Assert.Equal("n2", list["k2"].Name);
+            Assert.Equal("k3", list.GetByName("n3").ApplicationKey);
+            Assert.Equal(1, list.IndexOf("k0"));
+            Assert.Null(list["k1"]);
+            Assert.Throws<ArgumentException>(() => list.Add(new UpdateApplication { ApplicationKey = "k0", Name = "other" }));
+        }
+
+        [Fact]
+        public void NamedListFindsSwitchesByNameAndHashCode()
+        {
+            AppParameterList switches = new AppParameterList();
+            switches.Parse(new StringList(new[] { "-S", "x", "/l", "KEY", "K2" }));
+
+            Assert.NotNull(switches["s"]);
+            Assert.Equal("KEY", switches["L"].Value);
+            Assert.True(switches.HasParameter("l", 2));
+            Assert.False(switches.HasParameter("q", 0));
+            Assert.Same(switches["l"], switches.GetByHashCode(StringUtil.Get11Hashcode("l")));
+        }
+    }
+}
