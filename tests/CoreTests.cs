@@ -14,6 +14,7 @@ using homegrown.text;
 using homegrown.timer;
 using homegrown.util;
 using homegrown.xml;
+using Microsoft.Win32;
 using sylevo.bookmaker5.BM5Launcher;
 using sylevo.bookmaker5.client;
 using sylevo.update;
@@ -52,20 +53,28 @@ namespace BM5Launcher.Tests
         [Fact]
         public void ConfigPropertiesAreSavedAndLoadedAsBaseAppDoes()
         {
+            // Windows always has this key; BM5LauncherApp.AutoStart reads it.
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").Close();
             string file = Path.GetTempFileName();
-            BM5Client saved = new BM5Client { Server = "127.0.0.1:8080", CommandTimeout = 5 };
+            BM5LauncherApp saved = new BM5LauncherApp { Server = "127.0.0.1:8080", SilentMode = true, LicIndex = 2 };
+            saved.Servers.Add("not saved");
+            saved.Apps.Add(new LauncherApplication { ApplicationKey = "k1", Name = "App One" });
             Class c = F.GetClass(saved.GetType().FullName);
             using (XmlTextWriter writer = new XmlTextWriter(file, Encoding.UTF8))
                 c.Serialize(saved, writer, typeof(ConfigAttribute));
 
             Document doc = Document.LoadFile(file);
-            Assert.Null(doc.Root.SelectElement("commandtimeout"));
+            Assert.Null(doc.Root.SelectElement("servers"));
             doc.Root.CreateChild("settingofanolderversion").Text = "1";
-            BM5Client loaded = new BM5Client();
+            BM5LauncherApp loaded = new BM5LauncherApp();
             c.FillObject(doc.Root, loaded);
+            File.Delete(file);
 
             Assert.Equal("127.0.0.1:8080", loaded.Server);
-            File.Delete(file);
+            Assert.True(loaded.SilentMode);
+            Assert.Equal(2, loaded.LicIndex);
+            Assert.Empty(loaded.UsedServers);
+            Assert.Equal("App One", loaded.Apps["k1"].Name);
         }
 
         [Fact]

@@ -477,8 +477,9 @@ namespace homegrown.reflection
 
 		public void SetXmlValue(object o, string v)
 		{
-			// An empty string means null, so a value type setter receives null here.
-			if(v.Equals(""))
+			// An empty string means null, so a value type setter receives null here; an empty
+			// StringList is read as a list with no items.
+			if(v.Equals("") && Type!=typeof(StringList))
 			{
 				SetValue(o,null);
 			}
