@@ -342,7 +342,7 @@ namespace homegrown.reflection
 					{
 						if (p.IsEnum)
 						{
-							int i = (int)val;
+							int i = Convert.ToInt32(val);
 							
 							w.Write(b);
 							w.Write(i);
@@ -489,7 +489,7 @@ namespace homegrown.reflection
 			homegrown.text.StringList names = null;
 			if (propertyNames != null)
 				if (propertyNames.Length > 0)
-					names = new homegrown.text.StringList(true, propertyNames);
+					names = new homegrown.text.StringList(true, propertyNames, false);
 			foreach (Property p in c.Properties)
 			{
 				if (p.DoSerialize)
