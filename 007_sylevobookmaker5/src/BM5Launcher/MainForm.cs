@@ -584,7 +584,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                         userNameTextBox.Focus();
 
                         break;
-                    case BM5ClientExceptionType.SessionExpired:
+                    case BM5ClientExceptionType.NotAuthenticated:
                         HandleException(bce);
                         setMode(LauncherMode.LogonStart);
                         userNameTextBox.Focus();
@@ -597,11 +597,11 @@ namespace sylevo.bookmaker5.BM5Launcher
                             return;
                         }
                         break;
-                    case BM5ClientExceptionType.CommandNotAllowed:
+                    case BM5ClientExceptionType.AuthenticationFailed:
                         HandleException(bce);
                         setMode(LauncherMode.Settings);
                         return;
-                    case BM5ClientExceptionType.AuthenticationFailed:
+                    case BM5ClientExceptionType.SessionExpired:
                         HandleException(bce);
                         this.Close();
                         return;
