@@ -130,8 +130,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         {
             get
             {
-                RegistryKey runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false);
-                object o = runKey.GetValue("bm5Launcher");
+                object o = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "bm5Launcher", null);
                 if (o != null && ((string)o).Equals(GetType().Assembly.Location))
                 {
                     return true;
@@ -140,7 +139,7 @@ namespace sylevo.bookmaker5.BM5Launcher
             }
             set
             {
-                RegistryKey runKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
                 if (value)
                 {
                     runKey.SetValue("bm5Launcher", GetType().Assembly.Location);

@@ -50,6 +50,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         public MainForm()
         {
             InitializeComponent();
+            Translator.RegisterType(GetType());
         }
 
         private void setupJumpList()
@@ -92,17 +93,19 @@ namespace sylevo.bookmaker5.BM5Launcher
                 mi.Click += mi_Click;
                 jumpListMenuStrip.Items.Add(mi);
             }
+            jumpListMenuStrip.Items.Add(si);
         }
 
         private void settingsMenuItem_Click(object sender, EventArgs e)
         {
             AppParameterList pl = new AppParameterList();
-            pl.Parse(new StringList("-s"));
+            pl.Parse(new StringList(new string[] { "-s" }));
             OnParametersReceived(pl);
         }
 
         private void mi_Click(object sender, EventArgs e)
         {
+            App.LaunchApp((string)((ToolStripItem)sender).Tag);
         }
 
         private void setVisibility()
@@ -297,14 +300,10 @@ namespace sylevo.bookmaker5.BM5Launcher
                     setupApps();
                     setupUserSettings();
 
-                    StringList launched = new StringList(true);
-                    while (appsToLaunch.Count > 0)
+                    // each waiting app is tried once; one that can't start yet stays queued
+                    foreach (string key in appsToLaunch.ToStringArray())
                     {
-                        if (!launched.Contains(appsToLaunch[0]))
-                        {
-                            launched.Add(appsToLaunch[0]);
-                            App.LaunchApp(appsToLaunch[0]);
-                        }
+                        App.LaunchApp(key);
                     }
 
                     checkTimer.Start();
@@ -511,6 +510,10 @@ namespace sylevo.bookmaker5.BM5Launcher
 
         protected override void OnWorkDone(System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
+            if (mode == LauncherMode.Starting)
+            {
+                InitLabels();
+            }
             if (e.Result is LauncherMode)
             {
                 LauncherMode lm = (LauncherMode)e.Result;
@@ -519,7 +522,6 @@ namespace sylevo.bookmaker5.BM5Launcher
                     case LauncherMode.Starting:
                         serverComboBox.Items.AddRange(App.Servers.ToStringArray());
                         serverComboBox.SelectedItem = App.Server;
-                        InitLabels();
                         setMode(LauncherMode.GettingServers);
                         break;
                     case LauncherMode.Authenticating:
@@ -665,7 +667,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                     appsToLaunch.Add(parameters["l"].Value);
                 }
             }
-            App.SilentMode = parameters.Contains("silent");
+            App.SilentMode = silent = parameters.Contains("silent");
             base.OnParametersReceived(parameters);
         }
 
@@ -720,8 +722,8 @@ namespace sylevo.bookmaker5.BM5Launcher
                     Lang newLanguage = (Lang)languageComboBox.SelectedItem;
                     if (App.BM5User.Lang == null || (newLanguage != null && !App.BM5User.Lang.ID.ToString().Equals(newLanguage.ID.ToString())))
                     {
-                        App.BM5User.Lang = (Lang)languageComboBox.SelectedItem;
                         App.SetUserLanguage(newLanguage.ShortSign);
+                        App.BM5User.Lang = (Lang)languageComboBox.SelectedItem;
                         App.LastLanguage = App.BM5User.Lang.ShortSign;
                         if (Translator.CurrentLanguage != App.BM5User.Lang.ShortSign)
                         {

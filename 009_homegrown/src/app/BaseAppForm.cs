@@ -94,6 +94,7 @@ namespace homegrown.app
         }
         public void ExecuteAppCommand(Command cmd, bool async)
         {
+            cmd.Progressed += new CommandEventHandler(cmd_Progressed);
             this.StartBackgroundWorker(cmd, "Executing");
             // Pumps window messages until the worker finishes so progress reports still reach the
             // window while the caller waits.
@@ -292,6 +293,7 @@ namespace homegrown.app
 
         public virtual void ShowAppProgress(ProgressEventArgs e)
         {
+            OnAppProgressed(e);
         }
     }
 }
