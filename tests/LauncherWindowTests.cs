@@ -152,7 +152,16 @@ namespace BM5Launcher.Tests
             {
                 try { scenario(Path.Combine(profileRoot, "sylevo", "bookmaker6")); }
                 catch (Exception e) { failure = e; }
-                finally { done.Set(); }
+                finally
+                {
+                    // a window a failed test left open finishes its step before it goes
+                    foreach (MainForm left in Application.OpenForms.OfType<MainForm>().ToList())
+                    {
+                        for (DateTime end = DateTime.Now.AddSeconds(30); left.Worker.IsBusy && DateTime.Now < end; Thread.Sleep(10)) Application.DoEvents();
+                        left.Dispose();
+                    }
+                    done.Set();
+                }
             });
             Assert.True(done.Wait(TimeSpan.FromSeconds(90)), "the window hangs");
             Translator.CurrentLanguage = null;
@@ -165,6 +174,8 @@ namespace BM5Launcher.Tests
         {
             OnUiThread(profile =>
             {
+                // as in a fresh process, no translations are registered before the window
+                ((System.Collections.Hashtable)Field(Translator.Instance, "assemblies")).Clear();
                 Window w = new Window();
                 w.Form.Show();
                 Assert.Equal("Starting", w.Mode);
