@@ -63,7 +63,7 @@ namespace BM5Launcher.Tests
                 DateTime end = DateTime.Now.AddSeconds(30);
                 while (!done())
                 {
-                    Assert.True(DateTime.Now < end, "window stayed in " + Mode + " busy=" + Form.Worker.IsBusy + " forms=" + string.Join(",", Application.OpenForms.Cast<Form>().Select(x => x.GetType().Name)) + " dialogs=" + string.Join("|", Dialogs));
+                    Assert.True(DateTime.Now < end, "window stayed in " + Mode);
                     Application.DoEvents();
                     Thread.Sleep(10);
                 }
@@ -145,6 +145,7 @@ namespace BM5Launcher.Tests
         private static void OnUiThread(Action<string> scenario)
         {
             string profileRoot = Path.Combine(Path.GetTempPath(), "bm5window-" + Guid.NewGuid().ToString("N"));
+            string configHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", profileRoot);
             Exception failure = null;
             ManualResetEventSlim done = new ManualResetEventSlim();
@@ -165,6 +166,7 @@ namespace BM5Launcher.Tests
             });
             Assert.True(done.Wait(TimeSpan.FromSeconds(90)), "the window hangs");
             Translator.CurrentLanguage = null;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             try { Directory.Delete(profileRoot, true); } catch (IOException) { }
             if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
         }
