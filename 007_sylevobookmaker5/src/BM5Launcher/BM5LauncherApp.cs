@@ -138,8 +138,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         {
             get
             {
-                RegistryKey runKey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
-                object o = runKey.GetValue("bm5Launcher");
+                object o = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\Microsoft\Windows\CurrentVersion\Run", "bm5Launcher", null);
                 if (o != null && ((string)o).Equals(GetType().Assembly.Location))
                 {
                     return true;
