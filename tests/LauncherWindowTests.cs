@@ -196,7 +196,7 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
-        public void SettingsSaveStoresServerAndCheckBoxesOnTheAppThenTheFailedAuthenticationCloses()
+        public void SettingsSaveStoresServerAndCheckBoxesOnTheAppThenTheFailedAuthenticationReturnsToSettings()
         {
             OnUiThread(profile =>
             {
@@ -212,8 +212,9 @@ namespace BM5Launcher.Tests
                 Assert.Equal("127.0.0.1:9/bm5", w.App.Server);
                 Assert.True(w.App.AutoLogon);
                 Assert.True(w.App.StoreLastLogonName);
-                w.Until(() => w.Form.IsDisposed);
+                w.Until(() => w.Dialogs.Count == 2 && w.Mode == "Settings");
                 Assert.Equal("An error occured:\r\nAuthentication with the server failed.", w.Dialogs.Last());
+                w.Close();
             });
         }
 
@@ -317,7 +318,8 @@ namespace BM5Launcher.Tests
 
                     Assert.Equal(1, requests);
                     Assert.Equal("de", w.App.LastLanguage);
-                    w.Until(() => w.Form.IsDisposed);
+                    w.Until(() => w.Dialogs.Count == 2 && w.Mode == "Settings");
+                    w.Close();
                 });
             }
         }
