@@ -32,7 +32,8 @@ namespace BM5Launcher.Tests
         public void Dispose()
         {
             standIn.Dispose();
-            Directory.Delete(root, true);
+            // the launcher's log may still be written to
+            try { Directory.Delete(root, true); } catch (IOException) { }
         }
 
         private BM5LauncherApp startLauncher(bool withSession)

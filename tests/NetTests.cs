@@ -223,6 +223,18 @@ namespace BM5Launcher.Tests
             }
         }
 
+        private static bool accepts(int port)
+        {
+            try
+            {
+                using (new System.Net.Sockets.TcpClient("127.0.0.1", port)) return true;
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return false;
+            }
+        }
+
         [Theory]
         [InlineData("s3cret", CommandState.Finished)]
         [InlineData("wrong", CommandState.Error)]
@@ -240,6 +252,8 @@ namespace BM5Launcher.Tests
             {
                 IFtpServerHost host = provider.GetRequiredService<IFtpServerHost>();
                 host.StartAsync(CancellationToken.None).Wait();
+                // the server's listener comes up after StartAsync returns
+                for (int i = 0; i < 100 && !accepts(port); i++) Thread.Sleep(50);
                 try
                 {
                     FtpUpload upload = new FtpUpload { Host = "127.0.0.1:" + port, Path = "logs", User = "uploader", Pass = password, FileName = "launcher.log", Content = Payload };

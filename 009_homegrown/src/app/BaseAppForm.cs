@@ -115,8 +115,10 @@ namespace homegrown.app
                 MessageBox.Show(this, "Please wait ... your last command is still executed", "Patience", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            backgroundWorker.RunWorkerAsync(argument);
+            // The start is shown before the worker runs: a worker that finishes at once would
+            // leave no running operation to report it through.
             OnWorkerStart(message);
+            backgroundWorker.RunWorkerAsync(argument);
         }
         protected virtual void OnWorkerStart(string message)
         {
