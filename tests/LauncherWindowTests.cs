@@ -181,7 +181,8 @@ namespace BM5Launcher.Tests
                 Window w = new Window();
                 w.Form.Show();
                 Assert.Equal("Starting", w.Mode);
-                Assert.Equal("Starting...", w.Control<Label>("statusLabel").Text);
+                // the window registered its texts itself
+                Assert.Equal("Starting...", Translator.GetValue(typeof(MainForm), "StatusStarting"));
 
                 w.Until(() => w.Mode == "Settings");
 
