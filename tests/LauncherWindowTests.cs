@@ -16,6 +16,7 @@ using homegrown.globalization;
 using sylevo.bookmaker5.BM5Launcher;
 using sylevo.bookmaker5.client;
 using sylevo.bookmaker5.data;
+using sylevo.bookmaker5.standin;
 using Xunit;
 
 namespace BM5Launcher.Tests

@@ -6,6 +6,7 @@ using System.Threading;
 using homegrown.net.mail;
 using MimeKit;
 using netDumbster.smtp;
+using sylevo.bookmaker5.standin;
 using Xunit;
 
 namespace BM5Launcher.Tests

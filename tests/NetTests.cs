@@ -14,6 +14,7 @@ using homegrown.net.util;
 using homegrown.wmi;
 using Microsoft.Extensions.DependencyInjection;
 using sylevo.bookmaker5.client;
+using sylevo.bookmaker5.standin;
 using Xunit;
 
 namespace BM5Launcher.Tests

@@ -8,6 +8,7 @@ using Mono.Security.Cryptography;
 using sylevo.bookmaker5.client;
 using sylevo.security;
 using sylevo.security.client;
+using sylevo.bookmaker5.standin;
 using Xunit;
 
 namespace BM5Launcher.Tests

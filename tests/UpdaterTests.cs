@@ -11,6 +11,7 @@ using Microsoft.CSharp;
 using sylevo.bookmaker5.BM5Launcher;
 using sylevo.update;
 using sylevo.update.client;
+using sylevo.bookmaker5.standin;
 using Xunit;
 
 namespace BM5Launcher.Tests

@@ -33,19 +33,22 @@ namespace sylevo.bookmaker5.standin
             public User User;
         }
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalHttpServer listener;
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         private readonly List<Lang> languages = new List<Lang>();
         private readonly List<User> users = new List<User>();
         private readonly Dictionary<string, string> passwords = new Dictionary<string, string>();
 
-        public int Port { get; private set; }
+        public int Port
+        {
+            get { return listener.Port; }
+        }
 
         public string PackageFolder { get; private set; }
 
         public string Host
         {
-            get { return "127.0.0.1:" + Port; }
+            get { return listener.Host; }
         }
 
         /// <summary>Reads users, passwords and languages from the data file and listens on 127.0.0.1:port.</summary>
@@ -74,10 +77,7 @@ namespace sylevo.bookmaker5.standin
             }
             PackageFolder = packageFolder;
             Directory.CreateDirectory(packageFolder);
-            Port = port;
-            listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
-            listener.Start();
-            new Thread(serve) { IsBackground = true }.Start();
+            listener = new LocalHttpServer(port, context => answer(context.Request, context.Response));
         }
 
         /// <summary>
@@ -99,33 +99,7 @@ namespace sylevo.bookmaker5.standin
 
         public void Dispose()
         {
-            listener.Close();
-        }
-
-        private void serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                try
-                {
-                    answer(context.Request, context.Response);
-                }
-                catch (Exception ex)
-                {
-                    Console.Error.WriteLine(ex);
-                    context.Response.StatusCode = 500;
-                }
-                context.Response.Close();
-            }
+            listener.Dispose();
         }
 
         private static void write(HttpListenerResponse response, string contentType, byte[] body)

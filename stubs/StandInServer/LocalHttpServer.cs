@@ -3,20 +3,25 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-namespace BM5Launcher.Tests
+namespace sylevo.bookmaker5.standin
 {
     /// <summary>
-    /// An HTTP listener on a free 127.0.0.1 port that answers each request with the handler.
+    /// An HTTP listener on 127.0.0.1 that answers each request with the handler; the stand-in
+    /// servers and the tests' own listeners run on it.
     /// </summary>
     public sealed class LocalHttpServer : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly Action<HttpListenerContext> handler;
 
-        public LocalHttpServer(Action<HttpListenerContext> handler)
+        public LocalHttpServer(Action<HttpListenerContext> handler) : this(FreePort(), handler)
+        {
+        }
+
+        public LocalHttpServer(int port, Action<HttpListenerContext> handler)
         {
             this.handler = handler;
-            Port = FreePort();
+            Port = port;
             listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", Port));
             listener.Start();
             new Thread(serve) { IsBackground = true }.Start();
@@ -56,8 +61,9 @@ namespace BM5Launcher.Tests
                 {
                     handler(context);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.Error.WriteLine(ex);
                     context.Response.StatusCode = 500;
                 }
                 context.Response.Close();
