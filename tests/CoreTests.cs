@@ -14,12 +14,14 @@ using homegrown.text;
 using homegrown.timer;
 using homegrown.util;
 using homegrown.xml;
+using homegrown.xml.serialization;
 using Microsoft.Win32;
 using sylevo.bookmaker5.BM5Launcher;
 using sylevo.bookmaker5.client;
 using sylevo.update;
 using Xunit;
 using Command = homegrown.command.Command;
+using LogOptions = homegrown.log.LogOptions;
 
 namespace BM5Launcher.Tests
 {
@@ -126,6 +128,38 @@ namespace BM5Launcher.Tests
             Assert.Equal(ScheduleWeekDayIntervalFlags.Monday, fromXml.WeekDayInterval);
             Assert.Equal(ScheduleType.Weekly, fromBytes.Type);
             Assert.Equal("Weekly", c.Properties["Type"].GetStringValue(s));
+
+            // [Flags] on the enum type, not "Flags" in its name.
+            Property options = F.GetClass(typeof(homegrown.log.LogTextHandler)).Properties["Options"];
+            string text = options.ConvertValueToString(LogOptions.LogErrors | LogOptions.LogTimeStamp);
+            Assert.Equal(LogOptions.LogErrors | LogOptions.LogTimeStamp, options.ConvertStringToValue(text));
+        }
+
+        [Fact]
+        public void FormatReadsEachPlaceholderFromTheValueItNames()
+        {
+            Factory f = new Factory();
+            f.LoadAssembly(typeof(CoreTests).Assembly);
+            CoreTestTrip trip = new CoreTestTrip { City = "Wrong", Origin = new CoreTestPlace { City = "Bonn" } };
+
+            Assert.Equal("Bonn Essen Wrong", f.Format("{origin.City} {o1.City} {City}", trip, new CoreTestPlace { City = "Essen" }));
+        }
+
+        [Fact]
+        public void XmlSerializerReadsBackTheTextItWroteInUtf8()
+        {
+            string xml = XmlSerializer.Serialize(new CoreTestPlace { City = "Bonn" }, Encoding.UTF8);
+
+            Assert.Equal("Bonn", ((CoreTestPlace)XmlSerializer.Deserialize(typeof(CoreTestPlace), xml)).City);
+        }
+
+        [Fact]
+        public void NamedStringListKeepsTheSeparatorInsideAValue()
+        {
+            NamedStringList list = new NamedStringList();
+            list.Add("url=http://x/?a=b");
+
+            Assert.Equal("http://x/?a=b", list["url"]);
         }
 
         [Fact]
@@ -138,7 +172,10 @@ namespace BM5Launcher.Tests
 
             log.Log("kept", LoggerLevel.Error);
             log.Log("dropped", LoggerLevel.Message);
+            for (int i = 0; i < 200; i++)
+                log.Log("line " + i, LoggerLevel.Warning);
             log.Log("last", LoggerLevel.Warning);
+            log.Dispose();
 
             string text = "";
             for (int i = 0; i < 100 && !text.Contains("last"); i++)
@@ -182,7 +219,7 @@ namespace BM5Launcher.Tests
         [Theory]
         [InlineData(false, "a,b,c")]
         [InlineData(true, "a,c")]
-        public void ScriptFollowsSuccessAndErrorItems(bool firstFails, string expected)
+        public void ScriptFollowsSuccessAndErrorItemsOnEveryRun(bool firstFails, string expected)
         {
             List<string> ran = new List<string>();
             Script script = new Script();
@@ -194,12 +231,15 @@ namespace BM5Launcher.Tests
             script.Items.Add(c);
             a.ErrorId = c.Id;
             string error = null;
-            script.Error += (s, e) => error = e.Command.Message;
+            int errors = 0;
+            script.Error += (s, e) => { error = e.Command.Message; errors++; };
 
             script.Execute();
+            script.Execute();
 
-            Assert.Equal(expected, string.Join(",", ran));
+            Assert.Equal(expected + "," + expected, string.Join(",", ran));
             Assert.Equal(firstFails ? "a failed" : null, error);
+            Assert.Equal(firstFails ? 2 : 0, errors);
         }
 
         [Fact]
@@ -271,5 +311,16 @@ namespace BM5Launcher.Tests
             Assert.False(switches.HasParameter("q", 0));
             Assert.Same(switches["l"], switches.GetByHashCode(StringUtil.Get11Hashcode("l")));
         }
+    }
+
+    public class CoreTestPlace
+    {
+        public string City { get; set; }
+    }
+
+    public class CoreTestTrip
+    {
+        public CoreTestPlace Origin { get; set; }
+        public string City { get; set; }
     }
 }

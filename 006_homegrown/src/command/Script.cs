@@ -88,6 +88,9 @@ namespace homegrown.command
 				return; 
 			}
 
+			CurrentItem.Progressed -= new CommandEventHandler(CurrentItem_Progressed);
+			CurrentItem.Pending -= new CommandEventHandler(CurrentItem_Pending);
+			CurrentItem.Error -= new CommandEventHandler(CurrentItem_Error);
 			CurrentItem.Progressed += new CommandEventHandler(CurrentItem_Progressed);
 			CurrentItem.Pending += new CommandEventHandler(CurrentItem_Pending);
 			CurrentItem.Error += new CommandEventHandler(CurrentItem_Error);

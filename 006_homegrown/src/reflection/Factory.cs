@@ -91,7 +91,7 @@ namespace homegrown.reflection
                     // An element of the form "o<n>.<path>" picks values[n] and resolves <path> on
                     // it; any other element uses values[0] and the whole element as the path.
                     // "{o1.Name}" reads Name from values[1].
-                    if (element.StartsWith("o"))
+                    if (System.Text.RegularExpressions.Regex.IsMatch(element, @"^o\d+\."))
                     {
                         i = StringUtil.ToInt32(StringUtil.GetStringBetween(element, "o", "."), 0);
                         startIndex = element.IndexOf(".") + 1;

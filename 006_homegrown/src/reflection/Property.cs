@@ -1083,7 +1083,7 @@ namespace homegrown.reflection
 			isValue = type.IsValueType || type.ToString().Equals("System.String") || type.ToString().Equals("System.DateTime") || type.ToString().Equals("System.Object") || type.ToString().Equals("homegrown.text.StringList") || type.ToString().Equals("homegrown.text.NamedStringList");
 			isClass = p.PropertyType.IsClass && !isValue;
 			isEnum = type.IsEnum;
-			bool flags = false;
+			bool flags = type.IsDefined(typeof(FlagsAttribute), false);
 			foreach(Attribute a in Attribute.GetCustomAttributes(p))
 			{
 				if(a.GetType()==typeof(System.ComponentModel.CategoryAttribute))
@@ -1115,15 +1115,9 @@ namespace homegrown.reflection
 				{
 					doLoad = !((homegrown.meta.DoNotLoadAttribute)a).FlagSet;
 				}
-				// The else binds only to this test, so a FlagsAttribute is always seen whatever
-				// came before.
 				if(a.GetType()==typeof(homegrown.meta.ForceXmlSerialize))
 				{
 					forceXmlSerialize = ((homegrown.meta.ForceXmlSerialize)a).FlagSet;
-				}
-				else if(a.GetType()==typeof(FlagsAttribute))
-				{
-					flags = true;
 				}
 
 				// Checks by full type name but adds by ToString(). These are the same for plain

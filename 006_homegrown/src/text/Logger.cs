@@ -256,7 +256,7 @@ namespace homegrown.text
 		/// </summary>
 		private void writeLog()
 		{
-			while(IsRunning){
+			while(IsRunning || logQueue.Count > 0){
 				LogMessage message = null;
 				lock(lockObject){
 					// The idle timer restarts for every message, so idleSeconds counts from the
@@ -513,8 +513,8 @@ namespace homegrown.text
 			IsRunning = false;
 			if(logThread != null){
 				if(logThread.IsAlive){
-					// Waits at most one second for pending messages; anything still queued after
-					// that stays in the queue until the next start.
+					// Waits at most one second; the writer ends only once the queue is empty, so
+					// what is still queued then is written after the join gives up.
 					logThread.Join(1000);
 				}
 				logThread = null;

@@ -644,7 +644,7 @@ namespace homegrown.text{
 				// The value is everything after the first separator, rejoined with the separator:
 				// "a=b=c" gives "b=c". Empty parts are dropped by the split, so "a==b" gives "b".
 				StringList nv = new StringList(this[IndexOfName(name)], fieldSeparator);
-				return nv.ToString(null, 1);
+				return nv.ToString(fieldSeparator, 1);
 			}
 			set {
 				int l = IndexOfName(name);

@@ -48,8 +48,8 @@ namespace homegrown.xml.serialization
 				// Flush before reading the buffer, or output still held in the writer would be
 				// missing.
 				objXmlTextWriter.Flush();
-				// Decoding uses the same encoding as writing, so the bytes round-trip to text.
-				returnVal = encoding.GetString(objMemoryStream.ToArray());
+				// Decoded with the writing encoding; the reader drops the preamble the writer put first.
+				returnVal = new StreamReader(new MemoryStream(objMemoryStream.ToArray()), encoding).ReadToEnd();
 			}
 			finally
 			{
