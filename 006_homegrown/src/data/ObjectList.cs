@@ -373,7 +373,7 @@ namespace homegrown.data
 			// moves the shared cursor.
 			if(lastIndex==-1) return null;
 			for(int i=lastIndex+1;i<this.Count;i++)
-				if(this[i].ID.Equals(this[lastIndex].ID))
+				if(this[i].ID!=null && this[i].ID.ToString().ToLower().Equals(this[lastIndex].ID.ToString().ToLower()))
 				{
 					lastIndex = i;
 					return this[i];

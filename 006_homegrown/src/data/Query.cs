@@ -288,9 +288,8 @@ namespace homegrown.data
 
 		public Query Clone()
 		{
-			// The copy gets the default record cap and no language support, whatever this query
-			// had; Result is not copied either.
-			Query q = new Query(this.ObjectName);
+			// Result is not copied.
+			Query q = new Query(this.ObjectName, this.MaxRecords, this.LanguageSupport);
 			q.OrderBy = this.OrderBy;
 			q.AdditionalQuery = this.AdditionalQuery;
 			q.ObjectIDs = this.ObjectIDs;
@@ -328,7 +327,7 @@ namespace homegrown.data
 				{
 					// Recurses per object or list property; a class that reaches itself through
 					// its properties recurses without end.
-					Query subQ = CreateFullQuery(p.ParentClass.Library.Classes[p.Type.FullName]);
+					Query subQ = CreateFullQuery(p.IsObjectList ? p.ValueClass : p.ParentClass.Library.Classes[p.Type.FullName]);
 					if (subQ != null)
 					{
 						q.SubQueries.Add(subQ);

@@ -336,7 +336,7 @@ namespace homegrown.data
 				{
 					if (ci.Properties[i].IsObjectList || ci.Properties[i].IsObject)
 					{
-						q.SubQueries.Add(new Query(ci.Properties[i].Type.FullName));
+						q.SubQueries.Add(new Query((ci.Properties[i].IsObjectList ? ci.Properties[i].ObjectListType : ci.Properties[i].Type).FullName));
 					}
 				}
 			}
@@ -1629,7 +1629,7 @@ namespace homegrown.data
 		}
 
 		public virtual void SaveObject(Object o, bool savechildren, bool savereferences) {
-			SaveObject(o, null, savechildren, savereferences, null);
+			SaveObject(o, savechildren, savereferences, null);
 		}
 		
 		public virtual void SaveObject(Object o, bool savechildren, bool savereferences, object userid) {
@@ -3110,11 +3110,11 @@ namespace homegrown.data
 			get
 			{ 
 				if(this.config == null) {
-					return "'dd.MM.yyyy HH:mm:ss.fff'";
+					return "\\'dd.MM.yyyy HH:mm:ss.fff\\'";
 				}
 				string s = this.config.GetValue("query-datetime-format");
 				if(s.Equals("")) {
-					return "'dd.MM.yyyy HH:mm:ss.fff'";
+					return "\\'dd.MM.yyyy HH:mm:ss.fff\\'";
 				}
 				return s; 
 			}
@@ -3182,11 +3182,11 @@ namespace homegrown.data
 			get
 			{ 
 				if(this.config == null) {
-					return "'dd.MM.yyyy HH:mm:ss.fff'";
+					return "\\'dd.MM.yyyy HH:mm:ss.fff\\'";
 				}
 				string s = this.config.GetValue("save-datetime-format");
 				if(s.Equals("")) {
-					return "'dd.MM.yyyy HH:mm:ss.fff'";
+					return "\\'dd.MM.yyyy HH:mm:ss.fff\\'";
 				}
 				return s; 
 			}
