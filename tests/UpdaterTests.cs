@@ -212,6 +212,8 @@ namespace BM5Launcher.Tests
         public void UpdateVersionsCompareByTheirNumberedParts(string a, string b, int expected)
         {
             Assert.Equal(expected, Math.Sign(new UpdateVersion(a).CompareTo(new UpdateVersion(b))));
+            // zero parts are set parts; only -1 marks an unset one
+            Assert.True(new UpdateVersion(b).IsValid);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace sylevo.update
 
         public bool IsValid
         {
-            get { return (major > 0 && minor > 0 && build > 0 && revision > 0 ); }
+            get { return (major > -1 && minor > -1 && build > -1 && revision > -1 ); }
         }
         /// <summary>
         /// Turns a dotted version into a filter over the set parts only. For example "2.1.x.5"
