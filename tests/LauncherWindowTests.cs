@@ -182,8 +182,7 @@ namespace BM5Launcher.Tests
                 Window w = new Window();
                 w.Form.Show();
                 Assert.Equal("Starting", w.Mode);
-                // the window registered its texts itself
-                Assert.Equal("Starting...", Translator.GetValue(typeof(MainForm), "StatusStarting"));
+                Assert.Equal("Starting...", w.Control<Label>("statusLabel").Text);
 
                 w.Until(() => w.Mode == "Settings");
 

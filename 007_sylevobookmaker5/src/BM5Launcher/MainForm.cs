@@ -394,7 +394,7 @@ namespace sylevo.bookmaker5.BM5Launcher
 
             if (progressBar.Visible)
             {
-                StartBackgroundWorker(mode);
+                StartBackgroundWorker(mode, statusLabel.Text);
             }
         }
 
