@@ -748,7 +748,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                 Logon l;
                 l.User = userNameTextBox.Text;
                 l.Pass = passwordTextBox.Text;
-                StartBackgroundWorker(l);
+                StartBackgroundWorker(l, statusLabel.Text);
             }
         }
 
@@ -784,7 +784,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         {
             checkTimer.Stop();
             Logger.DefaultLogger.Log("Checking Apps", LoggerLevel.Debug);
-            StartBackgroundWorker(LauncherMode.GettingApps);
+            StartBackgroundWorker(LauncherMode.GettingApps, statusLabel.Text);
         }
 
         private void autoLogonCheckBox_CheckedChanged(object sender, EventArgs e)
