@@ -22,15 +22,17 @@ namespace BM5Launcher.Tests
         [InlineData(typeof(JavaCrypto))]
         [InlineData(typeof(RijandelCrypto))]
         [InlineData(typeof(CurrentUserCrypto))]
-        public void CryptoRoundTripsTextWithItsKey(Type type)
+        public void CryptoRoundTripsTextAndBytesWithItsKey(Type type)
         {
             Crypto crypto = (Crypto)Activator.CreateInstance(type);
             string plain = "<request type=\"100\">Grüße</request>";
+            byte[] bytes = { 1, 2, 3, 4, 5 };
 
             string encrypted = crypto.Encrypt(plain, "key");
 
             Assert.NotEqual(plain, encrypted);
             Assert.Equal(plain, crypto.Decrypt(encrypted, "key"));
+            Assert.Equal(bytes, crypto.DecryptBytes(crypto.EncryptBytes(bytes, "key"), "key"));
         }
 
         [Fact]

@@ -159,7 +159,7 @@ namespace homegrown.cryptography
 
 			byte[] result = new byte[plainText.Length];
 
-			cryptoStream.Read(result, 0, result.Length);
+			Array.Resize(ref result, cryptoStream.Read(result, 0, result.Length));
 
 			memoryStream.Close();
 			cryptoStream.Close();
