@@ -66,6 +66,8 @@ namespace homegrown.cache {
 			if (valBytes != null && valBytes.Length > maxSize) {
 				return;
 			}
+			// A key already cached gives its room back before the new bytes are fitted.
+			Remove(key, groupKey);
 			// Evicts one entry at a time until the new bytes fit; with maxSize 100, usedSize 90
 			// and 20 new bytes, entries are removed until usedSize is 80 or less.
 			while (valBytes != null && !FitsInMemory(valBytes.Length)) {
@@ -181,7 +183,6 @@ namespace homegrown.cache {
 			ItemKey itemKey = new ItemKey(key, groupKey);
 			lock (itemsInMemory.SyncRoot)
 			{
-				// Overwriting an existing key adds the new length without subtracting the old one.
 				itemsInMemory[itemKey] = item;
 				usedSize += item.DataLength;
 			}

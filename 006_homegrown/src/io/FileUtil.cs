@@ -106,11 +106,11 @@ namespace homegrown.io
 			{
 				return "";
 			}
-			if (lower1.StartsWith(lower2))
+			if (lower1.StartsWith(lower2 + Path.DirectorySeparatorChar))
 			{
 				return path1.Substring(lower2.Length + 1);
 			}
-			if (lower2.StartsWith(lower1))
+			if (lower2.StartsWith(lower1 + Path.DirectorySeparatorChar))
 			{
 				return path2.Substring(lower1.Length + 1);
 			}
@@ -120,9 +120,9 @@ namespace homegrown.io
 		public static string FormatFileSize(ulong fileSize, FileSizeFormat format)
 		{
 			double fileSizeD = Convert.ToDouble(fileSize);
-			// The decimal units (KB, MB, GB, TB) divide by 1000. Every other format divides by
-			// 1024.
-			double baseNum = (format == FileSizeFormat.GB || format == FileSizeFormat.KB ||
+			// Auto and the decimal units (KB, MB, GB, TB) divide by 1000. Every other format
+			// divides by 1024.
+			double baseNum = (format == FileSizeFormat.Auto || format == FileSizeFormat.GB || format == FileSizeFormat.KB ||
 				format == FileSizeFormat.MB || format == FileSizeFormat.TB) ? 1000d : 1024d;
 
 			// Auto picks the largest decimal unit the size strictly exceeds, and AutoI the binary

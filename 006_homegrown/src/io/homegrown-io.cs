@@ -7,10 +7,10 @@ namespace homegrown.io {
 
 	public enum FileSizeFormat {
 		/// <summary>
-		/// Auto divides by 1024, AutoI by 1000.
+		/// Auto divides by 1000, AutoI by 1024.
 		/// </summary>
-		Auto,		// formateado pero en base 1024
-		AutoI,		// formateado pero en base 1000
+		Auto,		// formateado pero en base 1000
+		AutoI,		// formateado pero en base 1024
 		KB,			// kilobytes
 		KiB,		// kibibytes
 		MB,			// megabytes

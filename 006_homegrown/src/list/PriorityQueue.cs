@@ -176,7 +176,8 @@ namespace homegrown.list
 		protected object dequeue(bool block, int millisecondsTimeOut)
 		{
 			// A negative timeout waits until an item arrives or Interrupt is called. Otherwise it
-			// waits once and may then return null.
+			// waits until an item arrives or the timeout has passed, and may then return null.
+			int start = Environment.TickCount;
 			while(block && !interrupt)
 			{
 			    lock(SyncRoot)
@@ -185,11 +186,8 @@ namespace homegrown.list
 				}
 				if(millisecondsTimeOut < 0)
 					handle.WaitOne();
-				else
-				{
-					handle.WaitOne(millisecondsTimeOut, false);
+				else if(!handle.WaitOne(Math.Max(0, millisecondsTimeOut - (Environment.TickCount - start)), false))
 					break;
-				}
 			}
 			lock(SyncRoot)
 			{

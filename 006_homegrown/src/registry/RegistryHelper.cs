@@ -66,9 +66,11 @@ namespace homegrown.registry
 			{
 				CollectionBase cl = 
 					(CollectionBase) p.GetValue(o, null);
-				// Opens or creates a key named after the property under the current user root, not
-				// under parent, and writes none of the collection's items.
-				OpenOrCreate(p.Name);
+				// Each item is saved as its own subkey of a key named after the property under parent.
+				RegistryKey k = OpenOrCreate(p.Name, parent);
+				foreach (object item in cl)
+					SaveObject(item, k);
+				k.Close();
 
 				return;
 			}
@@ -129,9 +131,11 @@ namespace homegrown.registry
 
 					default:
 
-						// Other value types and strings are assigned as read; a missing value
-						// passes null, which fails for value types.
-						p.SetValue(o, parent.GetValue(p.Name), null);
+						// Other value types and strings are converted from what was stored, e.g. the
+						// text of a double or DateTime; a missing value passes null, which sets a
+						// value type to its default.
+						object v = parent.GetValue(p.Name);
+						p.SetValue(o, v == null ? null : Convert.ChangeType(v, p.PropertyType), null);
 						break;
 				}
 			}
@@ -139,7 +143,7 @@ namespace homegrown.registry
 			else if (p.PropertyType.IsSubclassOf(
 				Type.GetType("System.Collections.CollectionBase")))
 			{
-				// Do nothing, since we skip this in SaveProperty
+				// Do nothing; the items are saved but not read back
 			}
 			else // must be some other type, so we recursively call LoadObject
 			{
@@ -163,7 +167,8 @@ namespace homegrown.registry
 
 				for (int i = 0; i < pa.GetLength(0); i++)
 				{
-					LoadProperty(pa[i], o, k);
+					if (! pa[i].Name.Equals("Name"))
+						LoadProperty(pa[i], o, k);
 				}
 			}
 		}

@@ -820,9 +820,12 @@ namespace homegrown.util
 		/// <returns>Double aleatorio.</returns>
 		public static double GetDouble(double minValue, double maxValue)
 		{
-			// This form subtracts the bounds. For example, (-1, 1) with r = 0.75 gives 0.5. For
-			// (double.MinValue, double.MaxValue) the width overflows to positive infinity.
-			return getDouble() * (maxValue - minValue) + minValue;
+			double r = getDouble();
+
+			// This uses the same interpolation as GetInt64, so no max - min term is formed and
+			// (double.MinValue, double.MaxValue) stays finite. For example, (-1, 1) with r = 0.75
+			// gives 0.5.
+			return r * maxValue + (1 - r) * minValue;
 		}
 		/// <summary>
 		/// Obtiene un double aleatorio en [double.MinValue..maxValue).
@@ -839,8 +842,7 @@ namespace homegrown.util
 		/// <returns>Double aleatorio.</returns>
 		public static double GetDouble()
 		{
-			// The bounds used here are double.MinValue and double.MaxValue, which are the extremes
-			// that make the width in GetDouble infinite.
+			// The bounds used here are double.MinValue and double.MaxValue.
 			return GetDouble(double.MaxValue);
 		}
 

@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using homegrown.cache;
+using homegrown.io;
+using homegrown.list;
+using homegrown.registry;
+using homegrown.util;
+using Microsoft.Win32;
+using Xunit;
+
+namespace BM5Launcher.Tests
+{
+    public class UtilityTests
+    {
+        public class RegistryEntry
+        {
+            public string Name { get; set; }
+            public int Port { get; set; }
+        }
+
+        public class RegistryEntries : CollectionBase
+        {
+            public void Add(RegistryEntry entry) { List.Add(entry); }
+        }
+
+        public class RegistrySettings
+        {
+            public string Name { get; set; }
+            public double Ratio { get; set; }
+            public DateTime Saved { get; set; }
+            public RegistryEntries UtilityTestsEntries { get; set; } = new RegistryEntries();
+        }
+
+        [Fact]
+        public void FileUtilKeepsSiblingPathsApartAndSizesInOneBase()
+        {
+            Assert.Equal("c", FileUtil.GetRelativePath("/a/b/c", "/a/b"));
+            Assert.Equal("/a/bc", FileUtil.GetRelativePath("/a/bc", "/a/b"));
+            Assert.Equal("1.04 MB", FileUtil.FormatFileSize(1040000, FileSizeFormat.Auto));
+        }
+
+        [Fact]
+        public void RestrictedMemoryCacheCountsAKeyPutAgainOnce()
+        {
+            MemoryStream value = new MemoryStream();
+            new BinaryFormatter().Serialize(value, "v1");
+            RestrictedMemoryCache cache = new RestrictedMemoryCache(3 * (int)value.Length);
+
+            cache.Put("k", "v1", 600);
+            cache.Put("k", "v2", 600);
+            cache.Put("j", "v1", 600);
+            cache.Put("l", "v1", 600);
+
+            Assert.Equal("v2", cache.Get("k"));
+            Assert.Equal("v1", cache.Get("j"));
+            Assert.Equal("v1", cache.Get("l"));
+        }
+
+        [Fact]
+        public void PriorityQueueWaitsForTheNextEnqueueOnceEmptied()
+        {
+            PriorityQueue queue = new PriorityQueue();
+            queue.Enqueue(1, "a");
+            queue.Enqueue(2, "b");
+            Assert.Equal("b", queue.Dequeue());
+            Assert.Equal("a", queue.Dequeue());
+
+            new Thread(() => { Thread.Sleep(200); queue.Enqueue(1, "c"); }).Start();
+
+            Assert.Equal("c", queue.Dequeue(true, 5000));
+        }
+
+        [Fact]
+        public void RegistryHelperSavesAndLoadsAnObjectWithItsList()
+        {
+            string root = "UtilityTests-" + Guid.NewGuid().ToString("N");
+            RegistryKey parent = Registry.CurrentUser.CreateSubKey(root);
+            try
+            {
+                RegistrySettings saved = new RegistrySettings { Name = "Sample", Ratio = 0.5, Saved = new DateTime(2020, 1, 2, 3, 4, 5) };
+                saved.UtilityTestsEntries.Add(new RegistryEntry { Name = "first", Port = 21 });
+                RegistrySettings loaded = new RegistrySettings { Name = "Sample" };
+
+                RegistryHelper.SaveObject(saved, parent);
+                RegistryHelper.LoadObject(loaded, parent);
+
+                Assert.Equal("Sample", loaded.Name);
+                Assert.Equal(0.5, loaded.Ratio);
+                Assert.Equal(saved.Saved, loaded.Saved);
+                Assert.Equal(21, (int)parent.OpenSubKey(@"Sample\UtilityTestsEntries\first").GetValue("Port"));
+            }
+            finally
+            {
+                parent.Close();
+                Registry.CurrentUser.DeleteSubKeyTree(root);
+                Registry.CurrentUser.DeleteSubKeyTree("UtilityTestsEntries", false);
+            }
+        }
+
+        [Fact]
+        public void RandomizerGivesFiniteDoublesFromTheWholeRange()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.False(double.IsInfinity(Randomizer.GetDouble()));
+                Assert.InRange(Randomizer.GetDouble(-1, 1), -1, 1);
+            }
+        }
+    }
+}
