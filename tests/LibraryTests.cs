@@ -8,6 +8,7 @@ using homegrown.data;
 using homegrown.diagnostics;
 using homegrown.text.template;
 using homegrown.util;
+using homegrown.xml.schemas;
 using homegrown.xml.xsl;
 using Xunit;
 
@@ -108,28 +109,44 @@ namespace BM5Launcher.Tests
 			string dir = Path.Combine(Path.GetTempPath(), "xsl-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(dir + "odds.xsl", @"<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'
-    xmlns:f='urn:xslt2' xmlns:s='urn:bm5web-string'>
+    xmlns:f='urn:xslt2' xmlns:s='urn:bm5web-string' xmlns:dyn='urn:dyn'>
   <xsl:output method='text'/>
   <xsl:template match='/'>
-    <xsl:value-of select='f:max(/odds/odd)'/>|<xsl:value-of select='f:encodeURIComponent(/odds/@team)'/>|<xsl:value-of select=""s:subString(string(/odds/@team), 0, 4)""/>
+    <xsl:value-of select='f:max(/odds/odd)'/>|<xsl:value-of select='f:min(/odds/odd)'/>|<xsl:value-of select=""dyn:evaluate(/odds, 'odd[2]')""/>|<xsl:value-of select='f:encodeURIComponent(/odds/@team)'/>|<xsl:value-of select=""s:subString(string(/odds/@team), 0, 4)""/>
   </xsl:template>
 </xsl:stylesheet>");
 			XsltArgumentList args = new XsltArgumentList();
 			args.AddExtensionObject("urn:xslt2", new Xslt2FunctionsExtensionObject());
 			args.AddExtensionObject(StringExtensionObject.DefaultNamespaceUri, new StringExtensionObject());
+			args.AddExtensionObject("urn:dyn", new ExsltDynamicExtensionObject());
 			XmlDocument input = new XmlDocument();
-			input.LoadXml("<odds team='Hertha &amp; Union'><odd>1.5</odd><odd>3.25</odd><odd>2</odd></odds>");
+			input.LoadXml("<odds team='Hertha &amp; Union'><odd>9.5</odd><odd>10</odd><odd>2.5</odd></odds>");
 			try
 			{
 				using (FileXslTransform transform = new FileXslTransform(dir, "odds.xsl", args))
 				{
-					Assert.Equal("3.25|Hertha+%26+Union|Hert", transform.TransformToString(input));
+					// an int and a float compare as numbers, not as text
+					Assert.Equal("10|2.5|10|Hertha+%26+Union|Hert", transform.TransformToString(input));
 				}
 			}
 			finally
 			{
 				Directory.Delete(dir, true);
 			}
+		}
+
+		[Fact]
+		public void XmlValidatorChecksAgainstASchemaGivenAsAStreamWithItsNamespace()
+		{
+			string xsd = @"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='urn:odds' elementFormDefault='qualified'>
+  <xs:element name='odd' type='xs:decimal'/>
+</xs:schema>";
+			XmlValidator validator = new XmlValidator();
+
+			validator.Validate(new XmlTextReader(new StringReader("<odd xmlns='urn:odds'>high</odd>")),
+				new Schema(new MemoryStream(Encoding.UTF8.GetBytes(xsd)), "urn:odds"));
+
+			Assert.Single(validator.Result);
 		}
 
 		public class Order

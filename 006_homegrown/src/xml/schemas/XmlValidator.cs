@@ -197,12 +197,7 @@ namespace homegrown.xml.schemas
 					{schemaReader = new XmlTextReader(schema.Stream);}
 					// Messages from reading the schema itself land in Result too.
 					xs = XmlSchema.Read(schemaReader, new ValidationEventHandler(ValidationEventHandlerError));
-					// With a namespace the schema is added again from Path, so a stream-based
-					// schema with a namespace has no path to load from.
-					if (schema.Ns == null || schema.Ns.Equals(""))
-					{xsc.Add(xs);}
-					else
-					{xsc.Add(schema.Ns, schema.Path);}
+					xsc.Add(xs);
 				}
 				finally
 				{

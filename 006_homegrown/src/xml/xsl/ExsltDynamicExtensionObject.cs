@@ -15,6 +15,7 @@ namespace homegrown.xml.xsl
 		/// </summary>
 		public XPathNodeIterator evaluate(XPathNodeIterator context , string xpath) 
 		{ 
+			context.MoveNext();
 			return context.Current.Select(xpath);
 		} 
 	}

@@ -106,10 +106,9 @@ namespace homegrown.xml.xsl {
 			}
 
 			public static bool operator >( Val a, Val b ) {
-				// Mixed types are ordered as text, so Int 10 sorts before Float 9.5 because "10" <
-				// "9.5".
+				// An Int and a Float are ordered as numbers; other mixed types are ordered as text.
 				if( a.Type != b.Type )
-					return safeStringCompare( a.GetStringValue(), b.GetStringValue() ) > 0;
+					return compareMixed( a, b ) > 0;
 				else
 					switch( a.Type ) {
 					case ValType.Null:
@@ -121,6 +120,13 @@ namespace homegrown.xml.xsl {
 					default:
 						return safeStringCompare( a.StringVal, b.StringVal ) > 0;
 					}
+			}
+
+			private static int compareMixed( Val a, Val b ) {
+				if( a.Type != ValType.Null && a.Type != ValType.String && b.Type != ValType.Null && b.Type != ValType.String )
+					return ( a.Type == ValType.Int ? a.IntVal : a.FloatVal ).CompareTo( b.Type == ValType.Int ? b.IntVal : b.FloatVal );
+				else
+					return safeStringCompare( a.GetStringValue(), b.GetStringValue() );
 			}
 
 			/// <summary>
@@ -138,7 +144,7 @@ namespace homegrown.xml.xsl {
 
 			public static bool operator <( Val a, Val b ) {
 				if( a.Type != b.Type )
-					return safeStringCompare( a.GetStringValue(), b.GetStringValue() ) < 0;
+					return compareMixed( a, b ) < 0;
 				else
 					switch( a.Type ) {
 					case ValType.Null:
