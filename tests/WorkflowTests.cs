@@ -28,6 +28,15 @@ namespace BM5Launcher.Tests
 		}
 	}
 
+	public class CountRunsAction : IActionHandler
+	{
+		public void Execute(ActionDefinition action, IDictionary attributeValues, IProcessContext context)
+		{
+			object runs = context.Flow.AttributeValues["runs"];
+			context.Flow.AttributeValues["runs"] = runs == null ? 1 : (int)runs + 1;
+		}
+	}
+
 	public class WorkflowTests
 	{
 		class ListRepository : IProcessInstanceRepository
@@ -72,6 +81,35 @@ namespace BM5Launcher.Tests
 			Assert.Equal("booked", context.Flow.AttributeValues["step"]);
 			Assert.Equal("handler", context.Flow.AttributeValues["by"]);
 			Assert.Contains(context.Instance, repository.Saved.ToArray());
+		}
+
+		[Fact]
+		public void AnActivityPerformedWithoutATransitionNameRunsItsUntriggeredActionOnce()
+		{
+			ProcessDefinition definition = new XmlProcessDefinitionSerializer().Deserialize(XmlReader.Create(new StringReader(string.Format(
+				@"<process id='{0}' xmlns='http://www.sylevo.at/workflow/processdefinition.xsd'>
+  <start-state name='start'><transition to='work'/></start-state>
+  <end-state name='end'/>
+</process>", Guid.NewGuid()))));
+			// the XML has no activity element, so the activity is added by hand
+			ActivityStateDefinition work = new ActivityStateDefinition(definition);
+			work.Name = "work";
+			ActionDefinition action = new ActionDefinition(definition);
+			action.Handler = new HandlerDefinition(definition);
+			action.Handler.TypeName = typeof(CountRunsAction).AssemblyQualifiedName;
+			work.Actions.Add(action);
+			TransitionDefinition done = new TransitionDefinition(definition);
+			done.To = "end";
+			work.LeavingTransitions.Add(done);
+			definition.StateDefinitions.Add(work);
+			IProcessEngine engine = new DefaultProcessEngine(new ListRepository());
+
+			IProcessContext context = engine.StartProcessInstance(definition);
+			Assert.Equal(ProcessContextState.Waiting, context.State);
+			engine.Perform(context);
+
+			Assert.Equal(ProcessContextState.Finished, context.State);
+			Assert.Equal(1, context.Flow.AttributeValues["runs"]);
 		}
 
 		[Theory]

@@ -23,7 +23,6 @@ namespace homegrown.workflow.definition
 		public override ProcessExecutionResult Execute(IProcessExecutionContext context, string transitionName)
 		{
 			// Untriggered actions run first, then the actions whose trigger equals transitionName.
-			// With a null name, both passes run the untriggered ones.
 			ExecuteActions(context);
 			ExecuteActions(context, transitionName);
 			

@@ -81,9 +81,8 @@ namespace homegrown.workflow.definition
 		{
 			foreach (ActionDefinition action in Actions) 
 			{
-				// Strings compare by value, so with a null trigger argument this also runs the
-				// untriggered actions.
-				if (action.Trigger == trigger) 
+				// Untriggered actions are left to ExecuteActions(processContext), so each runs once.
+				if (action.Trigger != null && action.Trigger == trigger) 
 				{
 					action.Execute(processContext);
 				}
