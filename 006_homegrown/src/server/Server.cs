@@ -289,6 +289,7 @@ namespace homegrown.server {
 			if (session == null) {
 				this.log.Log("Processing anonymous request from " + id);
 				AnonymousSession newSession = NewAnonymousSession();
+				newSession.IP = id;
 				string result = newSession.ProcessString(s);
 				if (newSession.Authenticated) {
 					KickSessionByUserID(newSession.AuthenticatedSession.UserID, "new logon");

@@ -471,9 +471,11 @@ namespace homegrown.server {
 			this.LastRequestDate = DateTime.Now;
 
 			// generate Command
-			Command c = (Command)this.Factory.GetClass(this.parser.DocumentElement.Name).NewObject();
+			Class commandClass = this.Factory.GetClass(this.parser.DocumentElement.Name);
+			Command c = commandClass != null ? (Command)commandClass.NewObject() : null;
 			if (c != null) {
 				c.Class.FillObject(this.parser.DocumentElement, c, "storage");
+				this.Server.FillDependencies(c);
 				this.Storage.UserID = this.UserID;
 				this.Storage.Language = this.User.Language;
 
@@ -557,6 +559,10 @@ namespace homegrown.server {
 							this.server.Log.Log("[" + this.SessionID + "]: finished '" + c.GetLogEntry() + "';" + (DateTime.Now - start).ToString());
 						}
 					}
+				}
+
+				if (this.outdated) {
+					c.ServerError = ServerError.SessionOutdated;
 				}
 
 				c.ServerNow = DateTime.Now;
