@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Claims;
 using System.Text;
 using System.Threading;
@@ -11,6 +12,7 @@ using FubarDev.FtpServer.FileSystem.DotNet;
 using homegrown.command;
 using homegrown.net;
 using homegrown.net.util;
+using homegrown.text;
 using homegrown.wmi;
 using Microsoft.Extensions.DependencyInjection;
 using sylevo.bookmaker5.client;
@@ -70,8 +72,10 @@ namespace BM5Launcher.Tests
             }
         }
 
-        [Fact]
-        public void HttpPostSendsFieldsAndFileAsMultipartAndKeepsTheReply()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HttpPostSendsFieldsAsAFormOrWithTheFileAsMultipartAndKeepsTheReply(bool withFile)
         {
             string posted = null;
             string contentType = null;
@@ -82,14 +86,21 @@ namespace BM5Launcher.Tests
                 answer(c, Encoding.UTF8.GetBytes("stored"));
             }))
             {
-                HttpPost post = new HttpPost { UploadUrl = "http://" + server.Host + "/upload", Content = Payload, FieldName = "file", FileName = "log.txt" };
+                HttpPost post = new HttpPost { UploadUrl = "http://" + server.Host + "/upload", Content = withFile ? Payload : null, FieldName = "file", FileName = "log.txt" };
                 post.AdditionalFields.Add("user", "tester");
+                post.AdditionalFields.Add("dept", "R&D");
 
                 post.Execute();
 
                 Assert.Equal(CommandState.Finished, post.State);
                 Assert.Equal("stored", post.Response);
                 Assert.Equal(HttpStatusCode.OK, post.GetResponseStatusCode());
+                if (!withFile)
+                {
+                    Assert.Equal("application/x-www-form-urlencoded", contentType);
+                    Assert.Equal("user=tester&dept=R%26D", posted);
+                    return;
+                }
                 string boundary = contentType.Substring(contentType.IndexOf("boundary=") + 9);
                 Assert.StartsWith("multipart/form-data", contentType);
                 Assert.Contains("Content-Disposition: form-data; name=\"user\"\r\n\r\ntester\r\n", posted);
@@ -129,16 +140,27 @@ namespace BM5Launcher.Tests
                 string result;
                 string url = server.Host + "/BM5Server.asmx";
 
-                Assert.Equal(status == 200, HttpUtil.CheckWebResource(url, 3000, false, out result));
-                if (status == 404)
+                // more checks of one host than it has connections
+                for (int i = 0; i < 3; i++)
                 {
-                    Assert.Contains("(404)", result);
-                }
-                else
-                {
-                    Assert.Equal(status == 200 ? "http://" + url : ((HttpStatusCode)status).ToString(), result);
+                    Assert.Equal(status == 200, HttpUtil.CheckWebResource(url, 3000, false, out result));
+                    if (status == 404)
+                    {
+                        Assert.Contains("(404)", result);
+                    }
+                    else
+                    {
+                        Assert.Equal(status == 200 ? "http://" + url : ((HttpStatusCode)status).ToString(), result);
+                    }
                 }
             }
+        }
+
+        [Fact]
+        public void FormatUrlKeepsTheSchemeGiven()
+        {
+            Assert.Equal("https://example.org/BM5Server.asmx", HttpUtil.FormatUrl("https://example.org/BM5Server.asmx", false));
+            Assert.Equal("https://example.org/BM5Server.asmx", HttpUtil.FormatUrl("example.org/BM5Server.asmx", true));
         }
 
         [Fact]
@@ -169,6 +191,7 @@ namespace BM5Launcher.Tests
         [InlineData("203.0.113.200", "203.0.113.128/25", true)]
         [InlineData("203.0.113.20", "203.0.113.128/25", false)]
         [InlineData("192.0.2.9", "192.0.0.0/255.255.0.0", true)]
+        [InlineData("198.51.100.9", "198.51.100.77/24", true)]
         [InlineData("192.0.2.9", "192.0.2.9", true)]
         [InlineData("192.0.2.10", "192.0.2.9/32", false)]
         [InlineData("192.0.2.10", "0.0.0.0/0", true)]
@@ -200,6 +223,32 @@ namespace BM5Launcher.Tests
         public void XForwardedForRejectsWhatIsNoAddress(string header, string peer)
         {
             Assert.Throws<ArgumentException>(() => new XForwardedFor(false).DetermineActualAddress(header, peer));
+        }
+
+        [Fact]
+        public void RemoteSessionKickerClosesAConnectionThePeerLeftMidMessage()
+        {
+            int port = LocalHttpServer.FreePort();
+            IPEndPoint local = new IPEndPoint(IPAddress.Loopback, port);
+            RemoteSessionKicker kicker = new RemoteSessionKicker(local, new[] { local }, "shared", new Logger(), 1000, 1000);
+            kicker.Start();
+            try
+            {
+                using (TcpClient client = new TcpClient("127.0.0.1", port))
+                {
+                    client.Client.Send(new byte[] { 0x23, 0xd3, 0x24, 0xe5 });
+                    client.Client.Shutdown(SocketShutdown.Send);
+
+                    IAsyncResult read = client.GetStream().BeginRead(new byte[2], 0, 2, null, null);
+
+                    Assert.True(read.AsyncWaitHandle.WaitOne(3000));
+                    Assert.Equal(0, client.GetStream().EndRead(read));
+                }
+            }
+            finally
+            {
+                kicker.Stop();
+            }
         }
 
         [Fact]

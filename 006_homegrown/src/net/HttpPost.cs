@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Net;
+using System.Web;
 using homegrown.command;
 using homegrown.text;
 using homegrown.util;
@@ -240,11 +241,11 @@ namespace homegrown.net
 						}
 						else
 						{
-							sw.Write(additionalFields.GetName(i));
+							sw.Write(HttpUtility.UrlEncode(additionalFields.GetName(i)));
 							sw.Write("=");
-							sw.Write(additionalFields[this.additionalFields.GetName(i)]);
+							sw.Write(HttpUtility.UrlEncode(additionalFields[this.additionalFields.GetName(i)]));
 							// Pairs are joined by '&' with none after the last; names and values
-							// are written as given, without encoding.
+							// are URL-encoded.
 							if(i+1<additionalFields.Count)
 							{
 								sw.Write("&");

@@ -149,7 +149,7 @@ namespace homegrown.net
 		{
 			StringBuilder builder = new StringBuilder();
 			
-			if (!url.ToLower().StartsWith("http://"))
+			if (!url.ToLower().StartsWith("http://") && !url.ToLower().StartsWith("https://"))
 			{
 				builder.Append(ssl?"https://":"http://");
 			}
@@ -188,6 +188,7 @@ namespace homegrown.net
 				HttpWebResponse hwr = (HttpWebResponse)req.GetResponse();
 			
 				HttpStatusCode statusCode = hwr.StatusCode;
+				hwr.Close();
 				
 				if (statusCode == HttpStatusCode.OK)
 				{

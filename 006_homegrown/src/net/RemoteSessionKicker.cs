@@ -193,9 +193,9 @@ namespace homegrown.net {
 					// before asking for its next field at offset 0.
 					this.bufferFilled += bytesRead;
 
-					// A zero-byte read (peer closed) still reaches the current state with no new
-					// data.
-					if(this.remoteSessionKicker.stop) {
+					// A zero-byte read with nothing left to read means the peer closed; a read that
+					// asked for zero bytes (a count of 0) comes back with the peer still open.
+					if(this.remoteSessionKicker.stop || (bytesRead == 0 && this.socket.Poll(0, SelectMode.SelectRead) && this.socket.Available == 0)) {
 						this.socket.Close();
 						return;
 					}

@@ -49,7 +49,7 @@ namespace homegrown.net.util
 				// Loops over the address's own byte count. An IPv6 address against a 4-byte mask
 				// runs past the mask and ends up false through the catch.
 				for(int i = 0; i < realbits.Length && result != false; i++) {
-					result = ((realbits[i] & netmask[i]) == subnet[i]);
+					result = ((realbits[i] & netmask[i]) == (subnet[i] & netmask[i]));
 				}
 			} catch {
 				result = false;
