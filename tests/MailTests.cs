@@ -28,7 +28,10 @@ namespace BM5Launcher.Tests
             m.Cc.Add(new MailAddress("copy@example.org", null));
             m.Subject = "Log of the launcher";
             m.Body = "The log is attached.";
-            m.Attachments.Add(new MailAttachment("log", "text/plain", new MemoryStream(attached), "launcher.log"));
+            if (attached != null)
+            {
+                m.Attachments.Add(new MailAttachment("log", "text/plain", new MemoryStream(attached), "launcher.log"));
+            }
             return m;
         }
 
@@ -67,6 +70,22 @@ namespace BM5Launcher.Tests
                 MemoryStream content = new MemoryStream();
                 part.Content.DecodeTo(content);
                 Assert.Equal(attached, content.ToArray());
+            }
+        }
+
+        [Theory]
+        [InlineData("net20")]
+        [InlineData("quicksoft")]
+        public void SenderDeliversAnHtmlView(string kind)
+        {
+            using (SimpleSmtpServer server = start())
+            {
+                MailMessage m = message(null);
+                m.AlternateViews.Add(new MailAlternateView("text/html", new MemoryStream(Encoding.UTF8.GetBytes("<p>The log is attached.</p>"))));
+
+                sender(kind, server.Configuration.Port).Send(m);
+
+                Assert.Equal("<p>The log is attached.</p>", received(server).HtmlBody);
             }
         }
 

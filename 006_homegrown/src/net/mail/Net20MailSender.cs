@@ -163,7 +163,7 @@ namespace homegrown.net.mail
 				{
 					contentType += "; charset=" + message.Encoding.HeaderName;
 				}
-				AlternateView net20AlternateView = new AlternateView(alternateView.ContentStream, contentType);
+				AlternateView net20AlternateView = new AlternateView(alternateView.ContentStream, new System.Net.Mime.ContentType(contentType));
 				net20AlternateView.ContentId = alternateView.ContentId;
 				net20Message.AlternateViews.Add(net20AlternateView);
 			}
