@@ -85,14 +85,14 @@ namespace BM5Launcher.Tests
 				listener.FilePath = path;
 				listener.Encoding = Encoding.UTF8;
 				listener.Initialize();
-				listener.WriteLine("select * from tOrder", "ado");
+				listener.WriteLine("select * from tOrder where count < 5 and <b>", "ado");
 				listener.Fail("deadlock & retry");
 				listener.Close();
 
 				XmlDocument doc = new XmlDocument();
 				doc.Load(path);
 				XmlElement entry = (XmlElement)doc.SelectSingleNode("/root/element");
-				Assert.Equal("select * from tOrder", entry.InnerText);
+				Assert.Equal("select * from tOrder where count < 5 and <b>", entry.InnerText);
 				Assert.Equal("ado", entry.GetAttribute("detail"));
 				Assert.Equal("deadlock & retry", doc.SelectSingleNode("/root/failure").InnerText);
 			}

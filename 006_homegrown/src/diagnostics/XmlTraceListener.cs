@@ -87,7 +87,7 @@ namespace homegrown.diagnostics
 		internal class ParseCountingXmlTextWriter : CountingXmlTextWriter
 		{
 			#region constants (private static)
-			private static readonly string[] ENTITY_SUBS = new string[]{@"<", @">"};
+			private static readonly string[] ENTITY_SUBS = new string[]{@"&lt;", @"&gt;"};
 			private static readonly char[] REPLACE_CHARS = new char[]{'<', '>'};
 			#endregion
 
@@ -98,12 +98,12 @@ namespace homegrown.diagnostics
 			{}
 
 			/// <summary>
-			/// Splitting on '&lt;' and '&gt;' then re-adding them with WriteRaw lets callers embed
-			/// markup in trace text while everything else stays escaped.
+			/// Splitting on '&lt;' and '&gt;' then re-adding them with WriteRaw as the entities
+			/// &amp;lt; and &amp;gt; keeps the trace text escaped.
 			/// </summary>
 			public override void WriteString(string text)
 			{
-				// write angle brackets unescaped
+				// write angle brackets as entities
 				string[] parts = text.Split(REPLACE_CHARS);
 				// With no angle brackets Split gives a single part, and the text goes straight
 				// through.
