@@ -63,7 +63,7 @@ namespace homegrown.wmi
 		{
 			get
 			{
-				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_ComputerSystem").GetEnumerator();
+				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
 				if (moe.MoveNext())
 				{
 					ManagementObject machineInfo = (ManagementObject) moe.Current;
@@ -79,12 +79,10 @@ namespace homegrown.wmi
 		{
 			get
 			{
-				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_ComputerSystem").GetEnumerator();
+				ManagementObjectCollection.ManagementObjectEnumerator moe = WMIUtil.QueryWMI("SELECT * From Win32_OperatingSystem").GetEnumerator();
 				if (moe.MoveNext())
 				{
 					ManagementObject machineInfo = (ManagementObject) moe.Current;
-					// FreePhysicalMemory is not a property of Win32_ComputerSystem, so this relies
-					// on the default that GetWMIProperty returns.
 					return (ulong) WMIUtil.GetWMIProperty(machineInfo, "FreePhysicalMemory", 0);
 				}
 				else
