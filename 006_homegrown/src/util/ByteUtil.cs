@@ -57,14 +57,7 @@ namespace homegrown.util
 
 		public static bool AreEqual(this byte[] first, byte[] second)
 		{
-			if (first.Length != second.Length)
-				return false;
-			for (int i = 0; i < first.Length; i++)
-			{
-				if (first[i] != second[i])
-					return false;
-			}
-			return true;
+			return System.Linq.Enumerable.SequenceEqual(first, second);
 		}
 
 		/// <summary>
