@@ -626,7 +626,7 @@ namespace WibuKeyLib
             {
                 // Count is taken once. The loop stops after the first removal, so the captured
                 // value never goes stale while it is used as the bound.
-                int count = (int)this.m_aEventSinkHelpers.Count;
+                int count = this.m_aEventSinkHelpers == null ? 0 : (int)this.m_aEventSinkHelpers.Count;
                 int index = 0;
                 if (0 < count)
                 {
