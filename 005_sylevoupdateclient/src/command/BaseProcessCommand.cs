@@ -20,7 +20,7 @@ namespace sylevo.update.client.command
 				foreach(Process aProcess in Process.GetProcesses())
 				{
 
-					if (processName.ToLower().StartsWith(aProcess.ProcessName.ToLower()))
+					if (processName.ToLower() == aProcess.ProcessName.ToLower() || processName.ToLower() == aProcess.ProcessName.ToLower() + ".exe")
 					{
 						return aProcess;
 					}
