@@ -43,7 +43,7 @@ namespace sylevo.update.client.command
 				}
 				
 				
-				aExternalProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(this.ProcessName);
+				aExternalProcess.StartInfo.WorkingDirectory = Path.GetDirectoryName(aExternalProcess.StartInfo.FileName);
 				aExternalProcess.Start();
 				this.RaiseFinishedEvent();
 			}
