@@ -39,7 +39,10 @@ namespace sylevo.update.client.command
 		
 		public override void Execute()
 		{
-			Logger.DefaultLogger.Log(string.Format("stopping {0}", this.ProcessName));
+			if (Logger.DefaultLogger != null)
+			{
+				Logger.DefaultLogger.Log(string.Format("stopping {0}", this.ProcessName));
+			}
 			this.RaiseStartedEvent(string.Format("stopping {0}", this.ProcessName));
 			
 			try
