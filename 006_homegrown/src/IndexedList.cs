@@ -156,6 +156,18 @@ namespace homegrown
 				en.Current.Value.Modify(index, insert);
 			}
 		}
+		private void testIndexes(T oldItem, T item)
+		{
+			Dictionary<string, ListIndex>.Enumerator en = this.indexes.GetEnumerator();
+			while (en.MoveNext())
+			{
+				object key = this.GetKey(en.Current.Key, item);
+				if (oldItem == null || !object.Equals(this.GetKey(en.Current.Key, oldItem), key))
+				{
+					en.Current.Value.Test(key);
+				}
+			}
+		}
 		private void updateIndexes(T oldItem, T newItem, int index)
 		{
 			Dictionary<string, ListIndex>.Enumerator en = this.indexes.GetEnumerator();
@@ -188,6 +200,7 @@ namespace homegrown
 			{
 				return;
 			}
+			this.testIndexes(null, item);
 			// Appending at Count moves no existing position, so the shift can be skipped.
 			if (index < this.Count)
 			{
@@ -205,6 +218,7 @@ namespace homegrown
 			}
 			// The old item must still be in place while its key is computed, so the indexes are
 			// updated before the base replace. No events are raised for a replace.
+			this.testIndexes(base[index], item);
 			this.updateIndexes(base[index], item, index);
 			base.SetItem(index, item);
 		}
@@ -385,10 +399,10 @@ namespace homegrown
 			Dictionary<string, ListIndex>.Enumerator en = this.indexes.GetEnumerator();
 			while (en.MoveNext())
 			{
-				if (en.Current.Value.ContainsKey(key))
+				if (en.Current.Value.ContainsKey(key) && en.Current.Value[key].Count > 0)
 				{
 					// Takes the first stored position of the first index that has the key. That is
-					// not necessarily the lowest position, and an emptied list here would throw.
+					// not necessarily the lowest position; emptied lists are skipped.
 					return en.Current.Value[key][0];
 				}
 			}
@@ -445,7 +459,12 @@ namespace homegrown
 			// the positions that follow it.
 			while (indexes.Count > 0)
 			{
+				int count = this.Count;
 				this.RemoveAt(indexes[0]);
+				if (this.Count == count)
+				{
+					break;
+				}
 				indexes = this.IndexesOfKey(indexName, key);
 			}
 		}
@@ -454,7 +473,12 @@ namespace homegrown
 			List<int> indexes = this.IndexesOfKey(key);
 			while (indexes.Count > 0)
 			{
+				int count = this.Count;
 				this.RemoveAt(indexes[0]);
+				if (this.Count == count)
+				{
+					break;
+				}
 				indexes = this.IndexesOfKey(key);
 			}
 		}
