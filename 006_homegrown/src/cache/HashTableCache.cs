@@ -46,13 +46,13 @@ namespace homegrown.cache {
 
 		private void cleanupHT(Hashtable ht) {
 			ArrayList itemsToRemove = new ArrayList();
-			string key;
+			object key;
 			CacheItem item;
 			lock(ht.SyncRoot) {
 				foreach(DictionaryEntry entry in ht) {
-					// The "as string" casts assume string keys; removal then goes through those
+					// Keys are taken as stored, whatever their type; removal then goes through those
 					// keys.
-					key = entry.Key as string;
+					key = entry.Key;
 					item = entry.Value as CacheItem;
 					if (item.Expires < DateTimeService.UtcNow) {
 						itemsToRemove.Add(key);
@@ -60,7 +60,7 @@ namespace homegrown.cache {
 					}
 				}
 
-				foreach(string keyToRemove in itemsToRemove) {
+				foreach(object keyToRemove in itemsToRemove) {
 					ht.Remove(keyToRemove);
 				}
 			}
@@ -229,11 +229,25 @@ namespace homegrown.cache {
 		public override void Lock(object key, string group) {
 			object obj = GetLockObject(key, group);
 			Monitor.Enter(obj);
+			object current;
+			while ((current = GetLockObject(key, group)) != obj) {
+				Monitor.Exit(obj);
+				obj = current;
+				Monitor.Enter(obj);
+			}
 		}
 		
 		public override bool TryLock(object key, string group, int timeout) {
 			object ht = GetLockObject(key, group);
-			return Monitor.TryEnter(ht, timeout);
+			while (Monitor.TryEnter(ht, timeout)) {
+				object current = GetLockObject(key, group);
+				if (current == ht) {
+					return true;
+				}
+				Monitor.Exit(ht);
+				ht = current;
+			}
+			return false;
 		}
 
 		/// <summary>
@@ -245,8 +259,10 @@ namespace homegrown.cache {
 			if (ht == null) {
 				throw new InvalidOperationException("lock could not be found for given parameters, maybe lock wasn't called or a double release occured");
 			}
-			Monitor.Exit(ht);
-			RemoveLockObject(key, group);
+			lock(itemLocks) {
+				Monitor.Exit(ht);
+				RemoveLockObject(key, group);
+			}
 		}
 
 		private object GetLockObject(object key, string group) {
