@@ -75,13 +75,13 @@ namespace homegrown.data
 			}
 			
 			// The second pass catches columns that exist only in the target. Columns that differ
-			// on both sides are added twice, once from each direction.
+			// on both sides were already added by the first pass.
 			foreach(ColumnInfo tColumn in targetTable.Columns)
 			{
 				DiffColumnInfo info= new DiffColumnInfo(
 					sourceTable.Columns[tColumn.Name.ToLower()] as ColumnInfo,
 					tColumn);
-				if(info.DiffType!=DiffType.Matching) 
+				if(info.DiffType!=DiffType.Matching && info.DiffType!=DiffType.Differing) 
 				{
 					Columns.Add(info);
 					diffType = DiffType.Differing;
@@ -92,9 +92,8 @@ namespace homegrown.data
 			{
 				DiffIndexInfo info = new DiffIndexInfo(sIndex,
 					FindIndex(sIndex,targetTable));
-				// Unlike columns, only Differing indexes are kept; indexes that are missing or
-				// obsolete on one side are dropped without a record.
-				if (info.DiffType==DiffType.Differing)
+				// As with columns, every index that is not Matching is kept.
+				if (info.DiffType!=DiffType.Matching)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);
@@ -106,7 +105,7 @@ namespace homegrown.data
 				DiffIndexInfo info = new DiffIndexInfo(
 					FindIndex(tIndex,sourceTable),
 					tIndex);
-				if (info.DiffType==DiffType.Differing)
+				if (info.DiffType!=DiffType.Matching && info.DiffType!=DiffType.Differing)
 				{
 					diffType = DiffType.Differing;
 					Indexes.Add(info);
