@@ -59,8 +59,9 @@ namespace homegrown.data
          }
          foreach (TableInfo t in targetInfo.Tables)
          {
-            // Tables present on both sides can be added a second time from this pass when they
-            // differ.
+            // Tables present on both sides were already handled by the first pass.
+            if (sourceInfo.Tables[t.Name.ToLower()] != null)
+               continue;
             DiffTableInfo dtt = new DiffTableInfo((TableInfo) sourceInfo.Tables[t.Name.ToLower()], t);
             if (dtt.DiffType != DiffType.Matching)
             {
