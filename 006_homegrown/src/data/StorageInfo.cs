@@ -107,6 +107,10 @@ namespace homegrown.data
       {
          // When not Clean, an unknown name gives a null key, and Hashtable rejects null keys.
          object hashName = Clean ? (object)name.ToLower() : objectNames[name.ToLower()];
+         if (hashName == null)
+         {
+            return null;
+         }
          TableInfo ti = null;
          if (tableCache.ContainsKey(hashName))
          {
