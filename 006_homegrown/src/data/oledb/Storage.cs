@@ -441,7 +441,7 @@ namespace homegrown.data.oledb
                 // value. The field lists below read the value as it stands for the current table.
                 this.Info.Clean = t.Name.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' }) == -1;
                 t.Schema = IsNull(fullName, "TABLE_SCHEMA") ? "" : (string)fullName["TABLE_SCHEMA"];
-                t.Created = (DateTime)(IsNull(fullName, "DATE_CREATED") ? "" : fullName["DATE_CREATED"]);
+                t.Created = IsNull(fullName, "DATE_CREATED") ? DateTime.MinValue : (DateTime)fullName["DATE_CREATED"];
 
                 StringList fieldsBuilder = new StringList();
                 StringList fullFieldsBuilder = new StringList();
@@ -916,7 +916,7 @@ namespace homegrown.data.oledb
                 t.Info = this.Info;
                 t.Name = IsNull(view, "TABLE_NAME") ? "" : (string)view["TABLE_NAME"];
                 t.Schema = IsNull(view, "TABLE_SCHEMA") ? "" : (string)view["TABLE_SCHEMA"];
-                t.Created = (DateTime)(IsNull(view, "DATE_CREATED") ? "" : view["DATE_CREATED"]);
+                t.Created = IsNull(view, "DATE_CREATED") ? DateTime.MinValue : (DateTime)view["DATE_CREATED"];
 
                 StringList fieldsBuilder = new StringList();
                 StringList fullFieldsBuilder = new StringList();
