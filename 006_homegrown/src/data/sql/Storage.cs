@@ -230,7 +230,7 @@ namespace homegrown.data.sql
                ColumnInfo column = new ColumnInfo(table);
                column.Name = (string) crow["COLUMN_NAME"];
                column.IsNullable = crow["NULLABLE"].ToString().Equals("1");
-               // Codes without a case, or with an empty case, leave column.Type unset.
+               // Codes without a specific case are typed as Object.
                int type = int.Parse(crow["DATA_TYPE"].ToString());
                switch (type)
                {
@@ -247,33 +247,41 @@ namespace homegrown.data.sql
                      column.Type = System.Type.GetType("System.Int64");
                      break;
                   case 6:
+                     column.Type = System.Type.GetType("System.Double");
+                     break;
+                  case 7:
                      column.Type = System.Type.GetType("System.Single");
                      break;
                   case 3:
+                  case 2:
                      column.Type = System.Type.GetType("System.Double");
                      break;
                   case 11:
-                  case (-2):
                      column.Type = System.Type.GetType("System.DateTime");
                      break;
                   case (-9):
                   case 1:
+                  case (-8):
+                  case 12:
+                  case (-1):
+                  case (-10):
                      column.Type = System.Type.GetType("System.String");
                      break;
-                  case (-8):
-                  break;
                   case (-6):
-                  break;
+                     column.Type = System.Type.GetType("System.Byte");
+                     break;
+                  case (-2):
                   case (-4):
-                  break;
                   case (-3):
-                  break;
-                  case (-1):
-                  break;
+                     column.Type = System.Type.GetType("System.Byte[]");
+                     break;
+                  case (-11):
+                     column.Type = System.Type.GetType("System.Guid");
+                     break;
                   case 0:
-                  break;
-                  case 2:
-                  break;
+                  default:
+                     column.Type = System.Type.GetType("System.Object");
+                     break;
                }
                column.OrdinalPostition = int.Parse(crow["ORDINAL_POSITION"].ToString());
 
