@@ -350,8 +350,17 @@ namespace homegrown.diagnostics
 				// done while we've got exclusive lock
 				backupRoutine();
 
-				// we still need to dump the trace output, so recurse
-				initializeSafe();
+				// we still need to dump the trace output, so recurse; the new file starts empty
+				bool savedAppend = append;
+				append = false;
+				try
+				{
+					initializeSafe();
+				}
+				finally
+				{
+					append = savedAppend;
+				}
 			}
 		}
 		/// <summary>
