@@ -40,9 +40,9 @@ namespace homegrown.globalization
 		public Translator()
 		{
 			// Takes the first two letters of the current culture name. An invariant culture with
-			// an empty name makes Substring throw, and the static instance would then fail to
-			// initialise.
-			systemLanguage = CultureInfo.CurrentCulture.Name.Substring(0, 2).ToLower();
+			// an empty name keeps the "en" default.
+			string cultureName = CultureInfo.CurrentCulture.Name;
+			if(cultureName.Length >= 2) systemLanguage = cultureName.Substring(0, 2).ToLower();
 		}
 
 		public static string CurrentLanguage
@@ -189,7 +189,9 @@ namespace homegrown.globalization
 
 		public static Document GetTranslationDocument(Assembly assembly, string lang)
 		{
-			return GetTranslationInstance(assembly, lang).XmlDoc;
+			Translation lt = GetTranslationInstance(assembly, lang);
+			if(lt==null) return null;
+			return lt.XmlDoc;
 		}
 
 
@@ -230,14 +232,16 @@ namespace homegrown.globalization
 		public void ReplaceExternalResource(string resourcePath, string resourceName)
 		{
 			// Every file whose name starts with resourceName counts. The list is swapped in only
-			// if any matched, so an empty folder leaves the old translations in place.
+			// if any loaded, so an empty folder leaves the old translations in place.
 			string[] names = Directory.GetFiles(resourcePath, string.Format("{0}*.lang", resourceName));
 			TranslationList tl = new TranslationList();
+			bool loaded = false;
 			foreach(string name in names)
 			{
 				try
 				{
 					tl.Add(new Translation(resourceName, Document.LoadFile(name)));
+					loaded = true;
 				}
 				catch(IOException)
 				{
@@ -249,7 +253,7 @@ namespace homegrown.globalization
 				{
 				}
 			}
-			if(names.Length > 0) 
+			if(loaded) 
 			{
 				lock(externals.SyncRoot) externals[resourceName.ToLower()] = tl;
 				
@@ -363,10 +367,10 @@ namespace homegrown.globalization
 			Translation target;
 			foreach(Translation translation in overrideTranslations)
 			{
-				// If the assembly has no translation for the override's language, target is null
-				// and Override throws.
+				// If the assembly has no translation for the override's language, that override
+				// is skipped.
 				target = list[translation.Language];
-				target.Override(translation);
+				if(target!=null) target.Override(translation);
 			}
 		}
 		
@@ -395,9 +399,8 @@ namespace homegrown.globalization
 			TranslationList tl = GetTranslationList(indexMap, key);
 			if(tl!=null)
 			{
-				Translation translation = tl[lang];
-				// A null lang would throw in the list indexer's ToLower before any fallback, so
-				// callers send empty languages to the lang-less overloads.
+				Translation translation = lang==null?null:tl[lang];
+				// A null lang goes straight to the fallbacks.
 				if(translation==null&&this.currentLanguage!=null) translation = tl[this.currentLanguage];
 				if(translation==null) translation = tl[this.defaultLanguage];
 				if(translation==null) translation = tl[this.systemLanguage];
