@@ -41,6 +41,9 @@ namespace homegrown.list
 		public object Borrow(TimeSpan blockTimeout)
 		{
 			Monitor.Enter(syncRoot);
+			bool locked = true;
+			try
+			{
 			object obj = borrow();
             // TimeSpan.Zero never waits and returns null when the pool is exhausted.
             if (obj == null && blockTimeout != TimeSpan.Zero)
@@ -50,19 +53,37 @@ namespace homegrown.list
                 // signals it.
                 waitHandleQueue.Enqueue(wh);
                 Monitor.Exit(syncRoot);
+                locked = false;
 
+                bool signalled = true;
                 if (blockTimeout == TimeSpan.MaxValue)
                     wh.WaitOne();
                 else
-                    wh.WaitOne(blockTimeout, false);
+                    signalled = wh.WaitOne(blockTimeout, false);
                 // One more try after a signal or a timeout. This can still give null if another
                 // thread took the object first.
                 Monitor.Enter(syncRoot);
+                locked = true;
+                if (!signalled)
+                {
+                    int count = waitHandleQueue.Count;
+                    for (int i = 0; i < count; ++i)
+                    {
+                        object h = waitHandleQueue.Dequeue();
+                        if (h != wh)
+                            waitHandleQueue.Enqueue(h);
+                    }
+                }
                 obj = borrow();
                 
             }
-            Monitor.Exit(syncRoot);
 			return obj;
+			}
+			finally
+			{
+				if (locked)
+					Monitor.Exit(syncRoot);
+			}
 		}
 		
 		public void Return(object obj)
