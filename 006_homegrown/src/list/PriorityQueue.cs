@@ -195,6 +195,8 @@ namespace homegrown.list
 				{
 					Element e = (Element)buffer[0];
 					buffer.RemoveAt(0);
+					if(buffer.Count > 0)
+						handle.Set();
 					return e.Value;
 				}
 			}
