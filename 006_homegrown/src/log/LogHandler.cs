@@ -34,26 +34,38 @@ namespace homegrown.log
 		{
 			// The synchronized wrapper locks queue.SyncRoot, the same lock WorkQueue takes.
 			Queue.Synchronized(queue).Enqueue(e);
+			lock(queue.SyncRoot)
+			{
+				Monitor.Pulse(queue.SyncRoot);
+			}
 		}
 
 		protected virtual void WorkQueue()
 		{	
-			try
+			while(true)
 			{
-				lock(queue.SyncRoot)
+				try
 				{
-					// Handles a single entry per thread. Dequeue on an empty queue throws
-					// InvalidOperationException, which is caught below.
-					LogEntry e = (LogEntry)queue.Dequeue();
-					WriteEntry(e);
+					lock(queue.SyncRoot)
+					{
+						// Waits until an entry is queued, then handles it.
+						while(queue.Count == 0)
+							Monitor.Wait(queue.SyncRoot);
+						LogEntry e = (LogEntry)queue.Dequeue();
+						WriteEntry(e);
+					}
 				}
-			}
-			catch(Exception ex)
-			{
-				//if System is under heavy load
-				//sometimes the event receiver thread tryes to read from an empty
-				//queue
-				//or FileHandle's are not released
+				catch(ThreadInterruptedException)
+				{
+					return;
+				}
+				catch(Exception ex)
+				{
+					//if System is under heavy load
+					//sometimes the event receiver thread tryes to read from an empty
+					//queue
+					//or FileHandle's are not released
+				}
 			}
 		}
 
