@@ -42,8 +42,8 @@ namespace homegrown.log.backup
 				string file = Path.GetFileName(filename);
 				string file1 = Path.GetFileNameWithoutExtension(filename);
 				string ext = file.Substring(file1.Length);
-				string dest = Path.GetDirectoryName(filename) +
-					@"\" + file1 + _next;
+				string dest = Path.Combine(Path.GetDirectoryName(filename),
+					file1 + _next);
 				if (!StringUtil.IsEmpty(ext))
 					dest += ext;
     			if (File.Exists(filename))
