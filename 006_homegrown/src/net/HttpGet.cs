@@ -147,6 +147,9 @@ namespace homegrown.net
 		/// Loads a Url.
 		/// </summary>
 		public override void Execute() {
+			HttpWebResponse response = null;
+			Stream stream = null;
+			Stream target = null;
 			try{
 				RaisePendingEvent(downloadingMessage);
 				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
@@ -161,8 +164,8 @@ namespace homegrown.net
 				if(maximumRedirects!=-1)
 					request.MaximumAutomaticRedirections=maximumRedirects;
 
-				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-				Stream stream  = response.GetResponseStream();
+				response = (HttpWebResponse)request.GetResponse();
+				stream  = response.GetResponseStream();
 		
 				string contentlen=response.Headers["Content-Length"];
 				// A missing or unparsable Content-Length yields -1, which switches the UI to the
@@ -184,7 +187,7 @@ namespace homegrown.net
 				// body raises no progress.
 				if(length>0)
 					RaiseProgressedEvent(i);
-				Stream target=getTargetStream();
+				target=getTargetStream();
 				while(len > 0)
 				{
 					target.Write(Buffer,0,len);
@@ -241,6 +244,15 @@ namespace homegrown.net
 			catch(Exception e)
 			{
 				RaiseErrorEvent(e);
+			}
+			finally
+			{
+				if(target!=null)
+					target.Close();
+				if(stream!=null)
+					stream.Close();
+				if(response!=null)
+					response.Close();
 			}
 			
 
