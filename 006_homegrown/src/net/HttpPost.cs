@@ -304,9 +304,8 @@ namespace homegrown.net
 
 				Stream responseStream =  response.GetResponseStream();
 
-				// The reply is decoded with the system's default ANSI code page, whatever charset
-				// the server declares.
-				StreamReader responseStreamReader= new StreamReader(responseStream, Encoding.Default);
+				// The reply is decoded as UTF-8, whatever charset the server declares.
+				StreamReader responseStreamReader= new StreamReader(responseStream, Encoding.UTF8);
 				char[] buffer = new char[256];
 				int count= responseStreamReader.Read(buffer, 0, 256);
 				StringBuilder sb = new StringBuilder();
