@@ -129,6 +129,18 @@ namespace homegrown.net
 			return null;
 		}
 		
+		private static IPAddress firstIPv4(IPAddress[] list)
+		{
+			foreach (IPAddress a in list)
+			{
+				if (a.AddressFamily == AddressFamily.InterNetwork)
+				{
+					return a;
+				}
+			}
+			return list[0];
+		}
+		
 		public int TimeOut
 		{
 			get 
@@ -155,6 +167,7 @@ namespace homegrown.net
 		/// </summary>
 		public void PingHost(string host)
 		{
+			Socket socket = null;
 			try
 			{
 				if (StringUtil.IsEmpty(host))
@@ -170,9 +183,8 @@ namespace homegrown.net
 				
 				state = PingState.Unknown;
 				
-				// On every early return the socket is left unclosed; only the loop's fall-through
-				// reaches Close.
-				Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Icmp);
+				// The socket is closed in the finally block on every return path.
+				socket = new Socket(AddressFamily.InterNetwork, SocketType.Raw, ProtocolType.Icmp);
 	
 				// Set the timeout for send call to timeout
 				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, timeOut);
@@ -195,14 +207,14 @@ namespace homegrown.net
 					state = PingState.HostNotFound;
 					return;
 				}
-				IPEndPoint ipepServer = new IPEndPoint(hostEntry.AddressList[0], 0);
+				IPEndPoint ipepServer = new IPEndPoint(firstIPv4(hostEntry.AddressList), 0);
 				EndPoint epServer = (EndPoint)ipepServer;
 				
 				// Get host address and create an end point that represents
 				// the host.  Port Number doesn't matter in the IPE.
 				string strHostName = Dns.GetHostName();
 				localHost = Dns.GetHostEntry(strHostName);
-				IPEndPoint ipepLocalServer = new IPEndPoint(localHost.AddressList[0], 0);
+				IPEndPoint ipepLocalServer = new IPEndPoint(IPAddress.Any, 0);
 				EndPoint epFrom = (EndPoint)ipepLocalServer;
 	
 				int nPacketSize = 0;
@@ -282,8 +294,8 @@ namespace homegrown.net
 				{
 					try
 					{
-						// Any ICMP packet received counts as success; the reply type and
-						// identifier are not checked.
+						// Only an echo reply carrying our identifier counts as success;
+						// other ICMP packets are skipped.
 						nBytes = socket.ReceiveFrom(ReceiveBuffer, 256, 0, ref epFrom);
 						if(nBytes == SOCKET_ERROR)
 						{
@@ -292,8 +304,13 @@ namespace homegrown.net
 						}
 						if(nBytes > 0)
 						{
-							state = PingState.OK;
-							return;
+							int ihl = (ReceiveBuffer[0] & 0x0F) * 4;
+							if (nBytes >= ihl + 8 && ReceiveBuffer[ihl] == 0
+								&& BitConverter.ToUInt16(ReceiveBuffer, ihl + 4) == icmpPacket.Identifier)
+							{
+								state = PingState.OK;
+								return;
+							}
 						}
 					}
 					catch {}
@@ -313,6 +330,13 @@ namespace homegrown.net
 			catch
 			{
 				state = PingState.Unknown;
+			}
+			finally
+			{
+				if (socket != null)
+				{
+					socket.Close();
+				}
 			}
 		}
 		
