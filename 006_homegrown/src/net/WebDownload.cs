@@ -113,7 +113,20 @@ namespace homegrown.net {
 			// Get the new data and the stream that is reading the data.
 			Stream responseStream = info.ResponseStream;
 			// End the call; put count of characters read into bytesRead.
-			int bytesRead = responseStream.EndRead(asyncResult);
+			int bytesRead;
+			try {
+				bytesRead = responseStream.EndRead(asyncResult);
+			} catch {
+				responseStream.Close();
+				// A broken read gives the caller null, as a failed response does.
+				info.useFastBuffers = true;
+				info.dataBufferFast = null;
+				if(info.ProgressCallback != null) {
+					info.ProgressCallback(-2, -2); // -2 means error
+				}
+				allDone.Set();
+				return;
+			}
 			// If some data has been read, store it into the data buffer.
 			if(bytesRead > 0) {
 				if(info.useFastBuffers) {
