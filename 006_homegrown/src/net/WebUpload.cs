@@ -89,6 +89,8 @@ namespace homegrown.net {
 				requestStream.Close();
 
 				this.response = req.GetResponse() as HttpWebResponse;
+				if (this.response != null)
+					this.response.Close();
 
 			} catch(Exception x) {
 				this.RaiseErrorEvent(x);
