@@ -77,8 +77,8 @@ namespace homegrown.net
             {
                 string _addrString = addrString.Trim();
 
-                // Only digits, dots and colons pass, so a host name or a port suffix in the header
-                // is rejected before parsing.
+                // Only hex digits, dots and colons pass, so most host names in the header are
+                // rejected before parsing.
                 if (!AllowedIpAddrChars.IsMatch(_addrString))
                 {
                     throw new ArgumentException("Invalid ip address string '" + _addrString + "'", "xForwardedForHeader", null);
@@ -180,7 +180,7 @@ namespace homegrown.net
         /// <summary>
         /// Only a character filter; IPAddress.Parse does the real validation.
         /// </summary>
-        private static readonly Regex AllowedIpAddrChars = new Regex("^[0-9.:]+$");
+        private static readonly Regex AllowedIpAddrChars = new Regex("^[0-9a-fA-F.:]+$");
 
         private readonly bool _trustAll;
         private readonly IList _trustedServers;
