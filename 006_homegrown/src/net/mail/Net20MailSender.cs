@@ -58,7 +58,10 @@ namespace homegrown.net.mail
 
 			System.Net.Mail.MailMessage net20Message = this.BuildNet20Message(message);
 
-			this._client.Send(net20Message);
+			lock(this._client)
+			{
+				this._client.Send(net20Message);
+			}
 		}
 
 		public IAsyncResult BeginSend(MailMessage message)
@@ -74,8 +77,7 @@ namespace homegrown.net.mail
 		}
 
 		/// <summary>
-		/// Does not wait for completion; callers must wait on AsyncWaitHandle first, otherwise a
-		/// send still in progress reports no error.
+		/// Waits for the send to complete and rethrows any error it raised.
 		/// </summary>
 		public void EndSend(IAsyncResult result)
 		{
@@ -96,6 +98,11 @@ namespace homegrown.net.mail
 				throw new ArgumentException("Not supported async result", "result");
 			}
 			
+			if(!senderResult.IsCompleted)
+			{
+				senderResult.AsyncWaitHandle.WaitOne();
+			}
+
 			if(senderResult.RaisedException != null)
 			{
 				throw senderResult.RaisedException;
