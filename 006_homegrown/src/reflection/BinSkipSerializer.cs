@@ -405,8 +405,13 @@ namespace homegrown.reflection
 					{
 						Class c = this.reflector.GetClass(l[i].GetType().FullName);
 						if (c != null)
+						{
 							this.DoSerialize(l[i], w, c, skips);
+							continue;
+						}
 					}
+					w.Write(REFERENCE);
+					w.Write(-1);
 				}
 			}
 			else
