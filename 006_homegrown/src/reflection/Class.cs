@@ -365,8 +365,7 @@ namespace homegrown.reflection
 						return name;
 					}
 					// Splits at the last dot: "a.b.C" gives namespace "a.b" and name "C". A value
-					// without a dot clears both the namespace and the name. The lower-case
-					// namespace is then left at its previous value.
+					// without a dot clears the namespace and becomes the name.
 					set{
 						if(value.IndexOf(".") > -1)
 						{
@@ -374,7 +373,10 @@ namespace homegrown.reflection
 							this.nameSpcLowerCase = this.namespc.ToLower(Translator.LatinCulture);
 						}
 						else
+						{
 							this.namespc = "";
+							this.nameSpcLowerCase = "";
+						}
 
 						if(!namespc.Equals(""))
 						{
@@ -382,7 +384,10 @@ namespace homegrown.reflection
 							this.nameLowerCase = this.name.ToLower(Translator.LatinCulture);
 						}
 						else
-							this.name = "";
+						{
+							this.name = value.Substring(value.LastIndexOf(".")+1);
+							this.nameLowerCase = this.name.ToLower(Translator.LatinCulture);
+						}
 					}
 		}
 
