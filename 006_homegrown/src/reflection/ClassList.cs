@@ -33,12 +33,31 @@ namespace homegrown.reflection
  		}
 
 		/// <summary>
-		/// Removing does not update the indexes, and the stored positions shift with the list.
-		/// After a removal, indexed lookups can return a different class.
+		/// Removing rebuilds the indexes, so the stored positions follow the shifted list.
 		/// </summary>
 		internal void Remove(Class c)
 		{
 			this.List.Remove(c);
+			fullNameIndex.Clear();
+			nameIndex.Clear();
+			hashIndex.Clear();
+			for(int i = 0; i < this.List.Count; i++)
+			{
+				Class k = (Class)this.List[i];
+				if(!this.fullNameIndex.Contains(k.FullNameLowerCase))
+					fullNameIndex.Add(k.FullNameLowerCase, i);
+				if(!this.nameIndex.Contains(k.NameLowerCase))
+					nameIndex.Add(k.NameLowerCase, i);
+				if(!this.hashIndex.Contains(StringUtil.Get11Hashcode(k.FullName)))
+					hashIndex.Add(StringUtil.Get11Hashcode(k.FullName), i);
+			}
+		}
+
+		protected override void OnClear()
+		{
+			fullNameIndex.Clear();
+			nameIndex.Clear();
+			hashIndex.Clear();
 		}
 
         private Hashtable fullNameIndex = new Hashtable();
