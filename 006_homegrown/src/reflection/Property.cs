@@ -419,6 +419,8 @@ namespace homegrown.reflection
 					return XmlConvert.ToInt16(v);
 				case "System.Int32":
 					return XmlConvert.ToInt32(v);
+				case "System.UInt32":
+					return XmlConvert.ToUInt32(v);
 				case "System.Int64":
 					return XmlConvert.ToInt64(v);
 				case "System.Single":
