@@ -25,9 +25,16 @@ namespace homegrown.reflection
 
 		public void Remove(Property p)
 		{
-			// Both indexes are left unchanged, so stored positions can then point to the wrong
-			// item.
+			// Both indexes are rebuilt, so stored positions match the shifted items.
 			List.Remove(p);
+			nameIndex.Clear();
+			hashIndex.Clear();
+			for(int i = 0; i < List.Count; i++)
+			{
+				Property q = (Property)List[i];
+				nameIndex.Add(q.NameLowerCase,i);
+				hashIndex.Add(homegrown.util.StringUtil.Get11Hashcode(q.Name),i);
+			}
 		}
 
 		public Property this[int index]
