@@ -125,7 +125,9 @@ namespace homegrown.server {
 			try {
 				response = this.SendCommand(s);
 			} catch (Exception ex) {
-				this.log.Log("Error while logging on", ex);
+				if (this.log != null) {
+					this.log.Log("Error while logging on", ex);
+				}
 			}
 
 			if (StringConverter.IsEmpty(response)) {
