@@ -263,10 +263,11 @@ namespace homegrown.text
 					// last write, not from thread start.
 					DateTime start = DateTime.Now;
 					#region wait for logMessage or idle time for
-					// idleSeconds == -1 waits forever; any other value ends the wait once that
-					// many seconds pass with an empty queue. With 0 or a negative value other than
-					// -1 the loop never waits and the thread stops as soon as the queue is empty.
-					while(logQueue.Count == 0 &&
+					// idleSeconds == -1 waits until a message arrives or the logger stops; any other
+					// value ends the wait once that many seconds pass with an empty queue. With 0 or
+					// a negative value other than -1 the loop never waits and the thread stops as
+					// soon as the queue is empty.
+					while(IsRunning && logQueue.Count == 0 &&
 						  (idleSeconds == -1 ||
 						   (DateTime.Now-start).TotalSeconds < idleSeconds)){
 						if(idleSeconds > 0){
@@ -282,9 +283,11 @@ namespace homegrown.text
 					}else{
 						#region stop if no log message during idle time
 						// Called on the writer thread itself: IsRunning becomes false and the Join
-						// on this thread returns after its timeout, then the loop condition ends
-						// the thread.
-						stop();
+						// on this thread returns after its timeout, then the thread returns.
+						if(IsRunning){
+							stop();
+						}
+						return;
 						#endregion
 					}
 				}
@@ -511,6 +514,9 @@ namespace homegrown.text
 		private void stop(){
 			// Cleared first so both loops see the stop request before the joins.
 			IsRunning = false;
+			lock(lockObject){
+				Monitor.PulseAll(lockObject);
+			}
 			if(logThread != null){
 				if(logThread.IsAlive){
 					// Waits at most one second; the writer ends only once the queue is empty, so
@@ -748,7 +754,7 @@ namespace homegrown.text
 		/// <param name="maxLevel">The maximal level of messages to be logged to the file.</param>
 		public Logger(string fileName, string fieldSeparator, int timeoutSeconds, LoggerLevel maxLevel)
 		{
-			this.fileName = fileName;
+			this.FileName = fileName;
 			this.fieldSeparator = fieldSeparator;
 			this.idleSeconds = timeoutSeconds;
 			this.logLevel = maxLevel;
