@@ -157,12 +157,12 @@ namespace homegrown.text
 			StringBuilder builder = new StringBuilder();
 			for(int i=0;i<temp.Length;i++)
 			{
-				// The cast to byte keeps only the low 8 bits of the char, so the test depends on
-				// those bits and not on the full code point.
-				if((byte)temp[i] > 127)
-					builder.Append("\\u");
-
-				builder.Append(temp[i]);
+				// Characters above 127 are written as \uN with the signed 16-bit value, followed
+				// by one fallback character as \uc1 expects.
+				if(temp[i] > 127)
+					builder.Append("\\u").Append((short)temp[i]).Append('?');
+				else
+					builder.Append(temp[i]);
 			}
 
 			return builder.ToString();
@@ -325,12 +325,15 @@ namespace homegrown.text
 		public void Clear()
 		{
 			// Also empties the colour and font tables, so indices start again from 1 and 0. The
-			// current colours and font are kept.
+			// current colours and font are kept and written again at the start of the text.
 			rtf = new StringBuilder();
 			colors.Clear();
 			fonts.Clear();
 			colorTable = new StringBuilder();
 			fontTable = new StringBuilder();
+			Font font = currentFont;
+			currentFont = null;
+			Append("", currentForeColor, font);
 		}
 		#endregion
 
@@ -372,7 +375,7 @@ namespace homegrown.text
 				StringBuilder builder = new StringBuilder();
 				builder.Append(RTF_PREFIX);
 				builder.Append(rtf.ToString());
-				builder.Append(RTF_SUFFIX);
+				builder.Append("\\par\n");
 
 				return builder.ToString();
 			}
@@ -392,13 +395,15 @@ namespace homegrown.text
 
 		/// <summary>
 		/// Registers the font and the foreground colour first, so they get font index 0 and colour
-		/// index 1. The background colour is not registered, and currentFont stays null until the
-		/// first Append.
+		/// index 1. The background colour is not registered; the given colours and font become
+		/// the current ones.
 		/// </summary>
 		public RtfBuilder(Color foreColor, Color backColor, Font font)
 		{
 			GetFont( font );
 			GetColor( foreColor );
+			currentBackColor = backColor;
+			Append( "", foreColor, backColor, font );
 		}
 		#endregion
 	}
