@@ -714,17 +714,17 @@ namespace homegrown.text
 			{
 				if(format != null)
 				{
-					// A part missing from format gives "", and ToInt32("") throws. So every part
-					// from year down to milliseconds must be in the format, or the call fails with
-					// StringConverterException.
+					// A date part missing from format gives "", and ToInt32("") throws. So year,
+					// month and day must be in the format, or the call fails with
+					// StringConverterException. Missing time parts are taken as zero.
 					var year = ToInt32(MaskedSubString(v, format, 'y'));
 					var month = ToInt32(MaskedSubString(v, format, 'M'));
 					var day = ToInt32(MaskedSubString(v, format, 'd'));
 
-					var hour = ToInt32(MaskedSubString(v, format, 'H'));
-					var minute = ToInt32(MaskedSubString(v, format, 'm'));
-					var second = ToInt32(MaskedSubString(v, format, 's'));
-					var millisecond = ToInt32(MaskedSubString(v, format, 'f'));
+					var hour = ToInt32OrZero(MaskedSubString(v, format, 'H'));
+					var minute = ToInt32OrZero(MaskedSubString(v, format, 'm'));
+					var second = ToInt32OrZero(MaskedSubString(v, format, 's'));
+					var millisecond = ToInt32OrZero(MaskedSubString(v, format, 'f'));
 
 					return new DateTime(year,month,day,hour,minute,second,millisecond);
 				}
@@ -737,6 +737,11 @@ namespace homegrown.text
 			{
 				throw new StringConverterException("Error while converting " + v, e);
 			}
+		}
+
+		private static int ToInt32OrZero(string v)
+		{
+			return v == "" ? 0 : ToInt32(v);
 		}
 
 		/// <summary>
