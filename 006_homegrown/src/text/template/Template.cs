@@ -127,7 +127,7 @@ namespace homegrown.text.template
 					if(stringFormat != null)
 						tw.Write("{0:" + stringFormat + "}", obj);
 					else
-						tw.Write(obj.ToString());
+						tw.Write(obj);
 				}
 			}
 
