@@ -55,7 +55,7 @@ namespace homegrown.xml
 			{
 				// Reading this can change the document: with no leading declaration, an ISO-8859-1
 				// one is inserted as the first child.
-				if(declaration == null)
+				if(declaration == null || declaration.ParentNode != this)
 				{
 					if(this.ChildNodes.Count > 0)
 					{
