@@ -21,7 +21,7 @@ namespace homegrown.xml
 				 int i = (int)p.GetValue(o, null);
 				 returnVal.AppendChild(doc.CreateTextNode(i.ToString()));
 			 }
-			 else if(p.PropertyType.IsValueType || p.PropertyType.FullName.Equals("System.String"))			  
+			 else if((p.PropertyType.IsValueType || p.PropertyType.FullName.Equals("System.String")) && p.GetIndexParameters().Length == 0)			  
 			 { 
 				 if (p.GetValue(o, null) != null)
 				 {returnVal.AppendChild(doc.CreateTextNode(p.GetValue(o, null).ToString()));}
@@ -29,6 +29,7 @@ namespace homegrown.xml
 			 else if(p.PropertyType.FullName.Equals("System.Collections.Hashtable"))					  
 			 { 
 				 Hashtable h = (Hashtable)p.GetValue(o, null);
+				 if (h == null) return returnVal;
 				 IDictionaryEnumerator d = h.GetEnumerator();
 				 while(d.MoveNext())				 
 				 {
