@@ -11,6 +11,12 @@ namespace homegrown.xml
 	/// </summary>
 	public class Transformer 
 	{ 
+		private sealed class Utf8StringWriter : StringWriter
+		{
+			public Utf8StringWriter(StringBuilder sb) : base(sb) {}
+			public override System.Text.Encoding Encoding { get { return System.Text.Encoding.UTF8; } }
+		}
+
 		public static string Transform(Document xml, Document xsl) 
 		{ 
 			XslTransform transform = new XslTransform();
@@ -19,7 +25,7 @@ namespace homegrown.xml
 			// resolve here but not in the overloads that pass null.
 			transform.Load(xsl, resolver, null); 
 			StringBuilder sb = new StringBuilder();
-			StringWriter sw = new StringWriter(sb);
+			StringWriter sw = new Utf8StringWriter(sb);
 			transform.Transform(xml, null, sw, null);
 			return sb.ToString();
 		} 
@@ -88,7 +94,7 @@ namespace homegrown.xml
 			XslTransform transform = new XslTransform();
 			transform.Load(xsl, null, null); 
 			StringBuilder sb = new StringBuilder();
-			StringWriter sw = new StringWriter(sb);
+			StringWriter sw = new Utf8StringWriter(sb);
 			transform.Transform(xml, null, sw, null);
 			return sb.ToString();
 		} 
@@ -147,7 +153,7 @@ namespace homegrown.xml
 			XslTransform transform = new XslTransform();
 			transform.Load(xsl, null, null); 
 			StringBuilder sb = new StringBuilder();
-			StringWriter sw = new StringWriter(sb);
+			StringWriter sw = new Utf8StringWriter(sb);
 			transform.Transform(xml, null, sw, null);
 			return sb.ToString();
 		} 
