@@ -122,8 +122,21 @@ namespace homegrown.xml.xsl
 		private void loadFileToXslTransform(object sender, FileSystemEventArgs e) {
 			// The watcher raises events on a pool thread, often several for one save; each reload
 			// takes the lock, so transforms wait for it to finish.
-			lock (_sync)
-				_xslTransform.Load( XslFilePath );
+			lock (_sync) {
+				if (e == null) {
+					_xslTransform.Load( XslFilePath );
+					return;
+				}
+				try {
+					// A watcher reload builds a new stylesheet and swaps it in only when it loads
+					// completely; otherwise the previous one stays and a later event reloads it.
+					XslTransform loaded = new XslTransform();
+					loaded.Load( XslFilePath );
+					_xslTransform = loaded;
+				}
+				catch (Exception) {
+				}
+			}
 		}
 
 		public void Transform(IXPathNavigable input, XmlWriter output) {
