@@ -19,8 +19,8 @@ namespace homegrown.app
             AppParameter p = null;
             for (int index = 0; index < sl.Count; index++)
             {
-                // An empty token makes the first-character test throw.
-                if (sl[index][0] == '-' || sl[index][0] == '/')
+                // An empty token is never a switch.
+                if (sl[index].Length > 0 && (sl[index][0] == '-' || sl[index][0] == '/'))
                 {
                     p = new AppParameter(sl[index].Substring(1));
                     Add(p);
