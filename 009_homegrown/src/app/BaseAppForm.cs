@@ -43,7 +43,7 @@ namespace homegrown.app
         }
         protected virtual void InitializeChildForm(BaseAppForm<T> childForm)
         {
-            childForm.app = this.app;
+            childForm.app = this.App;
         }
         protected void DetachApp()
         {
@@ -62,7 +62,7 @@ namespace homegrown.app
         public TDialog CreateChildForm<TDialog>(params object[] constructorArguments) where TDialog : BaseAppForm<T>
         {
             List<object> cargs = new List<object>();
-            cargs.Add(this.app);
+            cargs.Add(this.App);
             cargs.AddRange(constructorArguments);
             // The shared app is passed as the first constructor argument, so dialog types need a
             // constructor taking it first.
@@ -232,7 +232,7 @@ namespace homegrown.app
         private void backgroundWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             lastWorkStart = DateTime.Now;
-            progressTimer.Start();
+            this.Invoke(new MethodInvoker(progressTimer.Start));
             OnDoWork(e);
         }
         private void cmd_Progressed(object sender, CommandEventArgs e)
