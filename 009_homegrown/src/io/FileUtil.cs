@@ -130,17 +130,32 @@ namespace homegrown.io {
 			if (path1.Equals(path2, sc.CurrentCultureIgnoreCase)) {
 				return "";
 			}
-			if (path1.StartsWith(path2, sc.CurrentCultureIgnoreCase)) {
-				// The extra 1 skips the separator after the shorter path; e.g. path1 "C:\a\b",
-				// path2 "C:\a" gives "b". The prefix test is plain text, so "C:\ab" against "C:\a"
-				// also matches and returns the text after one more character.
-				return path1.Substring(path2.Length + 1); 
+			// The shorter path must be a parent folder; e.g. path1 "C:\a\b", path2 "C:\a" gives
+			// "b", while "C:\ab" against "C:\a" does not match.
+			string rel = ChildPart(path1, path2);
+			if (rel != null) {
+				return rel; 
 			}
-			if (path2.StartsWith(path1, sc.CurrentCultureIgnoreCase)) {
-				return path2.Substring(path1.Length + 1);
+			rel = ChildPart(path2, path1);
+			if (rel != null) {
+				return rel;
 			}
 			// Unrelated paths return path1 unchanged.
 			return path1;
+		}
+
+
+		private static string ChildPart(string longer, string shorter) {
+			if (!longer.StartsWith(shorter, sc.CurrentCultureIgnoreCase)) {
+				return null;
+			}
+			if (shorter.Length > 0 && (shorter[shorter.Length - 1] == P.DirectorySeparatorChar || shorter[shorter.Length - 1] == P.AltDirectorySeparatorChar)) {
+				return longer.Substring(shorter.Length);
+			}
+			if (longer.Length > shorter.Length && (longer[shorter.Length] == P.DirectorySeparatorChar || longer[shorter.Length] == P.AltDirectorySeparatorChar)) {
+				return longer.Substring(shorter.Length + 1);
+			}
+			return null;
 		}
 
 
