@@ -259,6 +259,18 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void AnEmptyArgumentLeavesTheOtherSwitchesRead()
+        {
+            OnUiThread(profile =>
+            {
+                Window w = new Window("", "-silent");
+
+                Assert.True(w.App.SilentMode);
+                w.Form.Dispose();
+            });
+        }
+
+        [Fact]
         public void AppAskedForWithLThatCannotStartYetStaysQueuedAndTheAppsOpen()
         {
             OnUiThread(profile =>
