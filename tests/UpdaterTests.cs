@@ -11,6 +11,7 @@ using Microsoft.CSharp;
 using sylevo.bookmaker5.BM5Launcher;
 using sylevo.update;
 using sylevo.update.client;
+using sylevo.update.client.command;
 using sylevo.bookmaker5.standin;
 using Xunit;
 
@@ -127,6 +128,44 @@ namespace BM5Launcher.Tests
             Assert.True(File.Exists(Path.Combine(target, "data", "keep.txt")));
             Assert.False(File.Exists(Path.Combine(target, "update.xml")));
             waitFor(Path.Combine(target, "started.exe.ran"));
+        }
+
+        [Fact]
+        public void StartProcessRunsTheProgramInItsOwnFolder()
+        {
+            string target = Path.Combine(root, "target");
+            Directory.CreateDirectory(target);
+            CompilerParameters options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(target, "cwd.exe") };
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options,
+                "class Cwd { static void Main() { System.IO.File.WriteAllText(\"cwd.ran\", \"\"); } }").Errors.HasErrors);
+
+            new StartProcess("cwd.exe") { TargetFolder = target }.Execute();
+
+            waitFor(Path.Combine(target, "cwd.ran"));
+        }
+
+        [Fact]
+        public void StopProcessStopsOnlyTheProcessOfItsName()
+        {
+            // Mono names a process after its binary, so a copy of sleep stands for the running app.
+            string name = "bm5stop" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            File.Copy("/bin/sleep", Path.Combine(root, name));
+            Process running = Process.Start(Path.Combine(root, name), "60");
+            try
+            {
+                new StopProcess(name + ".OddsTV2").Execute();
+                Assert.False(running.WaitForExit(1000));
+
+                new StopProcess(name + ".exe").Execute();
+                Assert.True(running.WaitForExit(5000));
+            }
+            finally
+            {
+                if (!running.HasExited)
+                {
+                    running.Kill();
+                }
+            }
         }
 
         [Fact]
