@@ -50,6 +50,7 @@ namespace BM5Launcher.Tests
             Assert.Same(typeof(BM5LauncherApp).Assembly, lib.Assembly);
             Assert.Equal(typeof(GetUpdateApplications), F.GetClass("sylevo.update.GetUpdateApplications").Type);
             Assert.Equal(typeof(Schedule), F.GetClass(StringUtil.Get11Hashcode("homegrown.util.Schedule")).Type);
+            Assert.Equal(typeof(TerminalInterface), F.GetClass(typeof(TerminalInterface)).Type);
         }
 
         [Fact]
@@ -273,6 +274,7 @@ namespace BM5Launcher.Tests
             cache.Put("short", "S", 60);
             cache.Put("short", "group", "G", 60);
             cache.Put("long", "L", 600);
+            cache.Put(7, "I", 60);
             Assert.Equal("S", cache["short"]);
 
             clock.Now = clock.Now.AddSeconds(61);
@@ -297,6 +299,9 @@ namespace BM5Launcher.Tests
             Assert.Equal(1, list.IndexOf("k0"));
             Assert.Null(list["k1"]);
             Assert.Throws<ArgumentException>(() => list.Add(new UpdateApplication { ApplicationKey = "k0", Name = "other" }));
+            Assert.Equal(4, list.Count);
+            Assert.Throws<ArgumentException>(() => list[0] = new UpdateApplication { ApplicationKey = "k2", Name = "nx" });
+            Assert.Equal(0, list.IndexOf("kx"));
         }
 
         [Fact]
