@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using homegrown.data;
 using homegrown.reflection;
 using Xunit;
@@ -117,6 +118,61 @@ namespace BM5Launcher.Tests
 
 			Assert.Equal("1", list.FindFirst(1).ID);
 			Assert.Same(second, list.FindNext());
+		}
+
+		static TableInfo DiffTable(StorageInfo info, int nameLength)
+		{
+			TableInfo t = new TableInfo();
+			t.Name = "tOrder";
+			foreach (string name in new[] { "ID", "Name" })
+			{
+				ColumnInfo col = new ColumnInfo(t);
+				col.Name = name;
+				col.Type = typeof(string);
+				col.Length = name == "Name" ? nameLength : 0;
+				t.Columns.Add(col);
+			}
+			info.Tables.Add(t);
+			return t;
+		}
+
+		static void DiffIndex(TableInfo t, string name, bool clustered, params string[] columns)
+		{
+			IndexInfo index = new IndexInfo(t);
+			index.Name = name;
+			index.IsClustered = clustered;
+			foreach (string c in columns)
+				index.Columns.Add(t.Columns[c.ToLower()]);
+			t.Indexes.Add(index);
+		}
+
+		[Fact]
+		public void AStorageDiffListsEachDifferenceOnceAndIndexesOfOneSideOnly()
+		{
+			StorageInfo source = new StorageInfo();
+			StorageInfo target = new StorageInfo();
+			TableInfo s = DiffTable(source, 10);
+			DiffIndex(s, "IX_Name", false, "Name");
+			DiffIndex(s, "IX_ID", false, "ID");
+			TableInfo t = DiffTable(target, 20);
+			DiffIndex(t, "IX_Name", true, "Name");
+			DiffIndex(t, "IX_Both", false, "ID", "Name");
+
+			StorageDiff diff = StorageDiff.CreateDiff(source, target);
+
+			DiffTableInfo table = Assert.IsType<DiffTableInfo>(Assert.Single(diff.Tables));
+			Assert.Equal("Name", Assert.IsType<DiffColumnInfo>(Assert.Single(table.Columns)).Name);
+			Assert.Equal(new[] { DiffType.Differing, DiffType.Obsolete, DiffType.Missing },
+				table.Indexes.Cast<DiffIndexInfo>().Select(i => i.DiffType).ToArray());
+		}
+
+		[Fact]
+		public void AnUnknownTableOfAStructureWithStoredNamesIsNotFound()
+		{
+			StorageInfo info = new StorageInfo();
+			info.Clean = false;
+
+			Assert.Null(info.GetTable("tUnknown"));
 		}
 	}
 }
