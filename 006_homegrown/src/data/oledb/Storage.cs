@@ -459,7 +459,7 @@ namespace homegrown.data.oledb
                     c.Length = IsNull(row, "CHARACTER_MAXIMUM_LENGTH") ? 0 : Convert.ToInt64(row["CHARACTER_MAXIMUM_LENGTH"]);
                     c.IsNullable = (bool)row["IS_NULLABLE"];
 
-                    // Provider types not listed leave c.Type unset.
+                    // Provider types not listed are typed as Object.
                     DBType type = (DBType)row["DATA_TYPE"];
                     switch (type)
                         {
@@ -497,6 +497,9 @@ namespace homegrown.data.oledb
                             break;
                         case DBType.DBTYPE_GUID:
                             c.Type = Type.GetType("System.Guid");
+                            break;
+                        default:
+                            c.Type = Type.GetType("System.Object");
                             break;
                         }
 
@@ -934,8 +937,8 @@ namespace homegrown.data.oledb
                     DBType type = (DBType)row["DATA_TYPE"];
                     c.Length = IsNull(row, "CHARACTER_MAXIMUM_LENGTH") ? 0 : Convert.ToInt64(row["CHARACTER_MAXIMUM_LENGTH"]);
 
-                    // Views map fewer provider types than tables. Types not listed leave c.Type
-                    // unset.
+                    // Views map fewer provider types than tables. Types not listed are typed as
+                    // Object.
                     switch (type)
                         {
                         case DBType.DBTYPE_BOOL:
@@ -960,8 +963,12 @@ namespace homegrown.data.oledb
                         case DBType.DBTYPE_DBTIMESTAMP:
                             c.Type = Type.GetType("System.DateTime");
                             break;
+                        case DBType.DBTYPE_STR:
                         case DBType.DBTYPE_WSTR:
                             c.Type = Type.GetType("System.String");
+                            break;
+                        default:
+                            c.Type = Type.GetType("System.Object");
                             break;
                         }
 
