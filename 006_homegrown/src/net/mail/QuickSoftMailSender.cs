@@ -70,6 +70,11 @@ namespace homegrown.net.mail
 				throw new ArgumentException("Not supported async result", "result");
 			}
 			
+			if(!senderResult.IsCompleted)
+			{
+				senderResult.AsyncWaitHandle.WaitOne();
+			}
+
 			if(senderResult.RaisedException != null)
 			{
 				throw senderResult.RaisedException;
