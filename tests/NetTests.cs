@@ -57,6 +57,48 @@ namespace BM5Launcher.Tests
             }
         }
 
+        // Answers with the head and a part of the body, then resets the connection.
+        private static string breakingServer()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                using (Socket peer = listener.AcceptSocket())
+                {
+                    peer.Receive(new byte[4096]);
+                    peer.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\nupdate"));
+                    Thread.Sleep(300);
+                    peer.LingerState = new LingerOption(true, 0);
+                }
+                listener.Stop();
+            });
+            return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/updates/app.zip";
+        }
+
+        [Fact]
+        public void HttpGetReleasesTheFileWhenTheDownloadBreaksOff()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+            HttpGet get = new HttpGet { Url = breakingServer(), SaveAs = file };
+
+            get.Execute();
+
+            Assert.Equal(CommandState.Error, get.State);
+            File.WriteAllBytes(file, Payload);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void WebDownloadGivesNullWhenTheDownloadBreaksOff()
+        {
+            string url = breakingServer();
+            Task<byte[]> download = Task.Run(() => new WebDownload().Download(url, null));
+
+            Assert.True(download.Wait(10000));
+            Assert.Null(download.Result);
+        }
+
         [Fact]
         public void HttpGetReportsA404AsAnError()
         {
@@ -113,15 +155,19 @@ namespace BM5Launcher.Tests
         {
             string method = null;
             byte[] body = null;
-            using (LocalHttpServer server = new LocalHttpServer(c => { method = c.Request.HttpMethod; body = readBody(c.Request); }))
+            using (LocalHttpServer server = new LocalHttpServer(c => { method = c.Request.HttpMethod; body = readBody(c.Request); answer(c, Encoding.UTF8.GetBytes("stored")); }))
             {
-                WebUpload upload = new WebUpload { UploadUrl = "http://" + server.Host + "/files/app.zip", Content = Payload };
+                // more uploads to one host than it has connections
+                for (int i = 0; i < 3; i++)
+                {
+                    WebUpload upload = new WebUpload { UploadUrl = "http://" + server.Host + "/files/app.zip", Content = Payload };
 
-                upload.Execute();
+                    Assert.True(Task.Run(() => upload.Execute()).Wait(10000));
 
-                Assert.Equal(CommandState.Finished, upload.State);
-                Assert.Equal("PUT", method);
-                Assert.Equal(Payload, body);
+                    Assert.Equal(CommandState.Finished, upload.State);
+                    Assert.Equal("PUT", method);
+                    Assert.Equal(Payload, body);
+                }
             }
         }
 
@@ -208,6 +254,7 @@ namespace BM5Launcher.Tests
         [InlineData(false, "198.51.100.7", "192.0.2.99", "192.0.2.99")]
         [InlineData(false, "", "203.0.113.1", "203.0.113.1")]
         [InlineData(true, "198.51.100.7, 192.0.2.50", "192.0.2.99", "198.51.100.7")]
+        [InlineData(false, "2001:db8::7, 203.0.113.2", "203.0.113.1", "2001:db8::7")]
         public void XForwardedForFindsTheClientBehindTrustedProxies(bool trustAll, string header, string peer, string expected)
         {
             XForwardedFor xff = new XForwardedFor(trustAll);
