@@ -92,6 +92,24 @@ namespace BM5Launcher.Tests
         [Theory]
         [InlineData("net20")]
         [InlineData("quicksoft")]
+        public void EndSendWaitsForTwoOverlappingBackgroundSends(string kind)
+        {
+            using (SimpleSmtpServer server = start())
+            {
+                IMailSender s = sender(kind, server.Configuration.Port);
+                IAsyncResult first = s.BeginSend(message(null));
+                IAsyncResult second = s.BeginSend(message(null));
+
+                s.EndSend(first);
+                s.EndSend(second);
+
+                Assert.Equal(2, server.ReceivedEmailCount);
+            }
+        }
+
+        [Theory]
+        [InlineData("net20")]
+        [InlineData("quicksoft")]
         public void EndSendRethrowsTheFailureOfABackgroundSend(string kind)
         {
             IMailSender s = sender(kind, LocalHttpServer.FreePort());
