@@ -100,6 +100,31 @@ namespace BM5Launcher.Tests
             return reply;
         }
 
+        class UnreachableClient : Client
+        {
+            protected override Crypto GetCrypto()
+            {
+                return new Crypto();
+            }
+
+            public override string SendCommand(string s)
+            {
+                throw new System.Net.WebException("unreachable");
+            }
+        }
+
+        [Fact]
+        public void AClientWithoutLoggerTakesTheNextCommandAfterAFailedSend()
+        {
+            Client client = new UnreachableClient();
+            Command time = (Command)new PlainServer().Storage.Factory.GetClass(typeof(ServerTestTime)).NewObject();
+
+            client.ExecuteCommand(time);
+            client.ExecuteCommand(time);
+
+            Assert.Equal("Leere Antwort vom Server", time.Message);
+        }
+
         [Fact]
         public void ASessionLogsOnAnonymouslyAndThenRunsCommandsWithDependenciesAndTheOutdatedFlag()
         {
