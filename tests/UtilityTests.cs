@@ -6,6 +6,7 @@ using System.Threading;
 using homegrown.cache;
 using homegrown.io;
 using homegrown.list;
+using homegrown.log;
 using homegrown.registry;
 using homegrown.util;
 using Microsoft.Win32;
@@ -40,6 +41,27 @@ namespace BM5Launcher.Tests
             Assert.Equal("c", FileUtil.GetRelativePath("/a/b/c", "/a/b"));
             Assert.Equal("/a/bc", FileUtil.GetRelativePath("/a/bc", "/a/b"));
             Assert.Equal("1.04 MB", FileUtil.FormatFileSize(1040000, FileSizeFormat.Auto));
+        }
+
+        private class ListLogHandler : LogHandler
+        {
+            public ArrayList Written = ArrayList.Synchronized(new ArrayList());
+            protected override void WriteEntry(LogEntry e) { Written.Add(e.Message); }
+        }
+
+        [Fact]
+        public void LogHandlerWritesEveryEntryLoggedAfterStart()
+        {
+            ListLogHandler handler = new ListLogHandler();
+            handler.Start();
+            Thread.Sleep(100);
+            handler.Log(new LogEntry(null, "one"));
+            handler.Log(new LogEntry(null, "two"));
+            for (int i = 0; i < 100 && handler.Written.Count < 2; i++)
+                Thread.Sleep(20);
+            handler.Stop();
+
+            Assert.Equal(new[] { "one", "two" }, handler.Written.ToArray());
         }
 
         [Fact]
