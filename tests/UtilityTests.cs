@@ -65,6 +65,23 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void ObjectPoolWakesTheWaiterThatIsStillWaiting()
+        {
+            ObjectPool pool = new ObjectPool(1, 1, () => new object());
+            object lent = pool.Borrow();
+            Assert.Null(pool.Borrow(TimeSpan.FromMilliseconds(50)));
+
+            object got = null;
+            Thread waiter = new Thread(() => got = pool.Borrow()) { IsBackground = true };
+            waiter.Start();
+            Thread.Sleep(100);
+            pool.Return(lent);
+
+            Assert.True(waiter.Join(2000));
+            Assert.Same(lent, got);
+        }
+
+        [Fact]
         public void RestrictedMemoryCacheCountsAKeyPutAgainOnce()
         {
             MemoryStream value = new MemoryStream();
