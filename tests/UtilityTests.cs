@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
@@ -8,6 +9,7 @@ using homegrown.io;
 using homegrown.list;
 using homegrown.log;
 using homegrown.registry;
+using homegrown.text;
 using homegrown.util;
 using Microsoft.Win32;
 using Xunit;
@@ -79,6 +81,15 @@ namespace BM5Launcher.Tests
 
             Assert.True(waiter.Join(2000));
             Assert.Same(lent, got);
+        }
+
+        [Fact]
+        public void RtfBuilderKeepsTextAppendedAfterConstruction()
+        {
+            RtfBuilder rtf = new RtfBuilder(new Font(FontFamily.GenericSansSerif, 10));
+            rtf.Append("Gr\u00fc\u00dfe");
+
+            Assert.Equal(@"\viewkind4\uc1\pard\ltrpar\cf1\f0\fs20 Gr\u252?\u223?e\par" + "\n", rtf.ToString(true, false));
         }
 
         [Fact]
