@@ -93,6 +93,12 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void StringConverterParsesADateWithoutTimeParts()
+        {
+            Assert.Equal(new DateTime(2020, 1, 2), StringConverter.ToDateTime("2020-01-02", "yyyy-MM-dd"));
+        }
+
+        [Fact]
         public void RestrictedMemoryCacheCountsAKeyPutAgainOnce()
         {
             MemoryStream value = new MemoryStream();
