@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using homegrown.cache;
+using homegrown.globalization;
 using homegrown.io;
 using homegrown.list;
 using homegrown.log;
@@ -96,6 +98,23 @@ namespace BM5Launcher.Tests
         public void StringConverterParsesADateWithoutTimeParts()
         {
             Assert.Equal(new DateTime(2020, 1, 2), StringConverter.ToDateTime("2020-01-02", "yyyy-MM-dd"));
+        }
+
+        [Fact]
+        public void TranslatorTranslatesUnderTheInvariantCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
+                Translator translator = new Translator();
+                translator.Register(GetType().Assembly);
+                Assert.Equal("Hello", translator.GetTranslatedValue(GetType(), "Greeting"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
