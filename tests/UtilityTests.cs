@@ -118,6 +118,18 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void TextLoggerCreatesTheFoldersOfItsFile()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            homegrown.text.Logger log = new homegrown.text.Logger(dir + @"\log\app.log");
+            log.Log("kept");
+            log.Dispose();
+
+            Assert.True(File.Exists(Path.Combine(dir, "log", "app.log")));
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void RestrictedMemoryCacheCountsAKeyPutAgainOnce()
         {
             MemoryStream value = new MemoryStream();
