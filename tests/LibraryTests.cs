@@ -8,6 +8,7 @@ using homegrown.data;
 using homegrown.diagnostics;
 using homegrown.text.template;
 using homegrown.util;
+using homegrown.xml;
 using homegrown.xml.schemas;
 using homegrown.xml.xsl;
 using Xunit;
@@ -96,6 +97,53 @@ namespace BM5Launcher.Tests
 				Assert.Equal("select * from tOrder where count < 5 and <b>", entry.InnerText);
 				Assert.Equal("ado", entry.GetAttribute("detail"));
 				Assert.Equal("deadlock & retry", doc.SelectSingleNode("/root/failure").InnerText);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void XmlTraceListenerAppendingToAFileOverItsLimitStartsAFreshOne()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "trace-" + Guid.NewGuid().ToString("N") + ".xml");
+			try
+			{
+				File.WriteAllText(path, new string(' ', 1000));
+				XmlTraceListener listener = new XmlTraceListener();
+				listener.FilePath = path;
+				listener.Encoding = Encoding.UTF8;
+				listener.Append = true;
+				listener.MaxBytes = 500;
+				listener.Initialize();
+				listener.WriteLine("after rollover");
+				listener.Close();
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(path);
+				Assert.Equal("after rollover", doc.SelectSingleNode("/root/element").InnerText);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void TransformerWritesAFileThatDeclaresTheEncodingOfItsBytes()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "out-" + Guid.NewGuid().ToString("N") + ".xml");
+			Document xsl = Document.LoadText(@"<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>
+  <xsl:template match='/'><out><xsl:value-of select='/in'/></out></xsl:template>
+</xsl:stylesheet>");
+			try
+			{
+				Transformer.TransformToFile(Document.LoadText("<in>Köln</in>"), xsl, path);
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(path);
+				Assert.Equal("Köln", doc.DocumentElement.InnerText);
 			}
 			finally
 			{
