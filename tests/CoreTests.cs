@@ -96,6 +96,8 @@ namespace BM5Launcher.Tests
             Assert.NotNull(app.Version);
         }
 
+        private class AppOfAnotherProgram : UpdateApplication { }
+
         [Fact]
         public void BinSkipSerializerRoundTripsACommandWithAList()
         {
@@ -110,6 +112,12 @@ namespace BM5Launcher.Tests
             UpdateApplication app = Assert.IsType<UpdateApplication>(Assert.Single(back.Result));
             Assert.Equal("k1", app.ApplicationKey);
             Assert.Equal(UpdateApplicationType.Application, app.Type);
+
+            GetUpdateApplications withUnknown = CommandWithOneApp();
+            withUnknown.Result.Insert(0, new AppOfAnotherProgram());
+            back = (GetUpdateApplications)new BinSkipSerializer { Reflector = F }.DeSerialize(new BinSkipSerializer { Reflector = F }.Serialize(withUnknown));
+            Assert.Equal("k1", ((UpdateApplication)Assert.Single(back.Result)).ApplicationKey);
+            Assert.Equal("1234", back.DongleSerial);
 
             GetUpdateApplications created = (GetUpdateApplications)new BinSkipSerializer { Reflector = F }.DeSerialize(CommandWithOneApp().ToClientByteArray());
             Assert.Equal("not for the server", created.Message);
