@@ -2,7 +2,7 @@ using homegrown.data;
 
 namespace homegrown {
 	/// <summary>
-	/// Raised with the list data for a list modification.
+	/// Raised with the list data for a list event.
 	/// </summary>
-	public delegate void ListModifyEventHandler<T>( object sender, ListModifyEventArgs<T> e );
+	public delegate void ListEventHandler<T>( object sender, ListEventArgs<T> e );
 }
