@@ -563,26 +563,26 @@ namespace WibuKeyLib
             // IID of the outgoing event interface. The Guid(byte[]) constructor reads the first
             // three fields little-endian, so these bytes cannot be copied into a GUID string in
             // the order written.
-            System.Guid eventsGuid = new System.Guid(new byte[16] { (byte)7
-                                                            , (byte)0
-                                                            , (byte)6
-                                                            , (byte)0
-                                                            , (byte)0
-                                                            , (byte)0
-                                                            , (byte)16
-                                                            , (byte)16
-                                                            , (byte)128
-                                                            , (byte)2
-                                                            , (byte)0
-                                                            , (byte)0
-                                                            , (byte)192
-                                                            , (byte)107
-                                                            , (byte)81
-                                                            , (byte)97 });
+            System.Guid eventsGuid = new System.Guid(new byte[16] { 7
+                                                            , 0
+                                                            , 6
+                                                            , 0
+                                                            , 0
+                                                            , 0
+                                                            , 16
+                                                            , 16
+                                                            , 128
+                                                            , 2
+                                                            , 0
+                                                            , 0
+                                                            , 192
+                                                            , 107
+                                                            , 81
+                                                            , 97 });
             // A failing HRESULT surfaces as an exception. m_ConnectionPoint then stays null, so
             // the next add tries Init again.
             this.m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-            this.m_ConnectionPoint = (System.Runtime.InteropServices.UCOMIConnectionPoint)connectionPoint;
+            this.m_ConnectionPoint = connectionPoint;
             // Init replaces the list. It runs only when m_ConnectionPoint is null, and at those
             // times no sink helpers are registered.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
@@ -593,10 +593,10 @@ namespace WibuKeyLib
         {
             // Locking on this serializes add and remove, so Init, Advise and Unadvise never
             // interleave. Any outside code that locks this instance contends for the same lock.
-            System.Threading.Monitor.Enter((object)this);
+            System.Threading.Monitor.Enter(this);
             try
             {
-                if ((object)this.m_ConnectionPoint == null)
+                if (this.m_ConnectionPoint == null)
                 {
                     this.Init();
                 }
@@ -604,29 +604,29 @@ namespace WibuKeyLib
                 // and two cookies, so the handler runs twice per notification until it has been
                 // removed twice.
                 _WibukeyEvents_SinkHelper sinkHelper = new _WibukeyEvents_SinkHelper();
-                int cookie = (int)0;
+                int cookie = 0;
                 // If Advise throws, nothing has been added to the list yet, and finally still
                 // releases the lock.
-                this.m_ConnectionPoint.Advise((object)sinkHelper, out cookie);
-                sinkHelper.m_dwCookie = (int)cookie;
+                this.m_ConnectionPoint.Advise(sinkHelper, out cookie);
+                sinkHelper.m_dwCookie = cookie;
                 sinkHelper.m_WkNetResultDelegate = handler;
-                this.m_aEventSinkHelpers.Add((object)sinkHelper);
+                this.m_aEventSinkHelpers.Add(sinkHelper);
                 return;
             }
             finally
             {
-                System.Threading.Monitor.Exit((object)this);
+                System.Threading.Monitor.Exit(this);
             }
         }
 
         public void remove_WkNetResult(_WibukeyEvents_WkNetResultEventHandler handler)
         {
-            System.Threading.Monitor.Enter((object)this);
+            System.Threading.Monitor.Enter(this);
             try
             {
                 // Count is taken once. The loop stops after the first removal, so the captured
                 // value never goes stale while it is used as the bound.
-                int count = this.m_aEventSinkHelpers == null ? 0 : (int)this.m_aEventSinkHelpers.Count;
+                int count = this.m_aEventSinkHelpers == null ? 0 : this.m_aEventSinkHelpers.Count;
                 int index = 0;
                 if (0 < count)
                 {
@@ -636,7 +636,7 @@ namespace WibuKeyLib
                         // Delegate Equals compares target and method, so a handler counts as equal
                         // to one built from the same method on the same object. A handler never
                         // added matches nothing, and the call does nothing.
-                        if (sinkHelper.m_WkNetResultDelegate != null && sinkHelper.m_WkNetResultDelegate.Equals((object)handler))
+                        if (sinkHelper.m_WkNetResultDelegate != null && sinkHelper.m_WkNetResultDelegate.Equals(handler))
                         {
                             // The sink leaves the list before Unadvise runs, so the cookie is read
                             // from the local variable, not from the list.
@@ -659,7 +659,7 @@ namespace WibuKeyLib
             }
             finally
             {
-                System.Threading.Monitor.Exit((object)this);
+                System.Threading.Monitor.Exit(this);
             }
             return;
         }
@@ -682,7 +682,7 @@ namespace WibuKeyLib
         public void Dispose()
         {
             this.Finalize();
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
             return;
         }
     }

@@ -215,7 +215,7 @@ namespace WibuKeyLib
         /// </summary>
         public new void Finalize()
         {
-            System.Threading.Monitor.Enter((object)this);
+            System.Threading.Monitor.Enter(this);
             try
             {
                 if (this.m_ConnectionPoint != null)
@@ -230,7 +230,7 @@ namespace WibuKeyLib
             }
             finally
             {
-                System.Threading.Monitor.Exit((object)this);
+                System.Threading.Monitor.Exit(this);
             }
         }
     }
