@@ -525,15 +525,12 @@ namespace WibuKeyLib
                 // An exception from the handler propagates out of this call, back toward the COM
                 // caller.
                 this.m_WkNetResultDelegate();
-                return;
             }
-            return;
         }
         internal _WibukeyEvents_SinkHelper()
         {
             this.m_dwCookie = 0;
             this.m_WkNetResultDelegate = null;
-            return;
         }
     }
 
@@ -586,7 +583,6 @@ namespace WibuKeyLib
             // Init replaces the list. It runs only when m_ConnectionPoint is null, and at those
             // times no sink helpers are registered.
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
-            return;
         }
 
         public void add_WkNetResult(_WibukeyEvents_WkNetResultEventHandler handler)
@@ -611,7 +607,6 @@ namespace WibuKeyLib
                 sinkHelper.m_dwCookie = cookie;
                 sinkHelper.m_WkNetResultDelegate = handler;
                 this.m_aEventSinkHelpers.Add(sinkHelper);
-                return;
             }
             finally
             {
@@ -661,7 +656,6 @@ namespace WibuKeyLib
             {
                 System.Threading.Monitor.Exit(this);
             }
-            return;
         }
 
         /// <summary>
@@ -672,7 +666,6 @@ namespace WibuKeyLib
         public _WibukeyEvents_EventProvider(object container)
         {
             this.m_ConnectionPointContainer = (System.Runtime.InteropServices.UCOMIConnectionPointContainer)container;
-            return;
         }
 
         /// <summary>
@@ -683,7 +676,6 @@ namespace WibuKeyLib
         {
             this.Finalize();
             System.GC.SuppressFinalize(this);
-            return;
         }
     }
 }
