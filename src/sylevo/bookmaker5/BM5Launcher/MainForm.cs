@@ -458,7 +458,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                     switch (lm)
                     {
                         case LauncherMode.Starting:
-                            ((BaseApp)App).Start();
+                            App.Start();
                             break;
                         case LauncherMode.GettingServers:
                             App.UpdateServerList();
@@ -673,7 +673,7 @@ namespace sylevo.bookmaker5.BM5Launcher
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            ((BaseApp)this.App).Stop();
+            this.App.Stop();
             this.notifyIcon.Visible = false;
             base.OnClosing(e);
         }
