@@ -36,10 +36,8 @@ namespace homegrown.server {
 			if (this.log != null && this.log.FileName != null && this.log.FileName.Length > 0) {
 				if (user != null) {
 					this.log.Log(message, user.ID.ToString());
-					return;
 				} else {
 					this.log.Log(message);
-					return;
 				}
 			}
 		}
