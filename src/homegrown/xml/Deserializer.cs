@@ -65,7 +65,7 @@ namespace homegrown.xml
 		public static object DeSerializeValue(XmlElement e) 
 		{ 
 			string baseValue = new Element(e).Text; 
-			string t = ((XmlElement)e).GetAttribute("type"); 
+			string t = e.GetAttribute("type"); 
 			if(t != null) 
 			{ 
 				switch(t) 
