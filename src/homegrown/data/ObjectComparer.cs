@@ -101,8 +101,8 @@ namespace homegrown.data
 			// mismatch of comparable types can throw from CompareTo.
 			if(xID is IComparable && yID is IComparable)
 				return descending? 
-					((IComparable)yID).CompareTo((IComparable)xID):
-					((IComparable)xID).CompareTo((IComparable)yID);
+					((IComparable)yID).CompareTo(xID):
+					((IComparable)xID).CompareTo(yID);
 			
 			return 0;
 		}

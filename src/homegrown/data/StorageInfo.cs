@@ -106,7 +106,7 @@ namespace homegrown.data
       public TableInfo GetTable(string name)
       {
          // When not Clean, an unknown name gives a null key, and Hashtable rejects null keys.
-         object hashName = Clean ? (object)name.ToLower() : objectNames[name.ToLower()];
+         object hashName = Clean ? name.ToLower() : objectNames[name.ToLower()];
          if (hashName == null)
          {
             return null;
