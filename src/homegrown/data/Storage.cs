@@ -758,7 +758,7 @@ namespace homegrown.data
 			else if(p.IsObjectList)
 			{
 				ColumnInfo col;
-				col = p.ObjectListType == null ? null : ti.FindListColumnOf(Info.Clean ? "t" + (p.ObjectListType).Name : Info.ObjectNames["t" + ((Type) p.ObjectListType).Name.ToLower()].ToString());
+				col = p.ObjectListType == null ? null : ti.FindListColumnOf(Info.Clean ? "t" + (p.ObjectListType).Name : Info.ObjectNames["t" + p.ObjectListType.Name.ToLower()].ToString());
 				if(col != null)
 				{
 					Query query = new Query(p.ObjectListType.FullName);
@@ -766,7 +766,7 @@ namespace homegrown.data
 					return SelectObjects(query);
 				}
 						
-				col = p.ObjectListType == null ? null : ti.FindMNListColumnOf(Info.Clean ? "t" + (p.ObjectListType).Name : Info.ObjectNames["t" + ((Type) p.ObjectListType).Name.ToLower()].ToString());
+				col = p.ObjectListType == null ? null : ti.FindMNListColumnOf(Info.Clean ? "t" + (p.ObjectListType).Name : Info.ObjectNames["t" + p.ObjectListType.Name.ToLower()].ToString());
 				if(col != null) 
 				{
 					ColumnInfo col2 = col.Table.FindSingletonColumnOf(ti.Name);
@@ -2566,7 +2566,7 @@ namespace homegrown.data
 
 			for(int i=0;i<ci.Properties.Count;i++)
 			{
-				Property p = (Property)ci.Properties[i];
+				Property p = ci.Properties[i];
 				if(!p.Name.Equals("ID") && 
 				   p.CanRead)
 				{
@@ -2691,7 +2691,7 @@ namespace homegrown.data
 
 			for(int i=0;i<ci.Properties.Count;i++)
 			{
-				Property p = (Property)ci.Properties[i];
+				Property p = ci.Properties[i];
 								
 				if(!p.NameLowerCase.Equals("id") && 
 					!p.NameLowerCase.Equals("createddate") && 
@@ -2885,7 +2885,7 @@ namespace homegrown.data
 						{
 							if(r.IsNull(i))
 							{
-								prop.SetValue(o, (object)null);
+								prop.SetValue(o, null);
 							}
 							else
 							{
@@ -3629,7 +3629,7 @@ namespace homegrown.data
 				//look in MN-Table
 				if(p.IsList && p.ObjectListType != null) {
 					//look for tables like tObjectName_ClassName
-					ColumnInfo ci = ti.FindMNListColumnOf(this.Info.Clean ? "t" + ((Type)p.ObjectListType).Name : this.Info.ObjectNames["t" + ((Type) p.ObjectListType).Name.ToLower()].ToString(), Factory);
+					ColumnInfo ci = ti.FindMNListColumnOf(this.Info.Clean ? "t" + p.ObjectListType.Name : this.Info.ObjectNames["t" + p.ObjectListType.Name.ToLower()].ToString(), Factory);
 					if(ci != null) {
 						ColumnInfo ci2 = ci.Table.FindSingletonColumnOf(ti.Name);
 						if(Factory.GetClass(ci.Table.Name.Substring(1)) != null)
