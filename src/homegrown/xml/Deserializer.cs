@@ -40,8 +40,7 @@ namespace homegrown.xml
 				}
 				else if(p.PropertyType.IsValueType || p.PropertyType.ToString().Equals("System.String")) 
 				{ 
-					object obj = DeSerializeValue(e);		 
-					p.SetValue(o, obj, null); 
+					p.SetValue(o, DeSerializeValue(e), null); 
 				} 
 				else if(p.PropertyType.FullName.Equals("System.Collections.Hashtable")) 
 				{
