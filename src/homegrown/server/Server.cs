@@ -298,8 +298,7 @@ namespace homegrown.server {
 				}
 				return result;
 			} else {
-				string result = session.ProcessString(s);
-				return result;
+				return session.ProcessString(s);
 			}
 		}
 
