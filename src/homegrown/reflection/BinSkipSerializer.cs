@@ -33,8 +33,7 @@ namespace homegrown.reflection
 
 				outZStream.Write(bytInput,0,bytInput.Length);
 				outZStream.Close();
-				byte[] bytOutput = ms.ToArray();
-				return bytOutput;
+				return ms.ToArray();
 			}
 			catch (Exception ex)
 			{

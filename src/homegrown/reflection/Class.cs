@@ -110,14 +110,12 @@ namespace homegrown.reflection
                     if (prop.IsList && prop.ObjectListType != null)
                     {
                         Class c = Library.Factory.GetClass(prop.ObjectListType.FullName);
-                        Property pi = c.ResolveProperty(sl.ToString(".", 1, sl.Count-1));
-                        return pi;
+                        return c.ResolveProperty(sl.ToString(".", 1, sl.Count-1));
                     }
                     if (prop.IsClass)
                     {
                         Class c = Library.Factory.GetClass(prop.Type.FullName);
-                        Property pi = c.ResolveProperty(sl.ToString(".", 1, sl.Count - 1));
-                        return pi;
+                        return c.ResolveProperty(sl.ToString(".", 1, sl.Count - 1));
                     }
                 }
                 return prop;

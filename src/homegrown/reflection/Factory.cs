@@ -241,8 +241,7 @@ namespace homegrown.reflection
 				{
                     // The instance is cast to homegrown.data.Object, so a registered type outside
                     // that hierarchy throws here.
-                    homegrown.data.Object obj = (homegrown.data.Object)assemblyInfo.Assembly.CreateInstance(n);
-                    return obj;
+                    return (homegrown.data.Object)assemblyInfo.Assembly.CreateInstance(n);
                 }
 			}
 			
