@@ -38,8 +38,7 @@ namespace homegrown.workflow.definition
 			Hashtable resources = GetLanguageResources(lang, false);
 			if (resources != null && resources.Contains(key))
 			{
-				Resource resource = (Resource) resources[key];
-				return resource;
+				return (Resource) resources[key];
 			}
 			
 			// The fallback is looked up even when lang equals it, which only repeats the same
@@ -49,8 +48,7 @@ namespace homegrown.workflow.definition
 				resources = GetLanguageResources(fallbackLanguage, false);
 				if (resources != null && resources.Contains(key))
 				{
-					Resource resource = (Resource) resources[key];
-					return resource;
+					return (Resource) resources[key];
 				}
 			}
 			

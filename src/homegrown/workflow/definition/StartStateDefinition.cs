@@ -12,9 +12,7 @@ namespace homegrown.workflow.definition
 		public override ProcessExecutionResult Execute(IProcessExecutionContext context, string transitionName)
 		{
 			ProcessExecutionResult result = new ProcessExecutionResult();
-			TransitionDefinition transition = null;
-			transition = this.GetTransitionByNameOrOnly(transitionName);
-			result.TargetTransition = transition;
+			result.TargetTransition = this.GetTransitionByNameOrOnly(transitionName);
 			return result;
 		}
 	}
