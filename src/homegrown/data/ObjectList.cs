@@ -235,8 +235,7 @@ namespace homegrown.data
 			// count as duplicates.
 			if(unique && this[o.ID]!=null)
 				return -1;
-			int result = List.Add(o);
-			return result;
+			return List.Add(o);
 		}
 		
 		/// <summary>
