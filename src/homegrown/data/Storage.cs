@@ -791,8 +791,7 @@ namespace homegrown.data
 					}
 					else 
 					{
-						StorageSelectException e = new StorageSelectException("mn-relation could not be resolved");
-						throw e;
+						throw new StorageSelectException("mn-relation could not be resolved");
 					}
 				}
 						
@@ -913,30 +912,25 @@ namespace homegrown.data
 					{
 						case "System.Int16":
 						{							
-							short o = short.Parse(v);
-							return o.ToString();
+							return short.Parse(v).ToString();
 						}
 						case "System.Int32":
 						{							
-							int o = int.Parse(v);
-							return o.ToString();
+							return int.Parse(v).ToString();
 						}
 						case "System.Int64":
 						{							
-							long o = long.Parse(v);
-							return o.ToString();
+							return long.Parse(v).ToString();
 						}
 						case "System.Boolean":
 						{							
-							bool o = StringConverter.ToBool(v);
-							return StringConverter.FromBool(o);
+							return StringConverter.FromBool(StringConverter.ToBool(v));
 						}
 						case "System.Single":
 						{														
 							try
 							{
-								float o = StringConverter.ToSingle(v);
-								return StringConverter.FromSingle(o, '.');
+								return StringConverter.FromSingle(StringConverter.ToSingle(v), '.');
 							}
 							catch(Exception)
 							{
@@ -947,8 +941,7 @@ namespace homegrown.data
 						{
 							try
 							{
-								double o = StringConverter.ToDouble(v);
-								return StringConverter.FromDouble(o, '.');
+								return StringConverter.FromDouble(StringConverter.ToDouble(v), '.');
 							}
 							catch(Exception)
 							{
@@ -1555,8 +1548,7 @@ namespace homegrown.data
 			{
 				sb.Append(tmp);
 			}
-			object o = ReadScalar(sb.ToString());
-			return (int)o;
+			return (int)ReadScalar(sb.ToString());
 		}
 
 		/// <summary>
@@ -2512,9 +2504,7 @@ namespace homegrown.data
 			//check whether the type has literals --> must be an enum			
 			Type enumType = Factory.FindType(t);
 			if(enumType != null && enumType.IsEnum) {
-				int i = (int)System.Enum.Parse(enumType, v);
-				string s = i.ToString();
-				return s;
+				return ((int)System.Enum.Parse(enumType, v)).ToString();
 			}
 			
 			StringBuilder sb = new StringBuilder();			
