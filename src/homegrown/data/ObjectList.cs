@@ -122,12 +122,11 @@ namespace homegrown.data
 			// Each pass moves the largest remaining element to the end, so the range shrinks by
 			// one. Swaps are done by remove and insert, which keeps equal items in order.
 			int l = this.Count;
-			bool wasNoSwap;
+			bool swapped;
 			do
 			{
-				// Despite its name, this flag is true when a swap happened, and the loop repeats
-				// while it is.
-				wasNoSwap = false;
+				// This flag is true when a swap happened, and the loop repeats while it is.
+				swapped = false;
 				for(int i=0;i<l-1;i++)
 				{	
 					if(c.Compare(this[i],this[i+1])>0)
@@ -135,12 +134,12 @@ namespace homegrown.data
 						Object tmp= this[i+1];
 						this.RemoveAt(i+1);
 						this.Insert(i,tmp);
-						wasNoSwap = true; 
+						swapped = true; 
 					}
 				}
 				l--;
 			}
-			while(wasNoSwap && l>=0);
+			while(swapped && l>=0);
 		}
 			
 		/// <summary>
