@@ -431,17 +431,17 @@ namespace homegrown.data.oledb
             {
             DataTable dataTable = this.Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
 
-            foreach (DataRow fullName in dataTable.Rows)
+            foreach (DataRow tableRow in dataTable.Rows)
                 {
                 TableInfo t = new TableInfo();
                 t.Info = this.Info;
-                t.Name = IsNull(fullName, "TABLE_NAME") ? "" : (string)fullName["TABLE_NAME"];
+                t.Name = IsNull(tableRow, "TABLE_NAME") ? "" : (string)tableRow["TABLE_NAME"];
                 // Info.Clean is overwritten for every table, so after the loop it reflects only
                 // the last table name read. History linking in ReadInfo depends on that final
                 // value. The field lists below read the value as it stands for the current table.
                 this.Info.Clean = t.Name.IndexOfAny(new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' }) == -1;
-                t.Schema = IsNull(fullName, "TABLE_SCHEMA") ? "" : (string)fullName["TABLE_SCHEMA"];
-                t.Created = IsNull(fullName, "DATE_CREATED") ? DateTime.MinValue : (DateTime)fullName["DATE_CREATED"];
+                t.Schema = IsNull(tableRow, "TABLE_SCHEMA") ? "" : (string)tableRow["TABLE_SCHEMA"];
+                t.Created = IsNull(tableRow, "DATE_CREATED") ? DateTime.MinValue : (DateTime)tableRow["DATE_CREATED"];
 
                 StringList fieldsBuilder = new StringList();
                 StringList fullFieldsBuilder = new StringList();
