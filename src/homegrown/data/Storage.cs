@@ -3330,7 +3330,7 @@ namespace homegrown.data
 				return false;
 			}
 			
-			int ss = getReportStorageLastCheck();
+			int reportLastCheck = getReportStorageLastCheck();
 
 			try {
 				this.Open();
@@ -3342,7 +3342,7 @@ namespace homegrown.data
 				if(dt.Rows.Count == 1 && 
 					!dt.Rows[0].IsNull(0) && 
 					!dt.Rows[0].IsNull(1) && 
-					(ss == (int)dt.Rows[0][0]) && 
+					(reportLastCheck == (int)dt.Rows[0][0]) && 
 					(int)dt.Rows[0][0] < 300) {
 					this.ExecuteCommand("UPDATE tReportStorageState SET LastCheck = GETDATE(), State = 1");
 				}
