@@ -161,9 +161,9 @@ namespace homegrown.net {
 			if(required <= info.dataBufferFast.Length) return;
 			// Doubles the buffer but never beyond the declared length when the data still fits it.
 			// For example, 1024 full, 1500 needed, 3000 declared gives min(2048, 3000) = 2048.
-			long size = Math.Max((long)required, (long)info.dataBufferFast.Length * 2);
-			if(required <= info.dataLength) size = Math.Min(size, (long)info.dataLength);
-			Array.Resize(ref info.dataBufferFast, (int)Math.Min(size, (long)int.MaxValue));
+			long size = Math.Max(required, (long)info.dataBufferFast.Length * 2);
+			if(required <= info.dataLength) size = Math.Min(size, info.dataLength);
+			Array.Resize(ref info.dataBufferFast, (int)Math.Min(size, int.MaxValue));
 		}
 	}
 }
