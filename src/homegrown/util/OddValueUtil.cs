@@ -269,7 +269,7 @@ namespace homegrown.util
 
 				// This is the decimal twin of the double path. It is exact here, so values like
 				// 1.1 do not pick up binary rounding before the scale by 100.
-				if (remainder % (decimal)1 == (decimal)0)
+				if (remainder % 1 == 0)
 					return new Fraction((int)remainder, 1);
 
 				//El denominador será divisor de 100.
@@ -284,11 +284,11 @@ namespace homegrown.util
 				//Se divide entre 100 hasta encontrar un cociente común exacto.
 				for (int i = 100; i > 0; i--)
 				{
-					cociente_n = num / (decimal)i;
-					cociente_d = denom / (decimal)i;
+					cociente_n = num / i;
+					cociente_d = denom / i;
 					// For example, 1.40 gives num 40, and i = 20 is the first common divisor,
 					// which yields 2/1.
-					if (denom % (decimal)i == (decimal)0 && num % (decimal)i == (decimal)0)
+					if (denom % i == 0 && num % i == 0)
 						return new Fraction((int)cociente_n, (int)cociente_d);
 				}
 
