@@ -605,7 +605,7 @@ namespace homegrown
 			int i = this.Count - 1;
 			while (i > -1)
 			{
-				if ((object)base[i] == (object)item)
+				if (base[i] == item)
 				{
 					return i;
 				}
@@ -632,25 +632,25 @@ namespace homegrown
 		{
 			// Relies on Items being the List<T> that Collection<T> creates by default; the sort
 			// bypasses the per-item hooks, so the indexes are rebuilt afterwards.
-			List<T> list = (List<T>)(object)this.Items;
+			List<T> list = (List<T>)this.Items;
 			list.Sort();
 			this.RebuildIndexes();
 		}
 		public void Sort(Comparison<T> comparison)
 		{
-			List<T> list = (List<T>)(object)this.Items;
+			List<T> list = (List<T>)this.Items;
 			list.Sort(comparison);
 			this.RebuildIndexes();
 		}
 		public void Sort(IComparer<T> comparer)
 		{
-			List<T> list = (List<T>)(object)this.Items;
+			List<T> list = (List<T>)this.Items;
 			list.Sort(comparer);
 			this.RebuildIndexes();
 		}
 		public void Sort(int index, int count, IComparer<T> comparer)
 		{
-			List<T> list = (List<T>)(object)this.Items;
+			List<T> list = (List<T>)this.Items;
 			list.Sort(index, count, comparer);
 			this.RebuildIndexes();
 		}  
