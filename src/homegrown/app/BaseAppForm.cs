@@ -153,7 +153,7 @@ namespace homegrown.app
                 {
                     // Progress is truncated to an integer percentage; reporting failures are
                     // ignored.
-                    backgroundWorker.ReportProgress((int)Convert.ToInt32(e.Progress), e);
+                    backgroundWorker.ReportProgress(Convert.ToInt32(e.Progress), e);
                 }
                 catch { }
             }
@@ -237,7 +237,7 @@ namespace homegrown.app
         }
         private void cmd_Progressed(object sender, CommandEventArgs e)
         {
-            ReportAppProgress(new ProgressEventArgs((Command)e.Command));
+            ReportAppProgress(new ProgressEventArgs(e.Command));
         }
         private void backgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {

@@ -29,7 +29,7 @@ namespace homegrown.globalization
 			nameIndex.Clear();
 			for(int i=0;i<List.Count;i++)
 			{
-				Translation t = (Translation)this[i];
+				Translation t = this[i];
 				nameIndex.Add(util.StringUtil.Get11Hashcode(t.Language.ToLower()), i);
 			}
 		}
