@@ -208,14 +208,14 @@ namespace homegrown.net
 					return;
 				}
 				IPEndPoint ipepServer = new IPEndPoint(firstIPv4(hostEntry.AddressList), 0);
-				EndPoint epServer = (EndPoint)ipepServer;
+				EndPoint epServer = ipepServer;
 				
 				// Get host address and create an end point that represents
 				// the host.  Port Number doesn't matter in the IPE.
 				string strHostName = Dns.GetHostName();
 				localHost = Dns.GetHostEntry(strHostName);
 				IPEndPoint ipepLocalServer = new IPEndPoint(IPAddress.Any, 0);
-				EndPoint epFrom = (EndPoint)ipepLocalServer;
+				EndPoint epFrom = ipepLocalServer;
 	
 				int nPacketSize = 0;
 				IcmpPacket icmpPacket = new IcmpPacket();
