@@ -342,11 +342,11 @@ namespace homegrown.util
 							case ScheduleSubDayType.Seconds:
 								// The delay is counted from the last run. subDayInterval is a
 								// plain count here, not ticks.
-								return Convert.ToBoolean(this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Minutes:
-								return Convert.ToBoolean(this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Hours:
-								return Convert.ToBoolean(this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now;
 						}
 						// An Unknown subtype never fires, even on a day that is due.
 						return false;
@@ -366,11 +366,11 @@ namespace homegrown.util
 								// slot's minute does not block it.
 								return (DateTimeUtil.IsNullDateTime(this.lastExecutionDate) || lastExecutionDate.Date < now.Date ? true : this.lastExecutionDate.TimeOfDay.TotalMinutes <= this.GetSubDayIntervalTimeSpan().TotalMinutes) && ((int)now.TimeOfDay.TotalMinutes == (int)this.GetSubDayIntervalTimeSpan().TotalMinutes);
 							case ScheduleSubDayType.Seconds:
-								return Convert.ToBoolean(this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Minutes:
-								return Convert.ToBoolean(this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Hours:
-								return Convert.ToBoolean(this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now;
 						}
 						return false;
 					}
@@ -386,11 +386,11 @@ namespace homegrown.util
 							case ScheduleSubDayType.StrictDateTime:
 								return (DateTimeUtil.IsNullDateTime(this.lastExecutionDate) || lastExecutionDate.Date < now.Date ? true : this.lastExecutionDate.TimeOfDay.TotalMinutes <= this.GetSubDayIntervalTimeSpan().TotalMinutes) && ((int)now.TimeOfDay.TotalMinutes == (int)this.GetSubDayIntervalTimeSpan().TotalMinutes);
 							case ScheduleSubDayType.Seconds:
-								return Convert.ToBoolean(this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddSeconds(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Minutes:
-								return Convert.ToBoolean(this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddMinutes(Convert.ToDouble(this.subDayInterval)) <= now;
 							case ScheduleSubDayType.Hours:
-								return Convert.ToBoolean(this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now);
+								return this.lastExecutionDate.AddHours(Convert.ToDouble(this.subDayInterval)) <= now;
 						}
 						return false;
 					}
