@@ -210,7 +210,7 @@ namespace homegrown.util
 						case ScheduleSubDayType.Unknown:
 							// -1 is the uninitialized marker, which makes both the TimeSpan and
 							// DateTime getters return their empty values.
-							this.subDayInterval = -1;
+							this.subDayInterval = unitializedSubDayInterval;
 							break;
 						case ScheduleSubDayType.StrictDateTime:
 							// For StrictDateTime, subDayInterval holds the ticks of a time of day,
