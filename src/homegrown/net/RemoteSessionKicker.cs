@@ -259,7 +259,7 @@ namespace homegrown.net {
 				try {
 					// See if we're all read
 					if(this.bufferFilled < Int32Size) {
-						this.socket.BeginReceive(this.buffer, this.bufferFilled, 4, SocketFlags.None, OnReceive, null);
+						this.socket.BeginReceive(this.buffer, this.bufferFilled, Int32Size, SocketFlags.None, OnReceive, null);
 						return;
 					} else {
 						// The length is read in the machine's byte order, as BitConverter wrote it
@@ -344,7 +344,7 @@ namespace homegrown.net {
 					this.bufferFilled = 0;
 					// A count of 0 asks for zero bytes, and the empty ids then lead straight to
 					// reading the hash length.
-					this.socket.BeginReceive(this.buffer, 0, 4 * this.payloadCount, SocketFlags.None, OnReceive, null);
+					this.socket.BeginReceive(this.buffer, 0, Int32Size * this.payloadCount, SocketFlags.None, OnReceive, null);
 				} catch(Exception ex) {
 					logger.Log(ex);
 					this.socket.Close();
