@@ -573,7 +573,7 @@ namespace homegrown.net {
 				// ids: 4+8+4+8+4+32 = 60 bytes.
 				byte[] allBytes = new byte[HeaderMagickNumbers.Length + nonceBytes.Length + Int32Size + ids.Count * Int32Size + Int32Size + 32];
 				
-				byte[] whatBytes = null;
+				byte[] int32Bytes = null;
 				byte[] hashBytes = null;
 
 				SHA256Managed sha = new SHA256Managed();
@@ -589,22 +589,22 @@ namespace homegrown.net {
 				sha.TransformBlock(nonceBytes, 0, nonceBytes.Length, nonceBytes, 0);
 
 				int payloadCount = ids.Count;
-				whatBytes = BitConverter.GetBytes(payloadCount);
-				Array.Copy(whatBytes, 0, allBytes, offset, whatBytes.Length);
-				offset = offset + whatBytes.Length;
-				sha.TransformBlock(whatBytes, 0, whatBytes.Length, whatBytes, 0);
+				int32Bytes = BitConverter.GetBytes(payloadCount);
+				Array.Copy(int32Bytes, 0, allBytes, offset, int32Bytes.Length);
+				offset = offset + int32Bytes.Length;
+				sha.TransformBlock(int32Bytes, 0, int32Bytes.Length, int32Bytes, 0);
 				foreach(int userId in ids) {
-					whatBytes = BitConverter.GetBytes(userId);
-					Array.Copy(whatBytes, 0, allBytes, offset, whatBytes.Length);
-					offset = offset + whatBytes.Length;
-					sha.TransformBlock(whatBytes, 0, whatBytes.Length, whatBytes, 0);
+					int32Bytes = BitConverter.GetBytes(userId);
+					Array.Copy(int32Bytes, 0, allBytes, offset, int32Bytes.Length);
+					offset = offset + int32Bytes.Length;
+					sha.TransformBlock(int32Bytes, 0, int32Bytes.Length, int32Bytes, 0);
 				}
 
 				sha.TransformFinalBlock(sessionKeyBytes, 0, sessionKeyBytes.Length);
 				hashBytes = sha.Hash;
-				whatBytes = BitConverter.GetBytes(hashBytes.Length);
-				Array.Copy(whatBytes, 0, allBytes, offset, whatBytes.Length);
-				offset = offset + whatBytes.Length;
+				int32Bytes = BitConverter.GetBytes(hashBytes.Length);
+				Array.Copy(int32Bytes, 0, allBytes, offset, int32Bytes.Length);
+				offset = offset + int32Bytes.Length;
 
 				Array.Copy(hashBytes, 0, allBytes, offset, hashBytes.Length);
 				offset = offset + hashBytes.Length;
