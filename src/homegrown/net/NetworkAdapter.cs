@@ -444,22 +444,22 @@ namespace homegrown.net
 			{
 				// Element and Setting are WMI object paths. The text after the last dot is the key
 				// clause, used directly as the WHERE condition.
-				string nonFilter = WMIUtil.GetWMIProperty(setting, "Element", null).ToString();
-				nonFilter = nonFilter.Substring(nonFilter.LastIndexOf(".") + 1);
+				string whereClause = WMIUtil.GetWMIProperty(setting, "Element", null).ToString();
+				whereClause = whereClause.Substring(whereClause.LastIndexOf(".") + 1);
 			
 				
 				// Only the first match is kept.
-				foreach (ManagementObject mo in WMIUtil.QueryWMI(string.Format("SELECT * FROM Win32_NetworkAdapter WHERE {0}", nonFilter)))
+				foreach (ManagementObject mo in WMIUtil.QueryWMI(string.Format("SELECT * FROM Win32_NetworkAdapter WHERE {0}", whereClause)))
 				{
 					adapterInfo = mo;
 					break;
 				}
 			
 			
-				nonFilter = WMIUtil.GetWMIProperty(setting, "Setting", null).ToString();
-				nonFilter = nonFilter.Substring(nonFilter.LastIndexOf(".") + 1);
+				whereClause = WMIUtil.GetWMIProperty(setting, "Setting", null).ToString();
+				whereClause = whereClause.Substring(whereClause.LastIndexOf(".") + 1);
 			
-				foreach (ManagementObject mo in WMIUtil.QueryWMI(string.Format("SELECT * FROM Win32_NetworkAdapterConfiguration WHERE {0}", nonFilter)))
+				foreach (ManagementObject mo in WMIUtil.QueryWMI(string.Format("SELECT * FROM Win32_NetworkAdapterConfiguration WHERE {0}", whereClause)))
 				{
 					configInfo = mo;
 					break;
