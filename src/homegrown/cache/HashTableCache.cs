@@ -238,14 +238,14 @@ namespace homegrown.cache {
 		}
 		
 		public override bool TryLock(object key, string group, int timeout) {
-			object ht = GetLockObject(key, group);
-			while (Monitor.TryEnter(ht, timeout)) {
+			object lockObject = GetLockObject(key, group);
+			while (Monitor.TryEnter(lockObject, timeout)) {
 				object current = GetLockObject(key, group);
-				if (current == ht) {
+				if (current == lockObject) {
 					return true;
 				}
-				Monitor.Exit(ht);
-				ht = current;
+				Monitor.Exit(lockObject);
+				lockObject = current;
 			}
 			return false;
 		}
@@ -255,12 +255,12 @@ namespace homegrown.cache {
 		/// later Lock creates a fresh one.
 		/// </summary>
 		public override void Release(object key, string group) {
-			object ht = GetLockObject(key, group, false);
-			if (ht == null) {
+			object lockObject = GetLockObject(key, group, false);
+			if (lockObject == null) {
 				throw new InvalidOperationException("lock could not be found for given parameters, maybe lock wasn't called or a double release occured");
 			}
 			lock(itemLocks) {
-				Monitor.Exit(ht);
+				Monitor.Exit(lockObject);
 				RemoveLockObject(key, group);
 			}
 		}
