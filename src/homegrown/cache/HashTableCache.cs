@@ -88,13 +88,13 @@ namespace homegrown.cache {
 			// After each put the strategy gets every item, both ungrouped and grouped; the groups
 			// are enumerated without holding their lock.
 			if (strategy != null) {
-				ArrayList itds = new ArrayList(items.Values);
+				ArrayList allItems = new ArrayList(items.Values);
 
 				foreach (IList iterator in groups.Values) {					
-						itds.AddRange(iterator);
+						allItems.AddRange(iterator);
 				}
 
-				strategy.Execute(this, itds);
+				strategy.Execute(this, allItems);
 			}
 		}
 		private object getFromHT(object key,Hashtable ht) {
