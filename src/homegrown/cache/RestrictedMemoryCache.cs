@@ -148,7 +148,7 @@ namespace homegrown.cache {
 		private void ExpireOne() {
 			DateTime smallestDate = DateTime.MaxValue;
 			ItemKey itemToRemove = ItemKey.Empty;
-			CacheItem item2 = null;
+			CacheItem itemToExpire = null;
 
 			lock (itemsInMemory.SyncRoot) {
 				foreach (DictionaryEntry entry in itemsInMemory) {
@@ -157,11 +157,11 @@ namespace homegrown.cache {
 					if (item.LastAccessed <= smallestDate) {
 						smallestDate = item.LastAccessed;
 						itemToRemove = itemKey;
-						item2 = item;
+						itemToExpire = item;
 					}
 				}
-				if (item2 != null) {
-					Expire(item2);
+				if (itemToExpire != null) {
+					Expire(itemToExpire);
 					itemsInMemory.Remove(itemToRemove);
 				}
 			}
