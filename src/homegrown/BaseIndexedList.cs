@@ -144,7 +144,7 @@ namespace homegrown
 		{
 			ArrayList idxs = new ArrayList();
 			IDictionaryEnumerator e = indexToUpdate.GetEnumerator();
-			object newKey = null;
+			object removedKey = null;
 			while (e.MoveNext()) 
 			{
 				int i = (int)( e.Value );
@@ -154,12 +154,12 @@ namespace homegrown
 				}
 				else if ( !insert && i==index) 
 				{
-					newKey = e.Key;
+					removedKey = e.Key;
 				}
 			}
-			if (newKey != null) 
+			if (removedKey != null) 
 			{
-				indexToUpdate.Remove(newKey);
+				indexToUpdate.Remove(removedKey);
 			}
 			// Keys are gathered first and rewritten afterwards because a Hashtable cannot be
 			// changed while it is being enumerated.
