@@ -553,13 +553,13 @@ namespace homegrown.text{
 			// Computes ceil(Count / count) as the number of parts, each holding count items; 10
 			// items with count 3 gives 4 parts of 3,3,3,1. count is the part size here, not the
 			// number of parts. A count of zero throws.
-			double rest = Convert.ToDouble(Count)/Convert.ToDouble(count);
-			int intRest = Count/count;
-			if(rest > intRest){
-				intRest++;
+			double exactPartCount = Convert.ToDouble(Count)/Convert.ToDouble(count);
+			int partCount = Count/count;
+			if(exactPartCount > partCount){
+				partCount++;
 			}
 
-			StringList[] result = new StringList[intRest];
+			StringList[] result = new StringList[partCount];
 
 			for(int i=0; i<result.GetLength(0); i++){
 				result[i] = new StringList();
