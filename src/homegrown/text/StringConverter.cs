@@ -406,8 +406,7 @@ namespace homegrown.text
 			{
 				// A null or empty format gives XmlConvert's round-trip form; any other format uses
 				// the current culture.
-				string result = (format != null && format != "") ? v.ToString(format) : XmlConvert.ToString(v);
-				return result;
+				return (format != null && format != "") ? v.ToString(format) : XmlConvert.ToString(v);
 			}
 			catch(Exception e)
 			{
@@ -501,8 +500,7 @@ namespace homegrown.text
 			{
 				// Tries numeric text first, so any nonzero integer is true. It then falls back to
 				// "True" or "False" text, which is matched without regard to case.
-				int vi = int.Parse(v);
-				return (vi != 0);
+				return (int.Parse(v) != 0);
 			}
 			catch
 			{
@@ -651,8 +649,7 @@ namespace homegrown.text
 			{
 				// Unlike ToSingle this does not check for '\0', but Replace with a '\0' that is
 				// not in the string leaves it unchanged.
-				string 	rv = v.Replace( FindCommaInString(v), StringConverter.GetComma());
-				return double.Parse(rv);
+				return double.Parse(v.Replace( FindCommaInString(v), StringConverter.GetComma()));
 			}
 			catch(Exception e)
 			{
