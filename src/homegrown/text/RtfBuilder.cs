@@ -219,8 +219,7 @@ namespace homegrown.text
 		/// </summary>
 		public void Append(char c, Color foreColor, Color backColor, Font font)
 		{
-			string s = new string(c, 1);
-			Append(s, foreColor, backColor, font);
+			Append(new string(c, 1), foreColor, backColor, font);
 		}
 
 		public void Append(char c, Color foreColor, Font font)
@@ -288,8 +287,7 @@ namespace homegrown.text
 				rtf.Append(@"\f").Append(GetFont(font));
 
 				// The size is truncated before doubling, so 10.5 pt gives \fs20, not \fs21.
-				var integer = (int) font.Size;
-                rtf.Append(@"\fs").Append(integer * 2);
+                rtf.Append(@"\fs").Append((int) font.Size * 2);
 				// The space ends the control words so that following text is not read as part of
 				// \fsN.
 				rtf.Append(" ");
