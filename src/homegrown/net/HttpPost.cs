@@ -311,8 +311,7 @@ namespace homegrown.net
 				StringBuilder sb = new StringBuilder();
 				while (count > 0)
 				{
-					string tmpString  = new string(buffer, 0, count);
-					sb.Append(tmpString);
+					sb.Append(new string(buffer, 0, count));
 					count= responseStreamReader.Read(buffer, 0, 256);
 
 				}

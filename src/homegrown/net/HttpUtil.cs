@@ -118,8 +118,7 @@ namespace homegrown.net
 				
 				while ( nReceived > 0 )
 				{
-					string str = new string(readBuffer, 0, nReceived);
-					builder.Append(str);
+					builder.Append(new string(readBuffer, 0, nReceived));
 					nReceived = reader.Read(readBuffer, 0, 256);
 				}
 				
