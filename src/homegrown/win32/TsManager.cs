@@ -137,8 +137,7 @@ namespace homegrown.win32
 		/// <returns>A handle to the requested terminal server.</returns>
 		public static IntPtr OpenServer(String Name)
 		{
-			IntPtr server = WTSOpenServer(Name);
-			return server;
+			return WTSOpenServer(Name);
 		}
 
 		/// <summary>

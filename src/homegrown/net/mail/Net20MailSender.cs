@@ -71,9 +71,7 @@ namespace homegrown.net.mail
 				throw new ArgumentNullException("message");
 			}
 
-			MailSenderAsyncResult result = new MailSenderAsyncResult(this, message);
-
-			return result;
+			return new MailSenderAsyncResult(this, message);
 		}
 
 		/// <summary>
