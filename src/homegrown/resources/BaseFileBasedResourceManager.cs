@@ -432,8 +432,7 @@ namespace homegrown.resources
         {
             try
             {
-                object d = xml.Document.LoadFile(filepath);
-                return d;
+                return xml.Document.LoadFile(filepath);
             }
             catch (System.Xml.XmlException e)
             {
@@ -469,9 +468,7 @@ namespace homegrown.resources
         {
             try
             {
-                object resource = this.GetResource(resourceName, clone);
-
-                return (xml.Document)resource;
+                return (xml.Document)this.GetResource(resourceName, clone);
             }
             catch (System.Exception ex)
             {
