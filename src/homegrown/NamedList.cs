@@ -128,8 +128,7 @@ namespace homegrown
             }
             set
             {
-                string sName = formatName(name);
-                SetItemByKey("Name", sName, value);
+                SetItemByKey("Name", formatName(name), value);
             }
         }
         protected StringList GetNames(string indexName)
