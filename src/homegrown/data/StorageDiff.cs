@@ -62,7 +62,7 @@ namespace homegrown.data
             // Tables present on both sides were already handled by the first pass.
             if (sourceInfo.Tables[t.Name.ToLower()] != null)
                continue;
-            DiffTableInfo dtt = new DiffTableInfo((TableInfo) sourceInfo.Tables[t.Name.ToLower()], t);
+            DiffTableInfo dtt = new DiffTableInfo(null, t);
             if (dtt.DiffType != DiffType.Matching)
             {
                diffType = DiffType.Differing;

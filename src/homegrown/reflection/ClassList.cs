@@ -38,19 +38,9 @@ namespace homegrown.reflection
 		internal void Remove(Class c)
 		{
 			this.List.Remove(c);
-			fullNameIndex.Clear();
-			nameIndex.Clear();
-			hashIndex.Clear();
-			for(int i = 0; i < this.List.Count; i++)
-			{
-				Class k = (Class)this.List[i];
-				if(!this.fullNameIndex.Contains(k.FullNameLowerCase))
-					fullNameIndex.Add(k.FullNameLowerCase, i);
-				if(!this.nameIndex.Contains(k.NameLowerCase))
-					nameIndex.Add(k.NameLowerCase, i);
-				if(!this.hashIndex.Contains(StringUtil.Get11Hashcode(k.FullName)))
-					hashIndex.Add(StringUtil.Get11Hashcode(k.FullName), i);
-			}
+			ArrayList rest = new ArrayList(this.InnerList);
+			this.Clear();
+			this.AddRange(rest);
 		}
 
 		protected override void OnClear()

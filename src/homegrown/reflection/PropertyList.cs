@@ -27,14 +27,12 @@ namespace homegrown.reflection
 		{
 			// Both indexes are rebuilt, so stored positions match the shifted items.
 			List.Remove(p);
+			ArrayList rest = new ArrayList(InnerList);
+			InnerList.Clear();
 			nameIndex.Clear();
 			hashIndex.Clear();
-			for(int i = 0; i < List.Count; i++)
-			{
-				Property q = (Property)List[i];
-				nameIndex.Add(q.NameLowerCase,i);
-				hashIndex.Add(homegrown.util.StringUtil.Get11Hashcode(q.Name),i);
-			}
+			foreach(Property q in rest)
+				Add(q);
 		}
 
 		public Property this[int index]
