@@ -122,6 +122,15 @@ namespace BM5Launcher.Tests
             GetUpdateApplications created = (GetUpdateApplications)new BinSkipSerializer { Reflector = F }.DeSerialize(CommandWithOneApp().ToClientByteArray());
             Assert.Equal("not for the server", created.Message);
             Assert.Single(created.Result);
+
+            // a reader whose class no longer has the list reads past its items
+            Factory withoutResult = new Factory();
+            withoutResult.LoadAssembly(typeof(GetUpdateApplications).Assembly);
+            Class older = withoutResult.GetClass(typeof(GetUpdateApplications));
+            older.Properties.Remove(older.Properties["Result"]);
+            back = (GetUpdateApplications)new BinSkipSerializer { Reflector = withoutResult }.DeSerialize(new BinSkipSerializer { Reflector = F }.Serialize(CommandWithOneApp()));
+            Assert.Equal("1234", back.DongleSerial);
+            Assert.Equal("not for the server", back.Message);
         }
 
         [Fact]
@@ -152,6 +161,8 @@ namespace BM5Launcher.Tests
             CoreTestTrip trip = new CoreTestTrip { City = "Wrong", Origin = new CoreTestPlace { City = "Bonn" } };
 
             Assert.Equal("Bonn Essen Wrong", f.Format("{origin.City} {o1.City} {City}", trip, new CoreTestPlace { City = "Essen" }));
+            // Origin is no string, so it stays as it was written
+            Assert.Equal("Wrong {Origin} Bonn", f.Format("{City} {Origin} {origin.City}", trip));
         }
 
         [Fact]
@@ -169,6 +180,37 @@ namespace BM5Launcher.Tests
             list.Add("url=http://x/?a=b");
 
             Assert.Equal("http://x/?a=b", list["url"]);
+            list.Add("key=abc==");
+            Assert.Equal("abc==", list["key"]);
+
+            // a property of the type is set from its text
+            Factory f = new Factory();
+            f.LoadAssembly(typeof(CoreTests).Assembly);
+            Property fields = f.GetClass(typeof(CoreTestTrip)).Properties["Fields"];
+            CoreTestTrip trip = new CoreTestTrip();
+            fields.SetXmlValue(trip, "a=1|b=2");
+            Assert.Equal("2", trip.Fields["b"]);
+            Assert.Equal("1", ((NamedStringList)fields.ConvertStringToValue("a=1|b=2"))["a"]);
+        }
+
+        [Fact]
+        public void NamedListLookupsFollowInsertsAndRemoves()
+        {
+            CoreTestNamedList list = new CoreTestNamedList();
+            list.Put("a", "A");
+            list.Put("b", "B");
+            list.Insert(0, "c", "C");
+            list.Place(1, "d", "D");
+
+            Assert.Equal("A", list.GetByIdentifier("a"));
+            Assert.Equal("B", list.GetByIdentifier("b"));
+            Assert.Equal("D", list.GetByIdentifier("d"));
+
+            list.Remove("c");
+            list.RemoveAt(0);
+            Assert.Equal("A", list.GetByIdentifier("a"));
+            Assert.Equal("B", list.GetByIdentifier("b"));
+            Assert.Null(list.GetByIdentifier("d"));
         }
 
         [Fact]
@@ -293,6 +335,24 @@ namespace BM5Launcher.Tests
             Assert.Equal("L", cache["long"]);
         }
 
+        private class CountingStrategy : ICacheStrategy
+        {
+            public int Seen;
+            public void Execute(ICache cache, System.Collections.ICollection items) { Seen = items.Count; }
+        }
+
+        [Fact]
+        public void TheCachesStrategyGetsEveryItemAfterAPut()
+        {
+            HashTableCache cache = new HashTableCache(new Clock(), new ManualTimer());
+            CountingStrategy strategy = new CountingStrategy();
+            cache.Strategy = strategy;
+            cache.Put("a", "A", 60);
+            cache.Put("b", "group", "B", 60);
+
+            Assert.Equal(2, strategy.Seen);
+        }
+
         [Fact]
         public void IndexedListFindsItemsByKeyAndNameAfterInsertsAndRemoves()
         {
@@ -335,5 +395,13 @@ namespace BM5Launcher.Tests
     {
         public CoreTestPlace Origin { get; set; }
         public string City { get; set; }
+        public NamedStringList Fields { get; set; }
+    }
+
+    public class CoreTestNamedList : homegrown.BaseNamedList
+    {
+        public void Put(string name, object value) { AddObject(name, value); }
+        public void Insert(int index, string name, object value) { Insert(index, name, value, true); }
+        public void Place(int position, string name, object value) { InsertObject(position, name, value, true); }
     }
 }

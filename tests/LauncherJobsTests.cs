@@ -190,9 +190,10 @@ namespace BM5Launcher.Tests
             BM5LauncherApp app = startLauncher(true);
             app.Logon("demo", "demo");
 
-            Assert.Equal(new[] { "en", "de" }, new[] { ((sylevo.bookmaker5.data.Lang)app.Languages[0]).ShortSign, ((sylevo.bookmaker5.data.Lang)app.Languages[1]).ShortSign });
+            // before the languages were ever read
             app.SetUserLanguage("de");
             Assert.Equal("de", app.BM5User.Lang.ShortSign);
+            Assert.Equal(new[] { "en", "de" }, new[] { ((sylevo.bookmaker5.data.Lang)app.Languages[0]).ShortSign, ((sylevo.bookmaker5.data.Lang)app.Languages[1]).ShortSign });
 
             app.Logon("demo", "demo");
             Assert.Equal("de", app.BM5User.Lang.ShortSign);

@@ -168,13 +168,13 @@ namespace BM5Launcher.Tests
 			args.AddExtensionObject(StringExtensionObject.DefaultNamespaceUri, new StringExtensionObject());
 			args.AddExtensionObject("urn:dyn", new ExsltDynamicExtensionObject());
 			XmlDocument input = new XmlDocument();
-			input.LoadXml("<odds team='Hertha &amp; Union'><odd>9.5</odd><odd>10</odd><odd>2.5</odd></odds>");
+			input.LoadXml("<odds team='Hertha &amp; Union'><odd>9.5</odd><odd>10</odd><odd>2.5</odd><odd>12345678901</odd></odds>");
 			try
 			{
 				using (FileXslTransform transform = new FileXslTransform(dir, "odds.xsl", args))
 				{
-					// an int and a float compare as numbers, not as text
-					Assert.Equal("10|2.5|10|Hertha+%26+Union|Hert", transform.TransformToString(input));
+					// an int and a float compare as numbers, not as text, and so does a number too large for an int
+					Assert.Equal("12345678901|2.5|10|Hertha+%26+Union|Hert", transform.TransformToString(input));
 				}
 			}
 			finally

@@ -299,6 +299,31 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void RemoteSessionKickerGoesOnAcceptingAfterABlockedConnection()
+        {
+            int port = LocalHttpServer.FreePort();
+            // only 127.0.0.2 is a remote, so connections from 127.0.0.1 are blocked
+            RemoteSessionKicker kicker = new RemoteSessionKicker(new IPEndPoint(IPAddress.Loopback, port), new[] { new IPEndPoint(IPAddress.Parse("127.0.0.2"), port) }, "shared", new Logger(), 1000, 1000);
+            kicker.Start();
+            try
+            {
+                for (int i = 0; i < 2; i++)
+                {
+                    using (TcpClient client = new TcpClient("127.0.0.1", port))
+                    {
+                        IAsyncResult read = client.GetStream().BeginRead(new byte[2], 0, 2, null, null);
+
+                        Assert.True(read.AsyncWaitHandle.WaitOne(3000));
+                    }
+                }
+            }
+            finally
+            {
+                kicker.Stop();
+            }
+        }
+
+        [Fact]
         public void UserAgentNamesTheOSWhereWMIIsMissing()
         {
             string agent = new BM5Client().UserAgent;

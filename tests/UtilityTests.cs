@@ -188,6 +188,17 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void RandomizerKeepsWholeNumbersBelowTheirUpperBound()
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                Assert.InRange(Randomizer.GetUInt32(0, 2), 0u, 1u);
+                Assert.InRange(Randomizer.GetUInt64(0, 2), 0ul, 1ul);
+                Assert.InRange(Randomizer.GetInt64(0, 2), 0L, 1L);
+            }
+        }
+
+        [Fact]
         public void RandomizerGivesFiniteDoublesFromTheWholeRange()
         {
             for (int i = 0; i < 10; i++)

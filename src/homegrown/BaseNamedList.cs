@@ -101,9 +101,9 @@ namespace homegrown
 				}
 				return;
 			}
-			// Positions stored for items at or after index are not shifted here, so earlier names
-			// may then point one position too low.
+			// Positions stored for items at or after index move up by one with their items.
 			List.Insert(index, value);
+			ShiftPositions(index, 1);
 			stringIndex.Add(h, index);
 		}
 
@@ -113,7 +113,7 @@ namespace homegrown
 		}
 
 		/// <summary>
-		/// Stored positions of later items are left as they were after the removal.
+		/// Stored positions of later items move down by one with their items.
 		/// </summary>
 		protected void RemoveObject(string name) 
 		{
@@ -121,6 +121,7 @@ namespace homegrown
 			if (stringIndex.Contains(h)) 
 			{
 				List.RemoveAt((int)(stringIndex[h]));
+				ShiftPositions((int)(stringIndex[h]) + 1, -1);
 				stringIndex.Remove(h);
 			}
 		}
@@ -160,6 +161,7 @@ namespace homegrown
 				return;
 			}
 			List.Insert(position, value);
+			ShiftPositions(position, 1);
 			stringIndex.Add(h, position);
 		}
 
@@ -190,7 +192,7 @@ namespace homegrown
 
 		/// <summary>
 		/// Hides the base RemoveAt; only the first name stored for exactly this position is
-		/// dropped, and later positions are not shifted.
+		/// dropped, and later positions move down by one.
 		/// </summary>
 		public new void RemoveAt(int index) 
 		{
@@ -201,7 +203,19 @@ namespace homegrown
 				if ((int)e.Value == index) 
 				{
 					stringIndex.Remove(e.Key);
-					return;
+					break;
+				}
+			}
+			ShiftPositions(index + 1, -1);
+		}
+
+		private void ShiftPositions(int from, int offset) 
+		{
+			foreach (object key in new ArrayList(stringIndex.Keys)) 
+			{
+				if ((int)stringIndex[key] >= from) 
+				{
+					stringIndex[key] = (int)stringIndex[key] + offset;
 				}
 			}
 		}

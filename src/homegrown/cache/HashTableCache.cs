@@ -85,16 +85,16 @@ namespace homegrown.cache {
 					groupHT[key] = item;
 				}
 			}
-			// After each put the strategy gets every item, both ungrouped and grouped; the groups
-			// are enumerated without holding their lock.
-			if (strategy != null) {
+			// After each put the strategy set on the cache gets every item, both ungrouped and
+			// grouped; the groups are enumerated without holding their lock.
+			if (Strategy != null) {
 				ArrayList allItems = new ArrayList(items.Values);
 
-				foreach (IList iterator in groups.Values) {					
-						allItems.AddRange(iterator);
+				foreach (Hashtable iterator in groups.Values) {					
+						allItems.AddRange(iterator.Values);
 				}
 
-				strategy.Execute(this, allItems);
+				Strategy.Execute(this, allItems);
 			}
 		}
 		private object getFromHT(object key,Hashtable ht) {

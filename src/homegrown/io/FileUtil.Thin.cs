@@ -71,10 +71,9 @@ namespace homegrown.io {
 		/// <param name="bufferSize">Tamanho do buffer used.</param>
 		/// <returns>Hash md5 in byte[] format.</returns>
 		public static byte[] CreateSHAHash(string fileName, int bufferSize) {
-			// This hashes through ByteUtil.CreateMD5Hash, exactly as CreateMD5Hash does, so both
-			// methods return the same bytes for the same file.
-			using (System.IO.BufferedStream stream = new System.IO.BufferedStream(System.IO.File.OpenRead(fileName), bufferSize)) {
-				return ByteUtil.CreateMD5Hash(stream);
+			using (System.IO.BufferedStream stream = new System.IO.BufferedStream(System.IO.File.OpenRead(fileName), bufferSize))
+			using (SyS.Cryptography.SHA1 sha = SyS.Cryptography.SHA1.Create()) {
+				return sha.ComputeHash(stream);
 			}
 		}
 

@@ -110,12 +110,13 @@ namespace homegrown.net {
 		}
 
 		private void OnAccept(IAsyncResult ar) {
+			Socket socket = null;
 			try {
 				// After Stop the listener is stopped, so EndAcceptSocket would throw. Returning
 				// first also ends the accept loop.
 				if(this.stop) return;
 				
-				Socket socket = this.listener.EndAcceptSocket(ar);
+				socket = this.listener.EndAcceptSocket(ar);
 				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.SendTimeout, this.SendTimeout);
 				socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReceiveTimeout, this.ReceiveTimeout);
 
@@ -133,15 +134,23 @@ namespace homegrown.net {
 				// The handler keeps itself alive through its pending receive callback, so the
 				// instance is not stored.
 				new SocketHandler(this, socket, endpoint, logger, this.sharedKey);
-				
-				// The next accept is only started after this one is handed off, so one accept is
-				// pending at a time.
-				if(!this.stop) {
-					this.listener.BeginAcceptSocket(OnAccept, null);
-				}
 			} catch(System.Threading.ThreadAbortException) {
 			} catch(Exception ex) {
 				logger.Log(ex);
+				// A connection that failed before it was handed off is closed.
+				if(socket != null) {
+					socket.Close();
+				}
+			} finally {
+				// The next accept is only started after this one is handed off, blocked or failed,
+				// so one accept is pending at a time.
+				try {
+					if(!this.stop) {
+						this.listener.BeginAcceptSocket(OnAccept, null);
+					}
+				} catch(Exception ex) {
+					logger.Log(ex);
+				}
 			}
 		}
 

@@ -101,8 +101,16 @@ namespace homegrown.reflection
 				}
 				else
 				{
-					// jump to next property
-					r.BaseStream.Position = this.deserializedPosition[positionArrayIndex] + positionOffset;
+					// a list whose first item starts right after its count must have its items read,
+					// so that their positions are passed too; else jump to next property
+					int co = (state == SKIPCHARSHORT) ? r.ReadByte() : ((state == SKIPCHARSHORTSHORT) ? r.ReadUInt16() : 0);
+					if (co > 0 && r.BaseStream.Position == this.deserializedPosition[positionArrayIndex] + positionOffset)
+					{
+						for (int i=0;i<co;i++)
+							this.DoDeSerialize(r);
+					}
+					else
+						r.BaseStream.Position = this.deserializedPosition[positionArrayIndex] + positionOffset;
 				}
 				return true;
 			}

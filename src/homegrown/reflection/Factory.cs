@@ -101,26 +101,27 @@ namespace homegrown.reflection
 
                     Class c = this.GetClass(o.GetType());
 
+                    // An element whose value cannot be resolved or cast to string is passed as
+                    // its own text, so it stays in the result unchanged.
+                    string value = "{" + element + "}";
                     if(c != null)
                     {
-                        // An element whose value cannot be resolved or cast to string stays in the
-                        // result unchanged, and argIndex is not advanced, so the numbered
-                        // placeholders stay contiguous.
                         try
                         {
-                            args.Add((string)c.ResolveStringValue(element.Substring(startIndex), o));                            
-                            // Each resolved element is turned into a positional placeholder, so
-                            // the final string.Format fills it from args. "{o1.Name}" becomes
-                            // "{0}" when it is the first one resolved.
-                            result = result.Replace("{" + element + "}", "{" + argIndex.ToString() + "}"); 
-                            argIndex++;
+                            value = (string)c.ResolveStringValue(element.Substring(startIndex), o);
                         }
                         catch
                         {}
                     }
+                    args.Add(value);
+                    // Each element is turned into a positional placeholder, so the final
+                    // string.Format fills it from args. "{o1.Name}" becomes "{0}" when it is the
+                    // first one.
+                    result = result.Replace("{" + element + "}", "{" + argIndex.ToString() + "}");
+                    argIndex++;
                 }
 
-                // With nothing resolved the template is returned as it came, so braces in it never
+                // With no element the template is returned as it came, so braces in it never
                 // reach string.Format.
                 if(args.Count > 0)
                     return string.Format(result, args.ToStringArray());

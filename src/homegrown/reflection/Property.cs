@@ -447,8 +447,9 @@ namespace homegrown.reflection
 				case "System.String":
 					return v.ToString();
 				case "homegrown.text.StringList":
-				case "homegrown.text.NamedStringList":
 					return new StringList(v,"|");
+				case "homegrown.text.NamedStringList":
+					return new NamedStringList(new StringList(v,"|"));
 				default:
 					if(isEnum)
 					{
@@ -575,8 +576,9 @@ namespace homegrown.reflection
 					case "System.TimeSpan":
 						return StringConverter.ToTimeSpan(v);
 					case "homegrown.text.StringList":
-					case "homegrown.text.NamedStringList":
 						return new StringList(v,"|");
+					case "homegrown.text.NamedStringList":
+						return new NamedStringList(new StringList(v,"|"));
 					default:
 						return v;
 				}

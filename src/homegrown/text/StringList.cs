@@ -641,10 +641,10 @@ namespace homegrown.text{
 		/// </summary>
 		public string this[string name] {
 			get {
-				// The value is everything after the first separator, rejoined with the separator:
-				// "a=b=c" gives "b=c". Empty parts are dropped by the split, so "a==b" gives "b".
-				StringList nv = new StringList(this[IndexOfName(name)], fieldSeparator);
-				return nv.ToString(fieldSeparator, 1);
+				// The value is everything after the first separator: "a=b=c" gives "b=c", and
+				// "a==b" gives "=b".
+				string item = this[IndexOfName(name)];
+				return item.Substring(item.IndexOf(fieldSeparator) + fieldSeparator.Length);
 			}
 			set {
 				int l = IndexOfName(name);
@@ -688,7 +688,7 @@ namespace homegrown.text{
 			StringList nv = new StringList(s, fieldSeparator);
 			if(nv.Count >= 2){
 				// Needs at least a name and a non-empty value; "a=" and "a" are rejected with -1.
-				return Add(nv[0], nv.ToString(fieldSeparator, 1));
+				return Add(nv[0], s.Substring(s.IndexOf(fieldSeparator) + fieldSeparator.Length));
 			}else{
 				return -1;
 			}
@@ -786,7 +786,7 @@ namespace homegrown.text{
 		{
 			StringList nv = new StringList(s, fieldSeparator);
 			if(nv.Count >= 2){
-				return Insert(index, nv[0], nv.ToString(fieldSeparator, 1));
+				return Insert(index, nv[0], s.Substring(s.IndexOf(fieldSeparator) + fieldSeparator.Length));
 			}else{
 				return -1;
 			}

@@ -311,10 +311,10 @@ namespace homegrown.util
 		public static uint GetUInt32(uint minValue, uint maxValue)
 		{
 			// A double in [0, 1) is scaled by the width of the range and shifted by minValue. For
-			// example, with r = 0.5 and the range (100, 200), the result is 150. Convert.ToUInt32
-			// rounds to nearest, so the result can reach maxValue itself. The subtraction maxValue
-			// - minValue wraps if minValue is greater than maxValue.
-			return System.Convert.ToUInt32(getDouble() * System.Convert.ToDouble(maxValue - minValue) + System.Convert.ToDouble(minValue));
+			// example, with r = 0.5 and the range (100, 200), the result is 150. It is rounded
+			// down, so the result stays below maxValue. The subtraction maxValue - minValue wraps
+			// if minValue is greater than maxValue.
+			return System.Convert.ToUInt32(System.Math.Floor(getDouble() * System.Convert.ToDouble(maxValue - minValue) + System.Convert.ToDouble(minValue)));
 		}
 		/// <summary>
 		/// Obtiene un uint aleatorio en [0..maxValue).
@@ -388,9 +388,8 @@ namespace homegrown.util
 		public static ulong GetUInt64(ulong minValue, ulong maxValue)
 		{
 			// Above 2^53 a double cannot hold every integer, so wide ranges only produce values on
-			// a coarser grid. Convert.ToUInt64 throws OverflowException if rounding exceeds
-			// ulong.MaxValue.
-			return System.Convert.ToUInt64(getDouble() * System.Convert.ToDouble(maxValue - minValue) + System.Convert.ToDouble(minValue));
+			// a coarser grid. The result is rounded down, so it stays below maxValue.
+			return System.Convert.ToUInt64(System.Math.Floor(getDouble() * System.Convert.ToDouble(maxValue - minValue) + System.Convert.ToDouble(minValue)));
 		}
 		/// <summary>
 		/// Obtiene un ulong aleatorio en [0..maxValue).
@@ -409,8 +408,8 @@ namespace homegrown.util
 		[CLSCompliant(false)]
 		public static ulong GetUInt64()
 		{
-			// The double form of ulong.MaxValue rounds up to 2^64. A draw near 1 can therefore
-			// overflow the conversion.
+			// The double form of ulong.MaxValue rounds up to 2^64; a draw below 1 still stays
+			// under it once rounded down.
 			return GetUInt64(0, ulong.MaxValue);
 		}
 
@@ -609,8 +608,8 @@ namespace homegrown.util
 			// This is linear interpolation, r * max + (1 - r) * min. For example, with r = 0.25 on
 			// (0, 100) the result is 25. Interpolating instead of subtracting the bounds avoids
 			// the long overflow that max - min would cause for (long.MinValue, long.MaxValue).
-			// Convert.ToInt64 rounds to nearest, so the result can equal maxValue.
-			return System.Convert.ToInt64(r * System.Convert.ToDouble(maxValue) + (1 - r) * System.Convert.ToDouble(minValue));
+			// The result is rounded down, so it stays below maxValue.
+			return System.Convert.ToInt64(System.Math.Floor(r * System.Convert.ToDouble(maxValue) + (1 - r) * System.Convert.ToDouble(minValue)));
 		}
 		/// <summary>
 		/// Obtiene un long aleatorio en [long.MinValue..maxValue).
@@ -892,8 +891,8 @@ namespace homegrown.util
 		/// <returns>Fecha/Hora aleatoria.</returns>
 		public static System.DateTime GetDateTime(System.DateTime minValue, System.DateTime maxValue)
 		{
-			// Ticks are drawn through GetInt64, so the upper bound can be reached after rounding.
-			// The DateTime constructor throws if the ticks fall outside DateTime's valid range.
+			// Ticks are drawn through GetInt64, so the upper bound is not reached. The DateTime
+			// constructor throws if the ticks fall outside DateTime's valid range.
 			return new System.DateTime(Randomizer.GetInt64(minValue.Ticks, maxValue.Ticks));
 		}
 		/// <summary>

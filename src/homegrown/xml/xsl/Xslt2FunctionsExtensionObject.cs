@@ -234,8 +234,8 @@ namespace homegrown.xml.xsl {
 
 				int intValue;
 
-				// Digits only, so "-5" and "1e3" fall through to the float parse; a digit string
-				// too large for int throws and makes min or max return null.
+				// Digits only, so "-5" and "1e3" fall through to the float parse, as does a digit
+				// string too large for int.
 				if( TryParse( value, out intValue ) )
 					valList.Add( Val.CreateIntVal( intValue ) );
 				else {
@@ -299,9 +299,7 @@ namespace homegrown.xml.xsl {
 				if( !char.IsDigit( c ) )
 					return false;
 
-			res = int.Parse( v, CultureInfo.InvariantCulture );
-
-			return true;
+			return int.TryParse( v, NumberStyles.None, CultureInfo.InvariantCulture, out res );
 		}
 	}
 }

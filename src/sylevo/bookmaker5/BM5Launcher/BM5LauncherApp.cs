@@ -213,7 +213,7 @@ namespace sylevo.bookmaker5.BM5Launcher
         protected override void OnSetUserLanguage(string newLanguage)
         {
             base.OnSetUserLanguage(newLanguage);
-            foreach (Lang lang in languages)
+            foreach (Lang lang in Languages)
             {
                 if (lang.ShortSign.Equals(newLanguage))
                 {
