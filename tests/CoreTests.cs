@@ -194,6 +194,18 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void NamedStringListFindsALaterNameAfterAnItemIsRemoved()
+        {
+            NamedStringList list = new NamedStringList();
+            list.Add("a=1");
+            list.Add("b=2");
+
+            list.Remove("a=1");
+
+            Assert.Equal("2", list["b"]);
+        }
+
+        [Fact]
         public void NamedListLookupsFollowInsertsAndRemoves()
         {
             CoreTestNamedList list = new CoreTestNamedList();
@@ -251,6 +263,11 @@ namespace BM5Launcher.Tests
             Assert.Equal("Hello", Translator.GetValue(typeof(CoreTests), "xx", "Greeting"));
             Assert.Equal("M0007: Seven", Translator.GetValue(typeof(CoreTests), "en", 7, true));
             Assert.Equal("", Translator.GetValue(typeof(CoreTests), "en", "NoSuchKey"));
+
+            // a value set for a language that is not loaded leaves the loaded one alone
+            Translator.LoadExternalResource(typeof(CoreTests).Assembly.GetManifestResourceStream("BM5Launcher.Tests.CoreTests.lang"), "CoreTestsExternal", "en");
+            Translator.SetValue("CoreTestsExternal", "de", "Greeting", "Hallo");
+            Assert.Equal("Hello", Translator.GetValue("CoreTestsExternal", "en", "Greeting"));
         }
 
         private class Step : Command
@@ -383,6 +400,12 @@ namespace BM5Launcher.Tests
             Assert.True(switches.HasParameter("l", 2));
             Assert.False(switches.HasParameter("q", 0));
             Assert.Same(switches["l"], switches.GetByHashCode(StringUtil.Get11Hashcode("l")));
+
+            // a replace whose removal is cancelled keeps the old switch
+            switches.Removing += (s, e) => e.Cancel = true;
+            switches["l"] = new AppParameter("l");
+            Assert.Equal("KEY", switches["l"].Value);
+            Assert.Equal(2, switches.Count);
         }
     }
 

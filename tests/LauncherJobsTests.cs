@@ -75,7 +75,7 @@ namespace BM5Launcher.Tests
         }
 
         /// <summary>Serves {key}.update: the app's exe and an update.xml that copies it into place.</summary>
-        private void servePackage(string key, string exeName, string version)
+        private void servePackage(string key, string exeName, string version, bool withEntryOutsideItsFolder = false)
         {
             string exe = Path.Combine(root, "build", key, exeName);
             buildApp(exe, key, version);
@@ -85,6 +85,10 @@ namespace BM5Launcher.Tests
                 zip.PutNextEntry(new ZipEntry("update.xml"));
                 byte[] script = System.Text.Encoding.UTF8.GetBytes("<update><updatescript><action name=\"copy-update\" /></updatescript></update>");
                 zip.Write(script, 0, script.Length);
+                if (withEntryOutsideItsFolder)
+                {
+                    zip.PutNextEntry(new ZipEntry("../escaped.txt"));
+                }
                 zip.PutNextEntry(new ZipEntry(exeName));
                 byte[] bytes = File.ReadAllBytes(exe);
                 zip.Write(bytes, 0, bytes.Length);
@@ -164,6 +168,20 @@ namespace BM5Launcher.Tests
             Assert.True(File.Exists(Path.Combine(app.AppsFolder, "app-one", "OneApp.exe")));
             Assert.Equal(LauncherApplicationState.UpToDate, app.Apps["app-one"].State);
             Assert.False(app.HasUpdates());
+        }
+
+        [Fact]
+        public void ALauncherUpdateThatFailsToDownloadIsReportedAndNotInstalled()
+        {
+            string launcherKey = FileVersionInfo.GetVersionInfo(typeof(BM5LauncherApp).Assembly.Location).Comments;
+            servePackage(launcherKey, "BM5Launcher.exe", "5.0.0.1", true);
+            BM5LauncherApp app = startLauncher(true);
+            bool reported = false;
+            app.Error += (s, e) => reported = true;
+
+            app.UpdateAppList(false);
+
+            Assert.True(reported);
         }
 
         [Fact]

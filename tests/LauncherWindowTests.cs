@@ -304,6 +304,27 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void TheCheckTimerRunsAgainAfterTheAppsWereCheckedFromTheApps()
+        {
+            OnUiThread(profile =>
+            {
+                Window w = new Window();
+                w.ShowUntilSettings();
+                w.LogOn();
+                System.Windows.Forms.Timer check = w.Control<System.Windows.Forms.Timer>("checkTimer");
+                // what the timer's tick does before it checks the apps
+                check.Stop();
+                w.App.Apps.Add(new LauncherApplication { ApplicationKey = "app-one", Name = "App one" });
+
+                w.Finish("GettingApps");
+
+                Assert.Equal("AppSelection", w.Mode);
+                Assert.True(check.Enabled);
+                w.Close();
+            });
+        }
+
+        [Fact]
         public void ANewLanguageSavedInSettingsIsSentToTheServer()
         {
             int requests = 0;

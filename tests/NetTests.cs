@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Claims;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -291,6 +293,41 @@ namespace BM5Launcher.Tests
                     Assert.True(read.AsyncWaitHandle.WaitOne(3000));
                     Assert.Equal(0, client.GetStream().EndRead(read));
                 }
+            }
+            finally
+            {
+                kicker.Stop();
+            }
+        }
+
+        [Fact]
+        public void RemoteSessionKickerReadsAKickThatArrivesInPieces()
+        {
+            int port = LocalHttpServer.FreePort();
+            IPEndPoint local = new IPEndPoint(IPAddress.Loopback, port);
+            RemoteSessionKicker kicker = new RemoteSessionKicker(local, new[] { local }, "shared", new Logger(), 1000, 1000);
+            int kicked = 0;
+            kicker.ShouldBeKicked += (s, e) => kicked = e.UserId;
+            kicker.Start();
+            try
+            {
+                // nonce, id count 1, id 42; the hash covers them and the shared key
+                byte[] signed = new byte[16];
+                BitConverter.GetBytes(1).CopyTo(signed, 8);
+                BitConverter.GetBytes(42).CopyTo(signed, 12);
+                byte[] hash = new SHA256Managed().ComputeHash(signed.Concat(Encoding.UTF8.GetBytes("shared")).ToArray());
+                using (TcpClient client = new TcpClient("127.0.0.1", port))
+                {
+                    client.ReceiveTimeout = 3000;
+                    client.Client.Send(new byte[] { 0x23, 0xd3, 0x24, 0xe5 }.Concat(signed.Take(14)).ToArray());
+                    Thread.Sleep(300);
+                    client.Client.Send(signed.Skip(14).Concat(BitConverter.GetBytes(hash.Length)).Concat(hash).ToArray());
+                    byte[] status = new byte[2];
+
+                    Assert.Equal(2, client.GetStream().Read(status, 0, 2));
+                    Assert.Equal(200, BitConverter.ToInt16(status, 0));
+                }
+                Assert.Equal(42, kicked);
             }
             finally
             {

@@ -36,6 +36,16 @@ namespace BM5Launcher.Tests
         }
 
         [Fact]
+        public void RijandelCryptoKeepsTheLastKeyForTheOneArgumentCalls()
+        {
+            RijandelCrypto crypto = new RijandelCrypto();
+            string encrypted = crypto.Encrypt("text", "key");
+
+            Assert.Equal("text", crypto.Decrypt(encrypted));
+            Assert.Equal(encrypted, crypto.Encrypt("text"));
+        }
+
+        [Fact]
         public void ClientCryptoAndServerCryptoReadEachOthersBytes()
         {
             byte[] plain = Encoding.UTF8.GetBytes("client and server share salt and vector");

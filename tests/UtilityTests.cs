@@ -37,6 +37,8 @@ namespace BM5Launcher.Tests
             public double Ratio { get; set; }
             public DateTime Saved { get; set; }
             public RegistryEntries UtilityTestsEntries { get; set; } = new RegistryEntries();
+            public RegistryEntry Fallback { get; set; }
+            public RegistryEntries UtilityTestsDropped { get; set; }
         }
 
         [Fact]

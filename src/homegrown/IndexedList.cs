@@ -534,15 +534,20 @@ namespace homegrown
 		}
 		/// <summary>
 		/// Replaces by removal then insertion, so Removing and Adding both fire and either can
-		/// cancel. If the key is not found, the item is appended instead.
+		/// cancel; a cancelled removal keeps the old item and inserts nothing. If the key is not
+		/// found, the item is appended instead.
 		/// </summary>
 		protected void SetItemByKey(string indexName, object key, T item)
 		{
 			List<int> indexes = this.IndexesOfKey(indexName, key);
 			if (indexes.Count > 0)
 			{
+				int count = this.Count;
 				this.RemoveAt(indexes[0]);
-				this.Insert(indexes[0], item);
+				if (this.Count < count)
+				{
+					this.Insert(indexes[0], item);
+				}
 			}
 			else
 			{

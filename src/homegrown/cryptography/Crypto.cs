@@ -106,7 +106,7 @@ namespace homegrown.cryptography
 
 		//only sub classes will support password protection
 		//by storing and using this passphrase as the default pass phrase
-		string passPhrase;
+		protected string passPhrase;
 
 		public virtual string Encrypt(string s, string p){passPhrase = p;return s;}
 		public virtual string Decrypt(string s, string p){passPhrase = p;return s;}

@@ -18,6 +18,7 @@ namespace homegrown.cryptography
 		#region enryption
 		public override string Encrypt(string s, string p)
 		{
+			passPhrase = p;
 			byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
 			byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
 
@@ -53,6 +54,7 @@ namespace homegrown.cryptography
 
 		public override string Decrypt(string s, string p)
 		{
+			passPhrase = p;
 			byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
 			byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
 
@@ -134,6 +136,7 @@ namespace homegrown.cryptography
 
 		public override byte[] DecryptBytes(byte[] cryptedBytes, string passwordString)
 		{
+			passPhrase = passwordString;
 			if(cryptedBytes == null || cryptedBytes.Length == 0) return null;
 
 			byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
@@ -169,6 +172,7 @@ namespace homegrown.cryptography
 
 		public override byte[] EncryptBytes(byte[] plainBytes, string passwordString)
 		{
+			passPhrase = passwordString;
 
 			if(plainBytes == null || plainBytes.Length == 0) return null;
 

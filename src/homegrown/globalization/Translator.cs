@@ -436,9 +436,9 @@ namespace homegrown.globalization
 
 		private void setTranslatedValue(Hashtable indexMap, string key, string lang, string id, string value)
 		{
-			// Set goes to whichever translation the fallback picks, so it may edit a different
-			// language than the one asked for.
-			Translation lt = getTranslation(indexMap, key, lang);
+			// Only the language asked for is changed; one that is not loaded is left alone.
+			TranslationList tl = GetTranslationList(indexMap, key);
+			Translation lt = tl==null?null:tl[lang];
 			if(lt!=null)
 			{
 				lt.SetValue(id, value);

@@ -268,7 +268,7 @@ namespace homegrown.net {
 				try {
 					// See if we're all read
 					if(this.bufferFilled < Int32Size) {
-						this.socket.BeginReceive(this.buffer, this.bufferFilled, Int32Size, SocketFlags.None, OnReceive, null);
+						this.socket.BeginReceive(this.buffer, this.bufferFilled, Int32Size - this.bufferFilled, SocketFlags.None, OnReceive, null);
 						return;
 					} else {
 						// The length is read in the machine's byte order, as BitConverter wrote it
@@ -298,7 +298,7 @@ namespace homegrown.net {
 
 					// See if we're all ready
 					if(this.bufferFilled < this.payloadCount * int32Size) {
-						this.socket.BeginReceive(this.buffer, this.bufferFilled, this.payloadCount * int32Size, SocketFlags.None, OnReceive, null);
+						this.socket.BeginReceive(this.buffer, this.bufferFilled, this.payloadCount * int32Size - this.bufferFilled, SocketFlags.None, OnReceive, null);
 						return;
 					}
 

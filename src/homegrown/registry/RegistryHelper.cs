@@ -68,16 +68,19 @@ namespace homegrown.registry
 					(CollectionBase) p.GetValue(o, null);
 				// Each item is saved as its own subkey of a key named after the property under parent.
 				RegistryKey k = OpenOrCreate(p.Name, parent);
-				foreach (object item in cl)
-					SaveObject(item, k);
+				if (cl != null)
+					foreach (object item in cl)
+						SaveObject(item, k);
 				k.Close();
 
 				return;
 			}
 
 			// Any other reference type is saved as its own subkey under parent, keyed by its Name
-			// property or its type name; a null value fails here.
-			SaveObject(p.GetValue(o, null), parent);
+			// property or its type name; a null value is skipped, as LoadProperty skips it.
+			object v = p.GetValue(o, null);
+			if (v != null)
+				SaveObject(v, parent);
 		}
 
 		/// <summary>

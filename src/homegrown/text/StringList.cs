@@ -518,7 +518,7 @@ namespace homegrown.text{
 		/// geprüft.
 		/// </summary>
 		/// <param name="index"></param>
-		public void RemoveAt(int index){
+		public virtual void RemoveAt(int index){
 			List.RemoveAt(index);
 			RebuildUniqueIndex();
 		}
@@ -812,11 +812,11 @@ namespace homegrown.text{
 		#endregion Insert overrides
 
 		#region Remove Methods
-		#region Remove (again: Remove is not virtual in base class)
+		#region Remove (overrides the base RemoveAt, which Remove calls)
 		/// <summary>
 		/// Removes an item from the list and rebuilds the list index
 		/// </summary>
-		new public void RemoveAt(int index)
+		public override void RemoveAt(int index)
 		{
 			StringList nv = new StringList(this[index], fieldSeparator);
 			// Removing a hash shared by another name removes that name's entry too until the

@@ -257,6 +257,11 @@ namespace sylevo.bookmaker5.BM5Launcher
                         client = new UpdateClient();
                         client.Progressed += new sylevo.update.client.ProgressEventHandler(updateClient_Progressed);
                         client.Download(string.Format("http://{0}/update/{1}.update", Server, uApp.ApplicationKey), TempFolder);
+                        if (client.State == UpdateClientState.Error)
+                        {
+                            ReportError("Could not download update");
+                            return;
+                        }
                         client.Install(string.Format(@"{0}\{1}", TempFolder, uApp.ApplicationKey));
                         return;
                     }

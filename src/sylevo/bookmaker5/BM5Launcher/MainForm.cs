@@ -556,6 +556,7 @@ namespace sylevo.bookmaker5.BM5Launcher
                             setMode(LauncherMode.AppSelection, false);
                             setVisibility();
                             statusLabel.Text = Translator.GetValue(this.GetType(), "StatusSelectApp");
+                            checkTimer.Start();
                         }
                         else
                         {
