@@ -436,9 +436,10 @@ namespace homegrown.globalization
 
 		private void setTranslatedValue(Hashtable indexMap, string key, string lang, string id, string value)
 		{
-			// Only the language asked for is changed; one that is not loaded is left alone.
+			// Only the language asked for is changed; one that is not loaded is left alone. A null
+			// lang still goes to the fallbacks, as in getTranslation.
 			TranslationList tl = GetTranslationList(indexMap, key);
-			Translation lt = tl==null?null:tl[lang];
+			Translation lt = lang==null?getTranslation(indexMap, key, lang):tl==null?null:tl[lang];
 			if(lt!=null)
 			{
 				lt.SetValue(id, value);
